@@ -4,8 +4,6 @@ using Game.Core;
 using Game.Main.Model;
 using Game.Main.View;
 using Game.Manager;
-using Game.Mode;
-using Game.Helpers;
 
 namespace Game.Component
 {

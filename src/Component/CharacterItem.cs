@@ -4,13 +4,9 @@ using Game.Component.Character;
 using Game.Main.View;
 using Game.Core;
 using Game.Main.Model;
-using Table;
 using Game.Manager;
 using Game.Const;
 using DG.Tweening;
-using Game.Unity;
-using Game.SystemConfig;
-using Game.Public;
 
 namespace Game.Component
 {

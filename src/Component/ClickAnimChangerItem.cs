@@ -1,6 +1,5 @@
 using SimpleJSON;
 using UnityEngine;
-using Game.Framework.Extend;
 using Game.Main.Model;
 using BasicScript.Component;
 

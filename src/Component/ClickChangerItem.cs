@@ -1,7 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
 using Game.Core;
-using Game.Framework.Extend;
 using Game.Main.Model;
 using Game.XH;
 using Game.Manager;

@@ -2,8 +2,6 @@ using UnityEngine;
 using Game.Core;
 using Game.XH;
 using Game.Manager;
-using Game.XH.Service;
-using Game.Framework.Extend;
 using Game.Main.Model;
 using SimpleJSON;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
 using Game.Core;
-using Game.Framework.Extend;
 using Game.Main.Model;
 using Game.XH;
 using Game.Manager;

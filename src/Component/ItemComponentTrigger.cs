@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Main.Excel;
 using UnityEngine;
 using static Game.Component.ItemComponentTrigger;
 

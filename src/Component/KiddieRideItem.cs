@@ -2,11 +2,9 @@ using UnityEngine;
 using Game.Main.Model;
 using Game.Component;
 using Game.Manager;
-using static Game.Main.Controller.BaseController;
 using Game.Main.Controller;
 using static Game.Component.BaseItem;
 using System;
-using Game.Main.Excel;
 using Game.Core;
 using DG.Tweening;
 

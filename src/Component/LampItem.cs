@@ -1,12 +1,10 @@
 using Game.Core;
 using Game.Main.Model;
-using Game.Main.Excel;
 using SimpleJSON;
 using UnityEngine;
 using Game.Manager;
 using static Game.Component.LampItem;
 using Game.XH;
-using static Game.Main.Controller.BaseController;
 using Game.Main.Controller;
 using static Game.Component.BaseItem;
 

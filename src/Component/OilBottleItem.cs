@@ -3,12 +3,9 @@ using Game.Manager;
 using Game.Main.Model;
 using SimpleJSON;
 using UnityEngine;
-using Game.Main.Excel;
-using static Game.Main.Controller.BaseController;
 using Game.Main.Controller;
 using static Game.Component.BaseItem;
 using Game.XH;
-using Spine.Unity;
 using Game.Const;
 
 namespace Game.Component

@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Main.Excel;
 using Game.Manager;
 using Game.Main.Model;
 using UnityEngine;

@@ -1,11 +1,9 @@
 using Game.Core;
-using Game.Main.Excel;
 using Game.Manager;
 using Game.Main.Model;
 using Game.Const;
 using UnityEngine;
 using static Game.Component.BaseItem;
-using static Game.Main.Controller.BaseController;
 
 namespace Game.Component
 {

@@ -1,4 +1,3 @@
-using Game.Component.Job;
 using Game.Core;
 using UnityEngine;
 

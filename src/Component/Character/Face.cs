@@ -1,7 +1,5 @@
 using UnityEngine;
-using Game.UI;
 using Game.XH;
-using FileStreamEx;
 
 namespace Game.Component.Character
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Game.XH;
-using Game.Scene;
 
 namespace Game.Component.Character
 {

@@ -1,21 +1,12 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Game.Core.Loader;
-using Game.MiniGame;
 using Game.Core;
 using Game.Main;
 using Game.Main.Event;
 using Game.Main.Controller;
 using Game.Main.Model;
-using Game.MiniGame.Player;
 using Game.Manager;
-using Game.MiniGame.GameData;
-using Game.MiniGame.GameBG;
-using Game.MiniGame.UI;
-using Game.MiniGame.Spirit;
-using Game.MiniGame.Component;
-using Game.MiniGame.Data;
-using Game.MiniGame.Mon;
 using Game.XH;
 using BasicScript.Component;
 

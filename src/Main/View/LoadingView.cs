@@ -3,7 +3,6 @@ using BasicScript.Component;
 using Game.Core;
 using Game.Core.Loader;
 using Game.Main;
-using Game.Main.Assist;
 using Game.Main.Controller;
 using Game.Main.Event;
 using Game.Main.Model;

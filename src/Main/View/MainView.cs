@@ -2,7 +2,6 @@ using UnityEngine;
 using Game.Core;
 using Game.Core.Loader;
 using Game.Main;
-using Game.Main.Assist;
 using Game.Main.Controller;
 using Game.Main.Event;
 using Game.Main.Model;

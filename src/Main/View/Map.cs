@@ -3,8 +3,6 @@ using Game.Core;
 using Game.Core.Loader;
 using Game.Main.Controller;
 using Game.Main.Event;
-using Game.MiniGame.Manager;
-using Game.MiniGame.Utils;
 
 namespace Game.Main.View
 {

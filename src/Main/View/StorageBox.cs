@@ -8,7 +8,6 @@ using Game.Component;
 using Game;
 using Game.Main.Event;
 using BasicScript.Component;
-using BasicScript.Event;
 using Game.Utils;
 using Game.Main.Controller;
 using Game.XH;
