@@ -148,6 +148,7 @@ namespace UnityEngine
 			}
 			roots.Clear();
 			pendingDestroys.Clear();
+			AssetBundle.UnloadAllAssetBundles(true);
 			Time.Reset();
 		}
 
