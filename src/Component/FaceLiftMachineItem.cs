@@ -1,6 +1,7 @@
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.XH;
 
 namespace Game.Component
 {

@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.XH;
 
 namespace Game.Component
 {

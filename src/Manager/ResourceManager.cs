@@ -134,7 +134,7 @@ namespace Game.Manager
         */
         public void LoadAudio(string path)
         {
-            if (resources.ContainsKey(path))
+            if (audios.ContainsKey(path))
             {
                 this.Fire(new BaseEvent("game.resource_loaded", path));
                 return;
@@ -271,7 +271,7 @@ namespace Game.Manager
 
         public string GetPath(string path)
         {
-            return string.Empty;
+            return ClientConfig.GetPath(path);
         }
 
         /**

@@ -142,7 +142,7 @@ namespace Game.Main.View
         {
             if (val)
             {
-                RectTransform icon = this.GetChild<RectTransform>("Icon");
+                RectTransform icon = this.GetChild("Icon") as RectTransform;
 
                 float animTime = 0;
                 float duration = 0;
