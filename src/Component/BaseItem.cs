@@ -2610,7 +2610,7 @@ namespace Game.Component
         /// The attach types for sitting and lying also fail when the character's animation did not
         /// switch, and in that case nothing is changed.
         /// </summary>
-        public virtual bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
+        public virtual bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
         {
             if (item.parentItem != null)
             {

@@ -2,6 +2,7 @@ using UnityEngine;
 using Game.Manager;
 using Game.XH;
 using Game.Main.Model;
+using Game.Main.View;
 
 namespace Game.Component
 {

@@ -286,7 +286,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
         {
             // An item that already has a parent is refused and must be detached first.
             if (item.parentItem != null)

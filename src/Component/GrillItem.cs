@@ -58,7 +58,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
         {
             bool result = base.AttachItem(item, depthType, attachType, updatePosition);
             if (item.itemData.canBurn)

@@ -58,8 +58,8 @@ namespace Game.Component
         /// <summary>
         /// Replaces every callback outright, so a second Init drops the earlier handlers.
         /// </summary>
-        public void Init(BaseItem owner, Type componentType, EnterCollision onEnterColl, 
-            ExitCollision onExitColl, AttachItem onAttachItem)
+        public void Init(BaseItem owner, Type componentType, EnterCollision onEnterColl = null, 
+            ExitCollision onExitColl = null, AttachItem onAttachItem = null)
         {
             this.owner = owner;
             type = componentType;

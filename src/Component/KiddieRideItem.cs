@@ -112,7 +112,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
         {
             bool flag = base.AttachItem(item, depthType, attachType, updatePosition);
             if (flag)

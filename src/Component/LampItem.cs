@@ -74,12 +74,12 @@ namespace Game.Component
                 lightTrans.gameObject.SetActive(false);
                 // The event carries the archive index. The open event also carries scriptParams
                 // parsed as a float, which throws if it is not a number.
-                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", archiveData.index, false));
+                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", new object[] { archiveData.index, false }));
             }
             else
             {
                 lightTrans.gameObject.SetActive(true);
-                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", archiveData.index, true, float.Parse(itemData.scriptParams)));
+                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", new object[] { archiveData.index, true, float.Parse(itemData.scriptParams) }));
             }
         }
 

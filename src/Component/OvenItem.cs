@@ -41,7 +41,7 @@ namespace Game.Component
                 }
             }
         }
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
         {
             if (item.itemData.canBurn)
             {

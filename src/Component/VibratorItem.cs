@@ -44,7 +44,7 @@ namespace Game.Component
 			}
 		}
 
-		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition)
+		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition = false)
 		{
 			if(item.itemData.scriptType == 1)
 			{

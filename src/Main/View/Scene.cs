@@ -782,7 +782,7 @@ namespace Game.Main.View
         }
 
         //创建物件
-        public BaseItem CreateItem(int id, Vector2 pos, int layer)
+        public BaseItem CreateItem(int id, Vector2 pos, int layer = 0)
         {
             ItemData itemData = model.GetItemData(id);
             if (itemData != null)

@@ -1,0 +1,9 @@
+namespace Game.Component
+{
+	/// <summary>
+	/// Drink. (scriptType 93)
+	/// </summary>
+	public class BeverageItem : BaseItem
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game.Component
+{
+	/// <summary>
+	/// Camera that takes photos. (scriptType 12)
+	/// </summary>
+	public class CameraItem : BaseItem
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game.Component
+{
+	/// <summary>
+	/// Car wash brush. (scriptType 18)
+	/// </summary>
+	public class CarBrushItem : BaseItem
+	{
+	}
+}

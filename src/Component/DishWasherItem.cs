@@ -1,0 +1,9 @@
+namespace Game.Component
+{
+	/// <summary>
+	/// Dish washer. (scriptType 92)
+	/// </summary>
+	public class DishWasherItem : BaseItem
+	{
+	}
+}
