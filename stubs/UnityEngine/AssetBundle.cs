@@ -924,7 +924,8 @@ namespace UnityEngine
 			if (reference.StartsWith("@", StringComparison.Ordinal))
 			{
 				string path = reference.Substring(1).Trim('/');
-				Transform t = path.Length == 0 ? root : root.Find(path);
+				Transform top = root.gameObject.transform;
+				Transform t = path.Length == 0 ? top : top.Find(path);
 				if (t == null)
 				{
 					Debug.LogWarning("The AssetBundle '" + bundle.name + "': no object '" + path + "' under " + root.name + ".");
