@@ -477,7 +477,7 @@ namespace Game.Main.Model
                                     // Each redundant entry is applied to at most one archive item
                                     // and then removed, so it is consumed as soon as it is used.
                                     redundantData.RemoveAt(j);
-                                    break;
+                                    j--;
                                 }
                             }
                         }
