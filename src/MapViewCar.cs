@@ -89,8 +89,7 @@ public class MapViewCar : MonoBehaviour
             curY = maxY;
             if(isRandomPosition)
             {
-                // The random X range has minY as its upper bound, giving -2400 to 602.
-                curX = UnityEngine.Random.Range(minX, minY);
+                curX = UnityEngine.Random.Range(minX, maxX);
             }
             else
             {
@@ -105,7 +104,7 @@ public class MapViewCar : MonoBehaviour
             curY = minY;
             if (isRandomPosition)
             {
-                curX = UnityEngine.Random.Range(minX, minY);
+                curX = UnityEngine.Random.Range(minX, maxX);
             }
             else
             {

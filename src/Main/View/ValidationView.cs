@@ -122,9 +122,7 @@ namespace Game.Main.View
         {
             this.GetChild("Mask").gameObject.SetActive(true);
 
-            DateTime dt = System.DateTime.Now;
-            string[] arr = dt.ToString("yyyy:MM:dd").Split(':');
-            int currYear = int.Parse(arr[0]);
+            int currYear = DateTime.Now.Year;
             int userAge = currYear - year;
             // Passes only for ages 14 to 120 by year alone, so a year in the future or far past
             // fails.
