@@ -80,7 +80,7 @@ namespace Game.Manager
 		/// </summary>
 		public void ResetPosition()
 		{
-			MoveTo(CalculateX(0f), true);
+			MoveTo(CalculateX(0f));
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Game.Manager
 
 		public void SetPositionX(float x)
 		{
-			MoveTo(CalculateX(x), false);
+			MoveTo(CalculateX(x));
 		}
 
 		public Vector3 GetPosition()
@@ -122,14 +122,10 @@ namespace Game.Manager
 			return Mathf.Clamp((cameraTrans.position.x - min) / range, 0f, 1f);
 		}
 
-		private void MoveTo(float x, bool always)
+		private void MoveTo(float x)
 		{
 			Transform trans = cameraTrans;
 			Vector3 pos = trans.position;
-			if (pos.x == x && !always)
-			{
-				return;
-			}
 			trans.position = new Vector3(x, pos.y, pos.z);
 			float percent = GetPercent();
 			Fire(new BaseEvent("game.camera_pos_change", percent));
