@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using Game;
 using Game.Core;
+using Game.Manager;
+using Store;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +65,30 @@ namespace Game.Tests
 				Engine.Step(STEP);
 			}
 			Assert.True(condition(), "not reached in " + seconds + " s");
+		}
+
+		/// <summary>
+		/// Buys the unlock through the store stand-in, which pays only for a test that asks it to.
+		/// </summary>
+		public static void Unlock()
+		{
+			AppStore.PayNextRequests = true;
+			Singleton<PurchasingManager>.Instance.RestorePurchases();
+			AppStore.PayNextRequests = false;
+			Run(0.1f);
+		}
+
+		/// <summary>
+		/// From the title screen to place n (1 to 6), through the town map's place button, until
+		/// the place is built and the loading view is gone.
+		/// </summary>
+		public static void EnterPlace(int n)
+		{
+			RunUntil(() => Find("Canvas/UILayer/MainView/BtnStart") != null && Find("Canvas/UILayer/LoadingView") == null);
+			Command("tap Canvas/UILayer/MainView/BtnStart");
+			RunUntil(() => Find("Canvas/UILayer/MapView") != null && Find("Canvas/UILayer/LoadingView") == null);
+			Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnScene" + "CDBFAE"[n - 1] + "/Image");
+			RunUntil(() => Find("Canvas/UILayer/GameView") != null && Find("Canvas/UILayer/LoadingView") == null);
 		}
 
 		public static GameObject Find(string path)

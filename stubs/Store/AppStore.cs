@@ -26,9 +26,10 @@ namespace Store
 		}
 
 		/// <summary>
-		/// Asks the price of a product; onPrice gets the store's price text, null when it has none.
+		/// Asks the price of the game's product; onPrice gets the store's price text, null when it
+		/// has none.
 		/// </summary>
-		public static void FetchPrice(string productId, Action<string> onPrice)
+		public static void FetchPrice(Action<string> onPrice)
 		{
 			answers.Add(() => onPrice(null));
 		}
