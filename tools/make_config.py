@@ -42,7 +42,7 @@ GROUNDS = {
     5: [("Sand_L", 0.0, 10.24), ("Sea_R", 10.24, BORDER)],
     6: [("Floor_LR", 0.0, BORDER)],
 }
-GROUND_DEPTH = 1.0
+GROUND_DEPTH = 0.05
 FIXED_EFFECTS = ["efc_water_wave", "efc_water_fall", "efc_explode_1", "efc_blink_1"]
 DEPTHS = ("front", "ahead", "behind", "back")
 # BaseItem.AttachType values used by "on" entries.
