@@ -1653,10 +1653,15 @@ namespace Game.Component
         public virtual void TouchUp(TouchEventData touchEventData)
         {
             // A release within 0.2 s of touch-down also counts as a quick tap, and the drag
-            // handling still runs after it.
+            // handling still runs after it, unless the tap removed the item (a box burst, a
+            // capsule changed into its toy).
             if (Time.realtimeSinceStartup - touchDownTime < DRAG_MOVE_UP_ANIM_TIME)
             {
                 QuicklyTouch(touchEventData);
+                if (Scene.Instance.GetItem(archiveData.index) != this)
+                {
+                    return;
+                }
             }
             
             if (isDrag)
@@ -3151,14 +3156,14 @@ namespace Game.Component
             obj["0"] = archiveData.index;
             obj["54"] = archiveData.mapId;
             obj["1"] = archiveData.itemData.id;
-            obj["2"] = transform.position.x.ToString("F5");
-            obj["3"] = transform.position.y.ToString("F5");
+            obj["2"] = transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+            obj["3"] = transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
 
             if (attachType == AttachType.Place)
             {
                 obj["61"] = 1;
-                obj["62"] = transform.localPosition.x.ToString("F5");
-                obj["63"] = transform.localPosition.y.ToString("F5");
+                obj["62"] = transform.localPosition.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                obj["63"] = transform.localPosition.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             obj["4"] = archiveData.layer;
@@ -3167,29 +3172,29 @@ namespace Game.Component
 
             if (floatValue != 0)
             {
-                // Only the phase modulo pi is stored, with 2 decimals, so the bob resumes at a
-                // similar point after loading without an ever-growing number.
-                obj["49"] = (floatValue % 3.1415926f).ToString("F2");
+                // Only the phase modulo 2 pi is stored, with 2 decimals, so the bob resumes at the
+                // same point after loading without an ever-growing number.
+                obj["49"] = (floatValue % (2 * 3.1415926f)).ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (floatY != 0)
             {
-                obj["50"] = floatY.ToString("F2");
+                obj["50"] = floatY.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (floatRange != 0)
             {
-                obj["51"] = floatRange.ToString("F2");
+                obj["51"] = floatRange.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (waterHeight != 0)
             {
-                obj["52"] = waterHeight.ToString("F4");
+                obj["52"] = waterHeight.ToString("F4", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (waterY != 0)
             {
-                obj["53"] = waterY.ToString("F5");
+                obj["53"] = waterY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (archiveData.createParentIndex > 0)

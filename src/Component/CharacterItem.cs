@@ -919,7 +919,7 @@ namespace Game.Component
                 return;
             }
 
-            float rotateZ = item.GetRotation().z;
+            float rotateZ = item.GetRotation().eulerAngles.z;
             Scene.Instance.AttachItemToLayer(item, 0);
             hand.SetTakeItem(null);
             item.SetRotation(new Vector3(0f, 0f, rotateZ));
@@ -1148,10 +1148,8 @@ namespace Game.Component
                 }
                 else if (moveDistance < -0.2f)
                 {
-                    // Here moveDistance is below -0.2, so the power is |moveDistance| + 0.2, not
-                    // |moveDistance| - 0.2 as on the left branch. A 0.5 step right therefore adds
-                    // 0.7, while the same step left adds 0.3.
-                    animator.AddPower(2, -moveDistance + 0.2f);
+                    // Mirrors the left branch: the power is |moveDistance| - 0.2.
+                    animator.AddPower(2, -moveDistance - 0.2f);
                 }
                 else
                 {
@@ -1206,8 +1204,8 @@ namespace Game.Component
                 if (archiveData.mapId == Scene.Instance.GetMapId())
                 {
                     // F5 strings keep five decimals, so the position is saved to about 0.00001.
-                    obj["59"] = this.transform.position.x.ToString("F5");
-                    obj["60"] = this.transform.position.y.ToString("F5");
+                    obj["59"] = this.transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj["60"] = this.transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {

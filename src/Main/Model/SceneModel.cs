@@ -406,7 +406,7 @@ namespace Game.Main.Model
                 // throws out of this method.
                 JSONObject jsonObj = JSON.Parse(data).AsObject;
 				maxItemIndex = int.Parse(jsonObj["maxItemIndex"]);
-				cameraX = float.Parse(jsonObj["cameraX"]);
+				cameraX = float.Parse(jsonObj["cameraX"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
