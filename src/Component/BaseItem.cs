@@ -2461,9 +2461,7 @@ namespace Game.Component
             
             float curWidth = coll.size.x * scaleX;
             float pw = Mathf.Abs(pColl.size.x * pColl.transform.lossyScale.x);
-            // pStartX is an absolute value, so for platforms left of x = 0 this left-edge value is
-            // mirrored.
-            float pStartX = Mathf.Abs(pColl.transform.position.x - pw / 2 + pColl.offset.x * pColl.transform.lossyScale.x);
+            float pStartX = pColl.transform.position.x - pw / 2 + pColl.offset.x * pColl.transform.lossyScale.x;
             float pEndX = pStartX + pw;
 
             if (curWidth > pw)

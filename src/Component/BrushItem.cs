@@ -1,11 +1,15 @@
+using Game.Core;
 using Game.Main.Model;
+using Game.Main.View;
+using Game.XH;
+using SimpleJSON;
 using UnityEngine;
 
 namespace Game.Component
 {
 	/// <summary>
-	/// Paint brush for the paint board (scriptType 3). Scene.ChangeBrush raises the chosen brush
-	/// and hands its colour to the board.
+	/// Paint brush for the paint board (scriptType 3). A tap chooses it: Scene.ChangeBrush raises
+	/// the chosen brush, lowers the others and hands its colour to the board.
 	/// </summary>
 	public class BrushItem : BaseItem
 	{
@@ -15,20 +19,53 @@ namespace Game.Component
 			Default
 		}
 
+		/// <summary>How far the chosen brush's model rises above its resting place.</summary>
+		private const float RAISE_Y = 0.2f;
+
 		public State state;
 
 		/// <summary>The colour this brush paints with.</summary>
 		public Color32 paintColor;
 
+		private float modelY;
+
 		public override void Init(ItemArchiveData data)
 		{
 			base.Init(data);
 			paintColor = data.paintColor;
+			modelY = model.localPosition.y;
+			state = State.Default;
 		}
 
+		public override void QuicklyTouch(TouchEventData touchEventData)
+		{
+			base.QuicklyTouch(touchEventData);
+			Singleton<Scene>.Instance.ChangeBrush(itemData.id);
+		}
+
+		/// <summary>
+		/// Up lifts the model by RAISE_Y; Default puts it back where the prefab has it.
+		/// </summary>
 		public void SetState(State val)
 		{
 			state = val;
+			if (state == State.Up)
+			{
+				model.SetLocalY(modelY + RAISE_Y);
+			}
+			else
+			{
+				model.SetLocalY(modelY);
+			}
+		}
+
+		public override void PackData(JSONObject obj)
+		{
+			base.PackData(obj);
+			// UnpackData reads a brush's colour back from keys 30-32, as for the paint board.
+			obj["30"] = (int)paintColor.r;
+			obj["31"] = (int)paintColor.g;
+			obj["32"] = (int)paintColor.b;
 		}
 	}
 }

@@ -238,8 +238,9 @@ namespace Game.Component
         }
 
         /// <summary>
-        /// Reads the first renderer as the representative colour; white is the fallback for an
-        /// unknown part or missing list.
+        /// Reads the first renderer as the representative colour. As in ChangeColor, any part
+        /// other than color1 reads Color2, which covers Color3; white is the fallback for a
+        /// missing list.
         /// </summary>
         public Color32 GetColor(Transform comp)
         {
@@ -250,7 +251,7 @@ namespace Game.Component
                     return color1s[0].color;
                 }
             }
-            else if(comp == color2)
+            else
             {
                 if (color2s != null)
                 {

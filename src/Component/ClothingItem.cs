@@ -34,9 +34,8 @@ namespace Game.Component
         {
             base.Init(data);
             body = model.Find("Body");
-            // topsIconId is set before SetIcon runs, so the first SetIcon call returns early and
-            // the icon sprite is never loaded from that call.
-            topsIconId = data.topsIconId;
+            // The icon is set here, since SetIcon returns early on an unchanged id.
+            SetIcon(data.topsIconId);
             icon = model.Find("Icon");
             spriteAssets = transform.GetComponent<SpriteAssets>();
             // Every type other than 4 uses the pants id for its folded sprite.

@@ -88,7 +88,7 @@ namespace Game.Component
                                         }
                                         if (isTake)
                                         {
-                                            take.AttachItem(newItem2, depth, attach);
+                                            take.AttachItem(newItem2, depth, attach, true);
                                         }
                                         else
                                         {
@@ -97,7 +97,7 @@ namespace Game.Component
                                     }
 
                                     // This item goes on top of the other one.
-                                    newItem2.AttachItem(newItem1, DepthType.Front, AttachType.StackUp);
+                                    newItem2.AttachItem(newItem1, DepthType.Front, AttachType.StackUp, true);
                                     newItem2.depthSystem.SortBaseNode();
 
                                     //爆炸效果

@@ -210,7 +210,7 @@ namespace Game.Component
                 if (ray.collider.transform.name.Equals("ConfirmBtn"))
                 {
                     int count = childItems.Count;
-                    for (int i = 0; i < count; ++i)
+                    for (int i = 0; i < count && state == State.Static; ++i)
                     {
                         BaseItem jItem = childItems[i];
                         if (jItem.itemData.canSit)
@@ -219,8 +219,8 @@ namespace Game.Component
                             for (int j = 0; j < childCount; ++j)
                             {
                                 BaseItem child = jItem.childItems[j];
-                                // scriptType 1 marks a character; the break leaves only the inner
-                                // loop, so a later seat may override the choice.
+                                // scriptType 1 marks a character; the first one found is chosen
+                                // (the outer loop stops once the state has changed).
                                 if (child.itemData.scriptType == 1)
                                 {
                                     selectCharacter = (CharacterItem)child;

@@ -79,7 +79,7 @@ namespace Game.Component
             else
             {
                 lightTrans.gameObject.SetActive(true);
-                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", new object[] { archiveData.index, true, float.Parse(itemData.scriptParams) }));
+                GlobalEventSystem.Fire(new BaseEvent("game.open_close_lamp", new object[] { archiveData.index, true, float.Parse(itemData.scriptParams, System.Globalization.CultureInfo.InvariantCulture) }));
             }
         }
 

@@ -60,8 +60,10 @@ namespace Game.Component
 		protected override void OnItemCompTriggerEnter(ColliderData collData)
 		{
 			base.OnItemCompTriggerEnter(collData);
-			// Keeps the first head only; other heads are ignored until the current one is left.
-			if (targetObject == null && collData.trigger.type == ItemComponentTrigger.Type.Head)
+			// Keeps the first character's head only; other heads are ignored until the current one
+			// is left.
+			if (targetObject == null && collData.trigger.type == ItemComponentTrigger.Type.Head
+				&& collData.trigger.owner.itemData.scriptType == 1)
 			{
 				targetObject = collData.coll.gameObject;
 				targetItem = collData.trigger.owner;

@@ -1,7 +1,9 @@
 namespace Game.Component
 {
 	/// <summary>
-	/// Scissors for cutting hair. (scriptType 46)
+	/// Scissors. (scriptType 46) Held and dragged by its config, with its sound (SCISSORS) as its
+	/// drag sound; nothing in the code asks more of it than BaseItem gives (no hair id for a cut is
+	/// evidenced anywhere).
 	/// </summary>
 	public class ScissorItem : BaseItem
 	{

@@ -128,7 +128,7 @@ namespace Game.Component
 					if(x <= end)
 					{
 						// Pooled stars are reused before new ones are instantiated, and Init
-						// restarts their twinkle.
+						// shows them again and restarts their twinkle.
 						if(star1Index < star1s.Count)
 						{
 							nTransform = star1s[star1Index].transform;
@@ -165,19 +165,18 @@ namespace Game.Component
 					}
 				}
 			}
-			// Pooled stars beyond those reused this time are hidden; the one at the index itself
-			// stays as it was.
-			if(star1Index < star1s.Count - 1)
+			// Pooled stars beyond those reused this time are hidden.
+			if(star1Index < star1s.Count)
 			{
-				for(int i = star1Index + 1; i < star1s.Count; i ++)
+				for(int i = star1Index; i < star1s.Count; i ++)
 				{
 					star1s[i].transform.gameObject.SetActive(false);
 				}
 			}
 			
-			if(star2Index < star2s.Count - 1)
+			if(star2Index < star2s.Count)
 			{
-				for(int i = star2Index + 1; i < star2s.Count; i ++)
+				for(int i = star2Index; i < star2s.Count; i ++)
 				{
 					star2s[i].transform.gameObject.SetActive(false);
 				}
@@ -225,6 +224,7 @@ namespace Game.Component
 
 		public void Init()
 		{
+			gameObject.SetActive(true);
 			appear = true;
 			sprite.color = new Color (1, 1, 1, 1);
 			waitTime = Random.Range (0, 20.0f);

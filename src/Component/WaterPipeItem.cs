@@ -85,8 +85,8 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Written as text with three decimals, so a saved 0.12345 comes back as 0.123.
-            obj[Game.Const.AttributeName.MODEL_X] = model.localPosition.x.ToString("F3");
-            obj[Game.Const.AttributeName.MODEL_Y] = model.localPosition.y.ToString("F3");
+            obj[Game.Const.AttributeName.MODEL_X] = model.localPosition.x.ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
+            obj[Game.Const.AttributeName.MODEL_Y] = model.localPosition.y.ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -140,17 +140,16 @@ namespace Game.Component.Character
                 }
                 else
                 {
-                    // Even steps shrink the mouth and odd steps grow it back. At animTime 0.1 the
-                    // even step gives 1 - 0.2 = 0.8 and the odd step gives 0.8 + 0.2 = 1.0. Past
-                    // 0.1 s the scale keeps moving, to about 0.6 or 1.2 near 0.2 s.
+                    // Even steps shrink the mouth and odd steps grow it back: over the 0.2 s step
+                    // the even step goes from 1 to 0.8 and the odd step from 0.8 to 1.0.
                     if (eatTime % 2 == 0)
                     {
-                        float mouthScale = 1.0f - (animTime / 0.1f) * 0.2f;
+                        float mouthScale = 1.0f - (animTime / 0.2f) * 0.2f;
                         mouth.SetLocalScaleXY(mouthScale, mouthScale);
                     }
                     else
                     {
-                        float mouthScale = (animTime / 0.1f) * 0.2f + 0.8f;
+                        float mouthScale = (animTime / 0.2f) * 0.2f + 0.8f;
                         mouth.SetLocalScaleXY(mouthScale, mouthScale);
                     }
                 }

@@ -2243,7 +2243,7 @@ namespace Game.Main.View
             {
                 if (removeRelationship)
                 {
-                    for (int i = 0; i < item.childItems.Count; i++)
+                    for (int i = item.childItems.Count - 1; i >= 0; i--)
                     {
                         RemoveItem(item.childItems[i], removeRelationship);
                     }
