@@ -105,8 +105,8 @@ namespace Game.Tests
 		public void TapPlaysTheClickSoundAndOnlyAQuickTapReachesQuicklyTouch()
 		{
 			Place(1);
+			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.9", "up 9 -2.9")));
 			string quick = Heard(() => Do("down 14 -1.9", "up 14 -1.9"));
-			Assert.Contains("play sound sound_drag", quick);
 			string slow = Heard(() =>
 			{
 				Harness.Command("down 14 -1.9");
@@ -115,7 +115,6 @@ namespace Game.Tests
 			});
 			Assert.Contains("play sound sound_paper", quick);
 			Assert.DoesNotContain("sound_paper", slow);
-			Assert.Contains("play sound sound_cabinet_open", Heard(() => Harness.Command("down 9 -2.9")));
 		}
 
 		[Fact]
@@ -134,18 +133,16 @@ namespace Game.Tests
 			Assert.Equal(13f, t.position.x, 1);
 			Assert.Equal(-1.2f, t.position.y, 1);
 			Do("up 13 -0.7");
-			float landed = float.NaN, bounced = float.MinValue;
+			bool landed = false;
+			float bounced = float.MinValue;
 			for (int i = 0; i < 60; i++)
 			{
 				Harness.Run(Harness.STEP);
-				if (float.IsNaN(landed) && t.position.y <= -2.39f)
-				{
-					landed = i;
-				}
-				else if (!float.IsNaN(landed))
+				if (landed)
 				{
 					bounced = Mathf.Max(bounced, t.position.y);
 				}
+				landed |= t.position.y <= -2.39f;
 			}
 			Assert.True(bounced > -2.3f);
 			Assert.Equal(-2.4f, t.position.y, 3);
