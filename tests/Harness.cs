@@ -34,6 +34,10 @@ namespace Game.Tests
 				}
 			}
 			Client.Instance = null;
+			if (Application.persistentDataPath.Contains("game-tests-") && Directory.Exists(Application.persistentDataPath))
+			{
+				Directory.Delete(Application.persistentDataPath, true);
+			}
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		}
 
