@@ -107,6 +107,8 @@ namespace Game.Tests
 			Place(1);
 			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.9", "up 9 -2.9")));
 			string quick = Heard(() => Do("down 14 -1.9", "up 14 -1.9"));
+			// Picked up and let go where it was, the teddy is put back on its table.
+			Assert.Equal(21, Item(3).parentItem.itemData.id);
 			string slow = Heard(() =>
 			{
 				Harness.Command("down 14 -1.9");
@@ -123,16 +125,17 @@ namespace Game.Tests
 			Place(1);
 			Pan(6);
 			BaseItem teddy = Item(3);
-			Do("down 14 -1.7", "move 13.5 -1.2", "move 13 -0.7");
+			// Off the table it stood on, which would take it back.
+			Do("down 14 -1.7", "move 12 -1.2", "move 10.5 -0.7");
 			Harness.Run(0.5f);
 			Transform t = teddy.transform;
 			Assert.Null(teddy.parentItem);
 			Assert.Equal(-1.12f, t.localScale.x, 3);
 			Assert.Equal(10f, t.localEulerAngles.z, 1);
 			Assert.Equal(-5f, t.position.z, 2);
-			Assert.Equal(13f, t.position.x, 1);
+			Assert.Equal(10.5f, t.position.x, 1);
 			Assert.Equal(-1.2f, t.position.y, 1);
-			Do("up 13 -0.7");
+			Do("up 10.5 -0.7");
 			bool landed = false;
 			float bounced = float.MinValue;
 			for (int i = 0; i < 60; i++)

@@ -16,7 +16,24 @@ namespace UnityEngine
 			Physics2D.StartStepping();
 		}
 
-		public bool isTrigger { get; set; }
+		private bool trigger;
+
+		/// <summary>
+		/// Changing it rebuilds the shape, as in the engine: the collider's trigger contacts end
+		/// (OnTriggerExit2D) and those that still overlap begin again at the next physics step.
+		/// </summary>
+		public bool isTrigger
+		{
+			get { return trigger; }
+			set
+			{
+				if (trigger != value)
+				{
+					trigger = value;
+					Physics2D.EndContacts(this);
+				}
+			}
+		}
 
 		/// <summary>The shape's centre in the object's local space.</summary>
 		public Vector2 offset { get; set; }
