@@ -39,7 +39,6 @@ namespace Example
 			GameObject main = new GameObject("Main Camera");
 			main.tag = "MainCamera";
 			Camera camera = main.AddComponent<Camera>();
-			camera.orthographic = true;
 			camera.orthographicSize = 3.84f;
 			main.transform.position = new Vector3(0, 0, -10);
 
@@ -52,7 +51,6 @@ namespace Example
 			uiCamera.transform.SetParent(canvas.transform, false);
 			uiCamera.transform.localPosition = new Vector3(0, 0, -1000);
 			Camera ui = uiCamera.AddComponent<Camera>();
-			ui.orthographic = true;
 			ui.orthographicSize = 3.84f;
 			GameObject uiLayer = new GameObject("UILayer", typeof(RectTransform));
 			uiLayer.transform.SetParent(canvas.transform, false);
@@ -162,7 +160,7 @@ namespace Example
 		/// Prints the active hierarchy under a path (all roots without one): each object's world
 		/// position and what it shows.
 		/// </summary>
-		public static void Show(string path)
+		private static void Show(string path)
 		{
 			StringBuilder sb = new StringBuilder();
 			if (path == null)

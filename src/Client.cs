@@ -99,25 +99,6 @@ namespace Game
 			}
 		}
 
-		/// <summary>
-		/// The place being played is saved when the application goes to the background.
-		/// </summary>
-		private void OnApplicationPause(bool isPause)
-		{
-			if (isPause && controller != null)
-			{
-				controller.SaveScene();
-			}
-		}
-
-		private void OnApplicationQuit()
-		{
-			if (controller != null)
-			{
-				controller.SaveScene();
-			}
-		}
-
 		private void OnDestroy()
 		{
 			if (controller != null)

@@ -1,12 +1,10 @@
 namespace Game
 {
 	/// <summary>
-	/// The platform the game is built for: PC reads the mouse, the mobile ones read touches.
+	/// The platform the game runs as: on PC, Scene reads the mouse as finger 0.
 	/// </summary>
 	public enum PlatformType
 	{
 		PC,
-		IOS,
-		Android,
 	}
 }

@@ -13,7 +13,7 @@ namespace Game
 			Debug.Log(message);
 		}
 
-		public static void LogWarning(object message, object context = null)
+		public static void LogWarning(object message)
 		{
 			Debug.LogWarning(message);
 		}

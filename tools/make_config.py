@@ -6,31 +6,27 @@
 #   src/StreamingAssets/prefabs/model/<model>       model prefabs described in a table's "models"
 #   src/StreamingAssets/assets/effect/<name>        every effect a table names, when missing
 #   src/StreamingAssets/StreamingAssets             the manifest: every bundle file on disk
-# Run from anywhere:  python3 tools/make_config.py [--readme FILE]
-# (--readme also writes the table of the items by place, as markdown, to FILE.)
+# Run from anywhere:  python3 tools/make_config.py
 # A table is {"items":[...], "compose":[[id1, id2, id3], ...], "storagebox":[[id, mapId, x, y], ...],
 # "models":[...]}. An item row holds ItemData fields by name (left out: 0, false, no string, no array,
 # colour [255,255,255], scale 1), plus "at":[[place, x, y], ...] (world position of the item's root)
 # and "on":[[place, parentId, "front"|"ahead"|"behind"|"back", attachType], ...] (a child of the
-# first instance of parentId in that place). A "models" entry {"name", "size":[w,h], "area":[x,y,w,h],
-# "surfaces":[[name, x, y, w], ...], "point":[x,y], "dragEfc":[x,y]} makes a simple model prefab.
+# first instance of parentId in that place; attachType 1 Place, 2 PlacePoint or 5 Sit). A "models"
+# entry {"name", "size":[w,h], "area":[x,y,w,h], "surfaces":[[name, x, y, w], ...], "point":[x,y],
+# "dragEfc":[x,y]} makes a simple model prefab.
 # The binary layout is the order of SceneModel.ParseItemConfig / ParseComposeConfig.
 import base64
 import glob
 import json
 import os
-import re
 import struct
 import sys
 
 ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 ITEMS_DIR = os.path.join(ROOT, "tools", "items")
 ASSETS = os.path.join(ROOT, "src", "StreamingAssets")
-SCENE_CS = os.path.join(ROOT, "src", "Main", "View", "Scene.cs")
 
 PLACES = range(1, 7)
-PLACE_NAMES = {1: "home", 2: "kitchen and dining", 3: "salon and clothes shop",
-               4: "street and garage", 5: "beach", 6: "shops and arcade"}
 BORDER = 20.48
 GROUND_Y = -2.4
 # Ground boxes per place (layer 8): name (the _L/_R/_LR suffix keeps items inside those edges), x from, x to.
@@ -47,11 +43,8 @@ FIXED_EFFECTS = ["efc_water_wave", "efc_water_fall", "efc_explode_1", "efc_blink
 DEPTHS = ("front", "ahead", "behind", "back")
 # BaseItem.AttachType values used by "on" entries.
 ATTACH_PLACE, ATTACH_POINT, ATTACH_SIT = 1, 2, 5
-ATTACH_LIE = (6, 7, 14)
-ATTACH_STACK = 12
 COAT_HANGER_Y = -0.68  # BaseItem.COAT_HANGER_Y
 SIT_Y_GAP = 0.852  # CharacterItem.SIT_Y_GAP
-GENERATED_DIRS = ("prefabs/model/", "assets/effect/", "prefabs/map/", "prefabs/config/")
 
 # ItemData fields in the order SceneModel.ParseItemConfig reads them.
 FIELDS = [
@@ -263,34 +256,20 @@ _prefab_cache = {}
 
 def load_prefab(model):
     if model not in _prefab_cache:
-        path = os.path.join(ASSETS, "prefabs", "model", model)
-        root = None
-        if os.path.isfile(path):
-            with open(path, encoding="utf-8") as f:
-                try:
-                    assets = json.load(f).get("assets", [])
-                except ValueError as e:
-                    warn("prefabs/model/%s: %s" % (model, e))
-                    assets = []
-            for a in assets:
-                if a.get("type", "GameObject") == "GameObject" and a.get("name", "").lower() == model.lower():
-                    root = a
-                    break
-            if root is None and assets:
-                root = assets[0]
-        _prefab_cache[model] = root
+        with open(os.path.join(ASSETS, "prefabs", "model", model), encoding="utf-8") as f:
+            assets = json.load(f)["assets"]
+        _prefab_cache[model] = next(a for a in assets
+                                    if a.get("type", "GameObject") == "GameObject" and a["name"] == model)
     return _prefab_cache[model]
 
 
 def vec(node, key, default):
     v = node.get(key, default)
-    if isinstance(v, (int, float)):
-        return [float(v), float(v)]
     return [float(v[0]), float(v[1])]
 
 
 def child(node, name):
-    for c in node.get("children", []) if node else []:
+    for c in node.get("children", []):
         if c.get("name") == name:
             return c
     return None
@@ -299,13 +278,13 @@ def child(node, name):
 def step(pos, scale, node):
     """World position and scale of node, from its parent's world position and scale."""
     p = vec(node, "pos", [0, 0])
-    s = vec(node, "scale", 1)
+    s = vec(node, "scale", [1, 1])
     return [pos[0] + scale[0] * p[0], pos[1] + scale[1] * p[1]], [scale[0] * s[0], scale[1] * s[1]]
 
 
 def component(node, type_name):
     for c in node.get("components", []):
-        if c.get("type", "").split(".")[-1] == type_name:
+        if c["type"] == type_name:
             return c
     return None
 
@@ -315,8 +294,6 @@ def model_frame(row, at):
     prefab = load_prefab(row.get("model", ""))
     scale = [float(row.get("scale", 1.0))] * 2
     model = child(prefab, "Model")
-    if model is None:
-        return None, list(at), scale
     pos, sc = step(list(at), scale, model)
     return model, pos, sc
 
@@ -325,7 +302,7 @@ def surfaces(row, at):
     """(x centre, top y, width) of each place surface of the platform item at `at`."""
     model, mpos, msc = model_frame(row, at)
     out = []
-    for p in (model or {}).get("children", []):
+    for p in model.get("children", []):
         if not p.get("name", "").startswith("Platform"):
             continue
         ppos, psc = step(mpos, msc, p)
@@ -341,12 +318,9 @@ def surfaces(row, at):
 
 
 def named_point(row, at, path):
-    model, mpos, msc = model_frame(row, at)
-    node, pos, sc = model, mpos, msc
+    node, pos, sc = model_frame(row, at)
     for name in path:
         node = child(node, name)
-        if node is None:
-            return None
         pos, sc = step(pos, sc, node)
     return pos
 
@@ -381,7 +355,7 @@ def place_instances(items, place):
     pending = []
     for row in items:
         for on in row.get("on", []):
-            if len(on) != 4 or on[2] not in DEPTHS:
+            if len(on) != 4 or on[2] not in DEPTHS or on[3] not in (ATTACH_PLACE, ATTACH_POINT, ATTACH_SIT):
                 warn("%s: item %d: bad \"on\" %r" % (row["_src"], row["id"], on))
                 continue
             if on[0] == place:
@@ -409,43 +383,27 @@ def place_instances(items, place):
 
 
 def position_children(parent):
-    """World position of each child of parent, where the parent's platform, place point, sit or
-    lie point puts it (Scene attaches map children without moving them)."""
+    """World position of each child of parent, where the parent's platform, place point or seat
+    puts it."""
     row = parent.row
     places = [c for c in parent.children if c.attach == ATTACH_PLACE]
     surf = surfaces(row, parent.pos) if places else []
-    if places and not surf:
-        warn("item %d has \"on\" children but its prefab (%s) has no Platform surfaces" % (row["id"], row.get("model")))
-    for i, c in enumerate(parent.children):
+    for c in parent.children:
         if c.attach == ATTACH_PLACE:
-            n = places.index(c)
-            if surf:
-                # Spread over the surfaces in turn, evenly along each surface.
-                k = n % len(surf)
-                on_k = [p for j, p in enumerate(places) if j % len(surf) == k]
-                sx, sy, sw = surf[k]
-                c.pos = [sx - sw / 2.0 + (on_k.index(c) + 0.5) * sw / len(on_k), sy]
-            else:
-                c.pos = list(parent.pos)
+            # Spread over the surfaces in turn, evenly along each surface.
+            k = places.index(c) % len(surf)
+            on_k = [p for j, p in enumerate(places) if j % len(surf) == k]
+            sx, sy, sw = surf[k]
+            c.pos = [sx - sw / 2.0 + (on_k.index(c) + 0.5) * sw / len(on_k), sy]
         elif c.attach == ATTACH_POINT:
-            p = named_point(row, parent.pos, ["Platform", "Point"]) or list(parent.pos)
+            p = named_point(row, parent.pos, ["Platform", "Point"])
             if int(row.get("type", 0)) == 3:
                 p = [p[0], p[1] + COAT_HANGER_Y]
             c.pos = p
-        elif c.attach == ATTACH_SIT:
-            if int(row.get("sitType", 0)) == 1:
-                p = named_point(row, parent.pos, ["SitPoint"])
-            else:
-                s = surfaces(row, parent.pos)
-                p = [s[0][0], s[0][1]] if s else named_point(row, parent.pos, [])
-            p = p or list(parent.pos)
-            c.pos = [p[0], p[1] - SIT_Y_GAP]
-        elif c.attach in ATTACH_LIE:
-            c.pos = named_point(row, parent.pos, ["LiePoint"]) or named_point(row, parent.pos, []) or list(parent.pos)
-        elif c.attach == ATTACH_STACK:
-            c.pos = named_point(row, parent.pos, ["StackPoint"]) or list(parent.pos)
         else:
-            c.pos = list(parent.pos)
+            # Sit: on the seat's first surface, the character's root SIT_Y_GAP below it.
+            sx, sy, _ = surfaces(row, parent.pos)[0]
+            c.pos = [sx, sy - SIT_Y_GAP]
         position_children(c)
 
 
@@ -560,76 +518,27 @@ def write_effects(items):
 
 
 def write_manifest(items):
-    path = os.path.join(ASSETS, "StreamingAssets")
-    bundles = {}
-    if os.path.isfile(path):
-        with open(path, encoding="utf-8") as f:
-            for a in json.load(f).get("assets", []):
-                if a.get("type") == "AssetBundleManifest":
-                    bundles.update(a.get("bundles", {}))
+    """Every bundle file on disk, none with dependencies."""
     on_disk = set()
     for dirpath, _, files in os.walk(ASSETS):
         for fn in files:
             rel = os.path.relpath(os.path.join(dirpath, fn), ASSETS).replace(os.sep, "/")
             if rel != "StreamingAssets":
                 on_disk.add(rel)
-    for b in list(bundles):
-        if b.startswith(GENERATED_DIRS) and b not in on_disk:
-            del bundles[b]
-    for b in on_disk:
-        bundles.setdefault(b, [])
     for row in items:
         if row.get("model") and "prefabs/model/" + row["model"] not in on_disk:
             warn("%s: item %d: model bundle prefabs/model/%s is missing" % (row["_src"], row["id"], row["model"]))
     lines = ['{"assets":[', ' {"type":"AssetBundleManifest","name":"AssetBundleManifest","bundles":{']
-    keys = sorted(bundles)
+    keys = sorted(on_disk)
     for i, b in enumerate(keys):
-        lines.append("  %s:%s%s" % (dump(b), dump(sorted(bundles[b])), "," if i < len(keys) - 1 else ""))
+        lines.append("  %s:[]%s" % (dump(b), "," if i < len(keys) - 1 else ""))
     lines.append(" }}")
     lines.append("]}")
-    with open(path, "w", encoding="utf-8", newline="\n") as f:
+    with open(os.path.join(ASSETS, "StreamingAssets"), "w", encoding="utf-8", newline="\n") as f:
         f.write("\n".join(lines) + "\n")
 
 
-# ---------------------------------------------------------------- readme table
-
-def script_classes():
-    classes = {}
-    with open(SCENE_CS, encoding="utf-8") as f:
-        text = f.read()
-    for m in re.finditer(r"case\s+(\d+):\s*item\s*=\s*trans\.gameObject\.AddComponent<(\w+)>", text):
-        classes[int(m.group(1))] = m.group(2)
-    return classes
-
-
-def write_readme(items, path):
-    classes = script_classes()
-    lines = ["| place | id | name | scriptType | class |", "|---|---|---|---|---|"]
-
-    def add(place, row):
-        st = int(row.get("scriptType", 0))
-        lines.append("| %s | %d | %s | %d | %s |" % (place, row["id"], row.get("name", ""), st, classes.get(st, "BaseItem")))
-
-    for place in PLACES:
-        for row in items:
-            if any(a[0] == place for a in row.get("at", [])) or any(o[0] == place for o in row.get("on", [])):
-                add("%d %s" % (place, PLACE_NAMES[place]), row)
-    for row in items:
-        if not row.get("at") and not row.get("on"):
-            add("made (machines, compose, drawer)", row)
-    with open(path, "w", encoding="utf-8", newline="\n") as f:
-        f.write("# Items in the config, by place\n\n")
-        f.write("Generated by `python3 tools/make_config.py --readme FILE`. An item standing in several places is listed under each.\n\n")
-        f.write("\n".join(lines) + "\n")
-
-
-def main(argv):
-    readme = None
-    if "--readme" in argv:
-        i = argv.index("--readme")
-        if i + 1 >= len(argv):
-            fail("--readme needs a file name")
-        readme = argv[i + 1]
+def main():
     items, compose, storagebox, models = load_tables()
     write_models(models)
     write_config(items, compose)
@@ -638,10 +547,8 @@ def main(argv):
     write_storagebox(items, storagebox)
     write_effects(items)
     write_manifest(items)
-    if readme:
-        write_readme(items, readme)
     print("%d items, %d compose rows, %d drawer items, %d warnings" % (len(items), len(compose), len(storagebox), len(warnings)))
 
 
 if __name__ == "__main__":
-    main(sys.argv[1:])
+    main()

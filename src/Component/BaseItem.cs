@@ -2613,7 +2613,7 @@ namespace Game.Component
         /// The attach types for sitting and lying also fail when the character's animation did not
         /// switch, and in that case nothing is changed.
         /// </summary>
-        public virtual bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public virtual bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = true)
         {
             if (item.parentItem != null)
             {

@@ -26,7 +26,7 @@ namespace Game.Component
 				return;
 			}
 			bakeTime += Time.deltaTime;
-			if (bakeTime > BAKE_TIME && itemData.createIds != null)
+			if (bakeTime > BAKE_TIME)
 			{
 				BaseItem item = bakeItem;
 				DepthType depthType = item.depthSystem.depthType;
@@ -43,7 +43,7 @@ namespace Game.Component
 			}
 		}
 
-		public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+		public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
 		{
 			bool result = base.AttachItem(item, depthType, attachType, updatePosition);
 			if (result && item.itemData.placeType == PlaceTypeConst.BREAK_MAKER_ITEM)

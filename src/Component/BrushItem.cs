@@ -22,8 +22,6 @@ namespace Game.Component
 		/// <summary>How far the chosen brush's model rises above its resting place.</summary>
 		private const float RAISE_Y = 0.2f;
 
-		public State state;
-
 		/// <summary>The colour this brush paints with.</summary>
 		public Color32 paintColor;
 
@@ -34,7 +32,6 @@ namespace Game.Component
 			base.Init(data);
 			paintColor = data.paintColor;
 			modelY = model.localPosition.y;
-			state = State.Default;
 		}
 
 		public override void QuicklyTouch(TouchEventData touchEventData)
@@ -48,8 +45,7 @@ namespace Game.Component
 		/// </summary>
 		public void SetState(State val)
 		{
-			state = val;
-			if (state == State.Up)
+			if (val == State.Up)
 			{
 				model.SetLocalY(modelY + RAISE_Y);
 			}

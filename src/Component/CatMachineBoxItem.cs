@@ -38,7 +38,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             if(state == State.Close)
             {

@@ -758,7 +758,7 @@ namespace Game.Component
         /// An item that already has a parent is refused. A busy hand refuses a new item unless
         /// updatePosition is set, which is the path used to restore an existing hold.
         /// </summary>
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             if (item.parentItem != null)
             {

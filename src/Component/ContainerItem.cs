@@ -184,7 +184,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             // An item placed into a closed container loses all colliders, keeping it unreachable
             // until the container opens.

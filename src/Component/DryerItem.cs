@@ -9,7 +9,7 @@ namespace Game.Component
 	/// <summary>
 	/// Car dryer. (scriptType 19) A tap opens it, and it blows with a looping sound until the next
 	/// tap closes it (its sounds: DRYER_OPEN, CAR_DRYER, DRYER_CLOSE), as the fan runs; the
-	/// optional Open and Close children show which. The state is saved under key 33.
+	/// Open and Close children show which. The state is saved under key 33.
 	/// </summary>
 	public class DryerItem : BaseItem
 	{

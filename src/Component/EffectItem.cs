@@ -12,24 +12,19 @@ namespace Game.Component
 	/// </summary>
 	public class EffectItem : BaseItem
 	{
-		private Transform efc;
-
 		public override void Init(ItemArchiveData data)
 		{
 			base.Init(data);
-			if (!string.IsNullOrEmpty(itemData.effect))
+			Transform efcPoint = model.Find("Efc");
+			if (efcPoint != null)
 			{
-				Transform efcPoint = model.Find("Efc");
-				if (efcPoint != null)
+				Transform efc = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + itemData.effect);
+				if (efc != null)
 				{
-					efc = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + itemData.effect);
-					if (efc != null)
-					{
-						efc.SetParent(efcPoint);
-						efc.localPosition = Vector3.zero;
-						efc.localScale = Vector3.one;
-						SetEffectLoop(efc, true);
-					}
+					efc.SetParent(efcPoint);
+					efc.localPosition = Vector3.zero;
+					efc.localScale = Vector3.one;
+					SetEffectLoop(efc, true);
 				}
 			}
 		}

@@ -88,7 +88,7 @@ namespace Game.Component
                                         }
                                         if (isTake)
                                         {
-                                            take.AttachItem(newItem2, depth, attach, true);
+                                            take.AttachItem(newItem2, depth, attach);
                                         }
                                         else
                                         {
@@ -97,7 +97,7 @@ namespace Game.Component
                                     }
 
                                     // This item goes on top of the other one.
-                                    newItem2.AttachItem(newItem1, DepthType.Front, AttachType.StackUp, true);
+                                    newItem2.AttachItem(newItem1, DepthType.Front, AttachType.StackUp);
                                     newItem2.depthSystem.SortBaseNode();
 
                                     //爆炸效果
@@ -286,7 +286,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             // An item that already has a parent is refused and must be detached first.
             if (item.parentItem != null)

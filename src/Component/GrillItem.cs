@@ -58,7 +58,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             bool result = base.AttachItem(item, depthType, attachType, updatePosition);
             if (item.itemData.canBurn)

@@ -75,7 +75,7 @@ namespace Game.Component
             return null;
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             // An item already held by another parent is refused before any reparenting happens.
             if (item.parentItem != null)

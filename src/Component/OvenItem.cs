@@ -41,7 +41,7 @@ namespace Game.Component
                 }
             }
         }
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             if (item.itemData.canBurn)
             {

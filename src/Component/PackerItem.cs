@@ -70,7 +70,7 @@ namespace Game.Component
             }
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             // scriptType 32 items are never queued. The duplicate check keeps re-attaching from
             // adding a second timer.

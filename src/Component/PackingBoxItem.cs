@@ -44,7 +44,7 @@ namespace Game.Component
                 transform.position + new Vector3(0, 0, -0.0003f), 3);
         }
 
-        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition = false)
+        public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
             // Only Pack attaches hide the item. The release below makes it visible again under the
             // same condition.

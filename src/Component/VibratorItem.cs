@@ -44,7 +44,7 @@ namespace Game.Component
 			}
 		}
 
-		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition = false)
+		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition)
 		{
 			if(item.itemData.scriptType == 1)
 			{

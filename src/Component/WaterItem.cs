@@ -28,7 +28,7 @@ namespace Game.Component
 			PlayDragSound();
 		}
 
-		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition = false)
+		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition)
 		{
 			bool result = base.AttachItem(item, depthType, attachType, updatePosition);
 			if (result)

@@ -10,10 +10,6 @@ namespace Game.Core
 	{
 		private readonly Dictionary<string, List<EventObjectHandler>> handlers = new Dictionary<string, List<EventObjectHandler>>();
 
-		public EventObject()
-		{
-		}
-
 		/// <summary>
 		/// Set-up hook that subclasses override; nothing calls it for them.
 		/// </summary>
@@ -34,10 +30,6 @@ namespace Game.Core
 		/// </summary>
 		public void Bind(string eventName, EventObjectHandler handler)
 		{
-			if (handler == null)
-			{
-				return;
-			}
 			List<EventObjectHandler> list;
 			if (!handlers.TryGetValue(eventName, out list))
 			{
@@ -68,7 +60,7 @@ namespace Game.Core
 		{
 			evt.sender = this;
 			List<EventObjectHandler> list;
-			if (!handlers.TryGetValue(evt.EventName, out list) || list.Count == 0)
+			if (!handlers.TryGetValue(evt.EventName, out list))
 			{
 				return;
 			}

@@ -19,9 +19,5 @@ namespace Game.Core
 				return instance;
 			}
 		}
-
-		public Singleton()
-		{
-		}
 	}
 }

@@ -43,7 +43,7 @@ namespace Game.Core
 			KeyValuePair<EventTriggerType, Action<BaseEventData>>[] copy = listeners.ToArray();
 			for (int i = 0; i < copy.Length; i++)
 			{
-				if (copy[i].Key == type && copy[i].Value != null)
+				if (copy[i].Key == type)
 				{
 					copy[i].Value(evt);
 				}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Game.Core;
@@ -28,10 +27,6 @@ namespace Game.Manager
 		private Dictionary<string, List<Action<AudioClip>>> waiting = new Dictionary<string, List<Action<AudioClip>>>();
 		private bool isBound;
 
-		public AudioManager()
-		{
-		}
-
 		/// <summary>
 		/// The scene object that holds the music and sound sources; made again if it was destroyed.
 		/// </summary>
@@ -52,26 +47,11 @@ namespace Game.Manager
 		}
 
 		/// <summary>
-		/// Plays a sound once. delay is in seconds; 0 (what every caller passes) plays it at once.
+		/// Plays a sound once, at once: every caller passes a delay of 0.
 		/// </summary>
 		public void PlaySound(string name, int delay = 0)
 		{
-			if (string.IsNullOrEmpty(name))
-			{
-				return;
-			}
-			if (delay > 0)
-			{
-				Client.Instance.StartCoroutine(PlaySoundLater(name, delay));
-				return;
-			}
 			RequestClip(name, clip => PlayOnce(name, clip));
-		}
-
-		private IEnumerator PlaySoundLater(string name, int delay)
-		{
-			yield return new WaitForSeconds(delay);
-			PlaySound(name);
 		}
 
 		private void PlayOnce(string name, AudioClip clip)
@@ -115,10 +95,6 @@ namespace Game.Manager
 			}
 			musicName = name;
 			musicSource.Stop();
-			if (string.IsNullOrEmpty(name))
-			{
-				return;
-			}
 			RequestClip(name, clip =>
 			{
 				// A later PlayMusic wins over a clip that arrives late.
@@ -156,10 +132,6 @@ namespace Game.Manager
 		/// </summary>
 		public void PlayAudio(string name, bool loop, AudioPlayer player)
 		{
-			if (player == null || string.IsNullOrEmpty(name))
-			{
-				return;
-			}
 			if (loop && player.clipName == name && player.source.loop && player.source.isPlaying)
 			{
 				return;
@@ -185,10 +157,6 @@ namespace Game.Manager
 		/// </summary>
 		public void StopAudio(AudioPlayer player)
 		{
-			if (player == null)
-			{
-				return;
-			}
 			if (player.clipName != null)
 			{
 				Debug.Log("stop audio " + player.clipName);
@@ -202,10 +170,6 @@ namespace Game.Manager
 		/// </summary>
 		public void RemoveAudio(AudioPlayer player)
 		{
-			if (player == null)
-			{
-				return;
-			}
 			StopAudio(player);
 			players.Remove(player);
 			UnityEngine.Object.Destroy(player.gameObject);
@@ -223,7 +187,7 @@ namespace Game.Manager
 			for (int i = 0; i < players.Count; i++)
 			{
 				AudioPlayer player = players[i];
-				if (!player.is3D || half <= 0)
+				if (!player.is3D)
 				{
 					continue;
 				}
@@ -251,7 +215,6 @@ namespace Game.Manager
 			{
 				RemoveAudio(players[i]);
 			}
-			players.Clear();
 		}
 
 		/// <summary>
@@ -298,7 +261,7 @@ namespace Game.Manager
 		private void OnResourceLoaded(BaseEvent evt)
 		{
 			string path = evt.Parameters as string;
-			if (path == null || !path.StartsWith(PathConst.AUDIO))
+			if (!path.StartsWith(PathConst.AUDIO))
 			{
 				return;
 			}

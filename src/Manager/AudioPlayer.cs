@@ -23,11 +23,5 @@ namespace Game.Manager
 		/// played only if it is still the one asked for.
 		/// </summary>
 		public string clipName;
-
-		/// <summary>True while the clip is playing.</summary>
-		public bool IsPlaying
-		{
-			get { return source != null && source.isPlaying; }
-		}
 	}
 }

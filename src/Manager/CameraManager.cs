@@ -19,10 +19,6 @@ namespace Game.Manager
 		/// <summary>The camera's own far plane, kept while a view hides the scene; below 0 until then.</summary>
 		private float normalFar = -1f;
 
-		public CameraManager()
-		{
-		}
-
 		/// <summary>The scene's main camera, found again if it was replaced.</summary>
 		public Camera camera
 		{

@@ -11,10 +11,6 @@ namespace Game.Manager
 	/// </summary>
 	public class EffectManager : Singleton<EffectManager>
 	{
-		public EffectManager()
-		{
-		}
-
 		/// <summary>
 		/// Shows the effect at pos for duration seconds. An effect with no pool shows nothing.
 		/// </summary>

@@ -17,7 +17,7 @@ namespace Game.Manager
 		private class PrefabPool
 		{
 			public Transform prefab;
-			/// <summary>Most instances out at once; 0 for no limit.</summary>
+			/// <summary>Most instances out at once.</summary>
 			public int limit;
 			/// <summary>Most resting instances kept; those above are destroyed on Despawn.</summary>
 			public int cullAbove;
@@ -29,10 +29,6 @@ namespace Game.Manager
 
 		private Dictionary<string, PrefabPool> pools = new Dictionary<string, PrefabPool>();
 		private Transform root;
-
-		public GamePoolManager()
-		{
-		}
 
 		/// <summary>The scene object that holds the resting instances; made again if it was destroyed.</summary>
 		private Transform Root
@@ -53,7 +49,7 @@ namespace Game.Manager
 		/// </summary>
 		public void InitPrefabPool(string key, Transform prefab, int preload, int limit, int cullAbove, int cullMaxPerPass)
 		{
-			if (pools.ContainsKey(key) || prefab == null)
+			if (pools.ContainsKey(key))
 			{
 				return;
 			}
@@ -63,7 +59,7 @@ namespace Game.Manager
 			pool.cullAbove = cullAbove;
 			pool.cullMaxPerPass = cullMaxPerPass;
 			pools.Add(key, pool);
-			for (int i = 0; i < preload && (limit <= 0 || i < limit); i++)
+			for (int i = 0; i < preload; i++)
 			{
 				Transform instance = CreateInstance(pool);
 				instance.gameObject.SetActive(false);
@@ -90,7 +86,7 @@ namespace Game.Manager
 				instance = pool.despawned[pool.despawned.Count - 1];
 				pool.despawned.RemoveAt(pool.despawned.Count - 1);
 			}
-			else if (pool.limit > 0 && pool.spawned.Count >= pool.limit)
+			else if (pool.spawned.Count >= pool.limit)
 			{
 				return null;
 			}
@@ -108,15 +104,10 @@ namespace Game.Manager
 		}
 
 		/// <summary>
-		/// Puts a spawned instance back to rest. Destroyed instances and ones no pool handed out
-		/// are left alone.
+		/// Puts a spawned instance back to rest. An instance no pool handed out is left alone.
 		/// </summary>
 		public void Despawn(Transform instance)
 		{
-			if (instance == null)
-			{
-				return;
-			}
 			foreach (PrefabPool pool in pools.Values)
 			{
 				if (pool.spawned.Remove(instance))

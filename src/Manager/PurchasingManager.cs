@@ -6,8 +6,9 @@ namespace Game.Manager
 {
 	/// <summary>
 	/// The store side of the unlock (the game's one product unlocks every place and the drawer):
-	/// asks the app store for its price, and buys or restores it. A paid answer records the unlock (SaveManager.IsUnlock); the scene controller
-	/// sees it on its next update and unlocks the place that is open and hides its lock mask.
+	/// asks the app store for its price, and buys or restores it. A paid answer records the unlock
+	/// (SaveManager.IsUnlock); the scene controller sees it on its next update and unlocks the
+	/// place that is open and hides its lock mask.
 	/// </summary>
 	public class PurchasingManager : Singleton<PurchasingManager>
 	{
@@ -36,7 +37,6 @@ namespace Game.Manager
 				return;
 			}
 			unlockAllPrice = price;
-			Singleton<SaveManager>.Instance.price1 = price;
 		}
 
 		private void OnPurchaseAnswered(string productId, bool paid)

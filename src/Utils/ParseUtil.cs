@@ -13,7 +13,6 @@ namespace Game.Utils
 	///   Bool     1 byte, 0 false, anything else true.
 	///   String   Int32 byte length, then that many UTF-8 bytes (length 0 is the empty string).
 	///   Arrays   Int32 count, then that many elements; a count of 0 reads as null (no array).
-	/// A stream that ends inside a value throws EndOfStreamException.
 	/// </summary>
 	public static class ParseUtil
 	{
@@ -25,12 +24,7 @@ namespace Game.Utils
 
 		public static byte ReadByte(MemoryStream ms)
 		{
-			int value = ms.ReadByte();
-			if (value < 0)
-			{
-				throw new EndOfStreamException();
-			}
-			return (byte)value;
+			return (byte)ms.ReadByte();
 		}
 
 		public static bool ReadBool(MemoryStream ms)
@@ -82,11 +76,7 @@ namespace Game.Utils
 		private static byte[] ReadBytes(MemoryStream ms, int count)
 		{
 			byte[] bytes = new byte[count];
-			int read = ms.Read(bytes, 0, count);
-			if (read < count)
-			{
-				throw new EndOfStreamException();
-			}
+			ms.Read(bytes, 0, count);
 			return bytes;
 		}
 	}

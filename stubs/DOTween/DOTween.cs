@@ -11,24 +11,33 @@ namespace DG.Tweening
 	public delegate void TweenCallback();
 
 	/// <summary>
-	/// A running animation. Tweens advance by Time.deltaTime once a frame, after the coroutines
-	/// (Engine.AfterUpdate), and take their start values on their first update.
+	/// A running animation of one value of a Transform. Tweens advance by Time.deltaTime once a
+	/// frame, after the coroutines (Engine.AfterUpdate), and take their start values on their
+	/// first update; a tween whose target is destroyed stops.
 	/// </summary>
-	public abstract class Tween
+	public sealed class Tweener
 	{
-		private static readonly List<Tween> running = new List<Tween>();
+		private static readonly List<Tweener> running = new List<Tweener>();
 		private static bool hooked;
 
 		/// <summary>Called once, after the end value has been set.</summary>
 		public TweenCallback onComplete;
 
+		private readonly Transform target;
 		private readonly float duration;
+		/// <summary>Takes the start values from the target.</summary>
+		private readonly Action startup;
+		/// <summary>Sets the target at progress t (0 to 1, not eased); t = 1 sets the end value exactly.</summary>
+		private readonly Action<float> apply;
 		private float elapsed;
 		private bool started;
 
-		protected Tween(float duration)
+		internal Tweener(Transform target, float duration, Action startup, Action<float> apply)
 		{
+			this.target = target;
 			this.duration = duration;
+			this.startup = startup;
+			this.apply = apply;
 			if (!hooked)
 			{
 				hooked = true;
@@ -37,18 +46,9 @@ namespace DG.Tweening
 			running.Add(this);
 		}
 
-		/// <summary>The object the tween moves; when it is destroyed the tween stops.</summary>
-		protected abstract UnityEngine.Object Target { get; }
-
-		/// <summary>Takes the start values from the target.</summary>
-		protected abstract void Startup();
-
-		/// <summary>Sets the target at progress t (0 to 1, not eased); t = 1 sets the end value exactly.</summary>
-		protected abstract void Apply(float t);
-
 		private static void UpdateAll()
 		{
-			foreach (Tween tween in running.ToArray())
+			foreach (Tweener tween in running.ToArray())
 			{
 				if (!tween.Advance(Time.deltaTime))
 				{
@@ -62,22 +62,22 @@ namespace DG.Tweening
 		/// </summary>
 		private bool Advance(float dt)
 		{
-			if (Target == null)
+			if (target == null)
 			{
 				return false;
 			}
 			if (!started)
 			{
 				started = true;
-				Startup();
+				startup();
 			}
 			elapsed += dt;
 			if (elapsed < duration)
 			{
-				Apply(elapsed / duration);
+				apply(elapsed / duration);
 				return true;
 			}
-			Apply(1f);
+			apply(1f);
 			if (onComplete != null)
 			{
 				try
@@ -90,35 +90,6 @@ namespace DG.Tweening
 				}
 			}
 			return false;
-		}
-	}
-
-	/// <summary>
-	/// A tween of one value of a Transform, given by the step function it was made with.
-	/// </summary>
-	public sealed class Tweener : Tween
-	{
-		private readonly Transform target;
-		private readonly Action startup;
-		private readonly Action<float> apply;
-
-		internal Tweener(Transform target, float duration, Action startup, Action<float> apply) : base(duration)
-		{
-			this.target = target;
-			this.startup = startup;
-			this.apply = apply;
-		}
-
-		protected override UnityEngine.Object Target { get { return target; } }
-
-		protected override void Startup()
-		{
-			startup();
-		}
-
-		protected override void Apply(float t)
-		{
-			apply(t);
 		}
 	}
 
@@ -145,7 +116,6 @@ namespace DG.Tweening
 		public static Tweener DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration)
 		{
 			Vector3 from = Vector3.zero;
-			int jumps = Math.Max(1, numJumps);
 			return new Tweener(target, duration,
 				() => from = target.position,
 				t =>
@@ -155,7 +125,7 @@ namespace DG.Tweening
 						target.position = endValue;
 						return;
 					}
-					float u = t * jumps;
+					float u = t * numJumps;
 					u -= (float)Math.Floor(u);
 					float height = jumpPower * 4f * u * (1f - u);
 					target.position = Vector3.Lerp(from, endValue, OutQuad(t)) + new Vector3(0, height, 0);

@@ -1,5 +1,4 @@
 // Stand-in for SimpleJSON: a JSON node tree with implicit conversions, parsing and compact writing.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -32,9 +31,6 @@ namespace SimpleJSON
 				return double.TryParse(Text, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0;
 			}
 		}
-
-		/// <summary>Whether this node stands for a null or missing value.</summary>
-		internal virtual bool IsNull { get { return false; } }
 
 		/// <summary>Writes the node as compact JSON.</summary>
 		internal abstract void Write(StringBuilder sb);
@@ -69,16 +65,7 @@ namespace SimpleJSON
 
 		public static implicit operator int(JSONNode node)
 		{
-			if (ReferenceEquals(node, null))
-			{
-				return 0;
-			}
-			int i;
-			if (node is JSONString && int.TryParse(node.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
-			{
-				return i;
-			}
-			return (int)node.Number;
+			return ReferenceEquals(node, null) ? 0 : (int)node.Number;
 		}
 
 		public static implicit operator float(JSONNode node)
@@ -106,48 +93,22 @@ namespace SimpleJSON
 		}
 
 		/// <summary>
-		/// Compares with a value: null matches a null or missing node, a number compares
-		/// numerically, a string by text, a bool by truth; another node by reference.
+		/// Compares the node's value as an int with a number (a missing key reads as 0).
 		/// </summary>
-		public static bool operator ==(JSONNode a, object b)
+		public static bool operator ==(JSONNode a, int b)
 		{
-			if (ReferenceEquals(a, null) || a.IsNull)
-			{
-				return b == null || (b is JSONNode n && n.IsNull);
-			}
-			switch (b)
-			{
-				case null:
-					return false;
-				case JSONNode node:
-					return ReferenceEquals(a, node);
-				case string s:
-					return a.Text == s;
-				case bool flag:
-					return (bool)a == flag;
-				case int:
-				case long:
-				case short:
-				case byte:
-				case sbyte:
-				case uint:
-				case ushort:
-				case float:
-				case double:
-					return a.Number == Convert.ToDouble(b, CultureInfo.InvariantCulture);
-				default:
-					return false;
-			}
+			return (int)a == b;
 		}
 
-		public static bool operator !=(JSONNode a, object b)
+		public static bool operator !=(JSONNode a, int b)
 		{
 			return !(a == b);
 		}
 
+		/// <summary>Nodes themselves are equal only to themselves.</summary>
 		public override bool Equals(object obj)
 		{
-			return this == obj;
+			return ReferenceEquals(this, obj);
 		}
 
 		public override int GetHashCode()
@@ -331,8 +292,6 @@ namespace SimpleJSON
 		internal override string Text { get { return ""; } }
 
 		internal override double Number { get { return 0; } }
-
-		internal override bool IsNull { get { return true; } }
 
 		internal override void Write(StringBuilder sb)
 		{

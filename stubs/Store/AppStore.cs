@@ -59,10 +59,6 @@ namespace Store
 		/// </summary>
 		private static void Answer()
 		{
-			if (answers.Count == 0)
-			{
-				return;
-			}
 			Action[] due = answers.ToArray();
 			answers.Clear();
 			for (int i = 0; i < due.Length; i++)

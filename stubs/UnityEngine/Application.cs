@@ -17,7 +17,6 @@ namespace UnityEngine
 		French,
 		German,
 		Indonesian,
-		Italian,
 		Japanese,
 		Korean,
 		Portuguese,
@@ -81,8 +80,6 @@ namespace UnityEngine
 						return SystemLanguage.German;
 					case "id":
 						return SystemLanguage.Indonesian;
-					case "it":
-						return SystemLanguage.Italian;
 					case "ja":
 						return SystemLanguage.Japanese;
 					case "ko":
@@ -128,10 +125,6 @@ namespace UnityEngine
 		/// <summary>A whole number from min (included) to max (excluded); min when they are equal.</summary>
 		public static int Range(int min, int max)
 		{
-			if (min == max)
-			{
-				return min;
-			}
 			// Reversed bounds: still min included and max excluded.
 			return min < max ? generator.Next(min, max) : generator.Next(max + 1, min + 1);
 		}

@@ -11,15 +11,10 @@
 //
 //   {"type":"GameObject", "name":"MainView", ...NODE...}      a prefab ("type" may be left out)
 //   {"type":"Sprite", "name":"btn_start", "width":200, "height":80}
-//       optional: "ppu" pixels per unit (default 100); "tex":[w,h] size of the texture the sprite
-//       sits in (default the sprite's size) with "rect":[x,y] its corner in that texture (default
-//       [0,0]); "pixels":"<base64>" the texture's raw RGB24 bytes, w*h*3, rows from the bottom
-//       (default all white). The pivot is the centre.
-//   {"type":"Texture2D", "name":"t", "width":64, "height":64, "pixels":"<base64>"}   (pixels optional)
+//       size in pixels, 100 pixels to the unit, pivot at the centre, on an all-white texture.
 //   {"type":"AudioClip", "name":"sound_btn_start", "length":1.0}       length in seconds (default 1)
 //   {"type":"Font", "name":"myfont"}
-//   {"type":"TextAsset", "name":"itemconfig", "bytes":"<base64>"}      or "text":"plain text"
-//   {"type":"Material", "name":"m", "shader":"Sprites/Diffuse", "color":[1,1,1,1]}
+//   {"type":"TextAsset", "name":"itemconfig", "bytes":"<base64>"}
 //   {"type":"AssetBundleManifest", "name":"AssetBundleManifest",
 //    "bundles":{"prefabs/ui/scene/mainview":["assets/font/myfont"], "assets/font/myfont":[]}}
 //       each bundle with its direct dependencies; GetAllDependencies follows them through.
@@ -29,35 +24,29 @@
 //   "name":"Model"
 //   "active":false          (default true)
 //   "layer":9               (default 0)
-//   "tag":"Player"          (default "Untagged")
 //   "pos":[x,y] or [x,y,z]  local position (world units; 100 pixels = 1 unit)
-//   "rot":[x,y,z]           local euler angles in degrees (or one number: the z angle)
-//   "scale":[x,y,z] or [x,y] (z 1) or one number for all three
+//   "rot":30                local z angle in degrees
+//   "scale":[x,y,z]
 //   "components":[ COMPONENT, ... ]
 //   "children":[ NODE, ... ]
 //
-// COMPONENT: {"type":"TypeName", "member":VALUE, ...}. TypeName is a component type's full name
-// ("Game.Component.SpriteAssets") or short name ("SpriteRenderer", "BoxCollider2D", "FrameAnimation"),
-// looked up in every loaded assembly (engine stand-ins first when a short name is shared). A
-// RectTransform (or other Transform type) entry replaces the node's Transform. Each other key
-// sets the public field, or else the settable property, or else the non-public field or property
-// of that name (so "type" itself cannot be set). Components are all added before any member is
-// set, so "@" references may point anywhere in the prefab. VALUE by the member's type:
+// COMPONENT: {"type":"TypeName", "member":VALUE, ...}. TypeName is a component type's short name
+// ("SpriteRenderer", "BoxCollider2D", "FrameAnimation"), looked up in every loaded assembly. A
+// RectTransform entry replaces the node's Transform. Each other key sets the public field, or
+// else the public property, or else the non-public field of that name (so "type" itself cannot
+// be set). Components are all added before any member is set, so "@" references may point
+// anywhere in the prefab. VALUE by the member's type:
 //   numbers, true/false, "strings"
-//   enum:            "TwoColors" (name, any case) or its number
-//   Vector2/Vector3: [x,y] / [x,y,z] (z optional, 0);  Quaternion: [x,y,z] euler angles
-//   Color:           [r,g,b] or [r,g,b,a], 0..1;       Color32: [r,g,b] or [r,g,b,a], 0..255
-//   Rect:            [x,y,width,height]
-//   engine asset (Sprite, Texture2D, AudioClip, Font, TextAsset, Material, Shader): "name" of an
-//       asset of this bundle (same name rule as LoadAsset), else of another loaded bundle, else a
-//       blank one of that name is made (sprite 100x100 px, clip 1 s, a Material of the shader
-//       named so, Shader.Find(name)); one blank per name and bundle.
-//   GameObject or component: "@path/in/prefab" (relative to the prefab root; "@" is the root):
-//       that object, or its component of the member's type; or "Name" without "@": a GameObject
-//       asset of this (or another loaded) bundle, or its component.
-//   arrays and List<T>: [VALUE, ...]
-//   other classes and structs: {"member":VALUE, ...} (e.g. SpriteAssets "data":{"sprites":["a","b"]})
-//   null: null
+//   enum:            "Unrestricted" (its name)
+//   Vector2/Vector3: [x,y] / [x,y,z] (z optional, 0)
+//   Color:           [r,g,b,a], 0..1
+//   Sprite or Material: "name" of an asset of this bundle (same name rule as LoadAsset), else of
+//       another loaded bundle, else a blank one of that name is made (a sprite of 100x100 px, a
+//       Material of the shader named so); one blank per name and bundle.
+//   component: "@path/in/prefab" (relative to the prefab root): that object's component of the
+//       member's type.
+//   List<T>: [VALUE, ...]
+//   other classes: {"member":VALUE, ...} (e.g. SpriteAssets "data":{"sprites":["a","b"]})
 //
 // Loaded GameObjects are assets: outside the scene and without messages until Instantiate.
 // LoadAsset(name) matches an asset's name exactly or with the extension of either left out
@@ -70,7 +59,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -112,7 +100,7 @@ namespace UnityEngine
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
 		{
 			byte[] bytes = null;
-			if (path != null && File.Exists(path))
+			if (File.Exists(path))
 			{
 				bytes = File.ReadAllBytes(path);
 			}
@@ -124,13 +112,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Unloads every loaded bundle (a host resets with this between runs).
+		/// Unloads every loaded bundle and destroys its assets (Engine.Reset, between runs).
 		/// </summary>
-		public static void UnloadAllAssetBundles(bool unloadAllObjects)
+		internal static void UnloadAll()
 		{
 			foreach (AssetBundle bundle in new List<AssetBundle>(loaded.Values))
 			{
-				bundle.Unload(unloadAllObjects);
+				bundle.Unload(true);
 			}
 		}
 
@@ -149,7 +137,7 @@ namespace UnityEngine
 			JsonDocument doc;
 			try
 			{
-				doc = JsonDocument.Parse(bytes, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+				doc = JsonDocument.Parse(bytes);
 			}
 			catch (JsonException e)
 			{
@@ -186,11 +174,6 @@ namespace UnityEngine
 			return Usable() ? Find(name, typeof(Object)) : null;
 		}
 
-		public T LoadAsset<T>(string name) where T : Object
-		{
-			return Usable() ? (T)Find(name, typeof(T)) : null;
-		}
-
 		/// <summary>
 		/// Every asset of the given type, in file order.
 		/// </summary>
@@ -208,11 +191,6 @@ namespace UnityEngine
 				}
 			}
 			return list.ToArray();
-		}
-
-		public T[] LoadAllAssets<T>() where T : Object
-		{
-			return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o);
 		}
 
 		/// <summary>
@@ -295,16 +273,12 @@ namespace UnityEngine
 					return typeof(GameObject);
 				case "Sprite":
 					return typeof(Sprite);
-				case "Texture2D":
-					return typeof(Texture2D);
 				case "AudioClip":
 					return typeof(AudioClip);
 				case "Font":
 					return typeof(Font);
 				case "TextAsset":
 					return typeof(TextAsset);
-				case "Material":
-					return typeof(Material);
 				case "AssetBundleManifest":
 					return typeof(AssetBundleManifest);
 				default:
@@ -333,11 +307,7 @@ namespace UnityEngine
 			Object asset;
 			if (type == typeof(Sprite))
 			{
-				asset = MakeSprite(assetName, e);
-			}
-			else if (type == typeof(Texture2D))
-			{
-				asset = new Texture2D(Int(e, "width", 100), Int(e, "height", 100), Base64(e, "pixels")) { name = assetName };
+				asset = MakeSprite(assetName, e.GetProperty("width").GetInt32(), e.GetProperty("height").GetInt32());
 			}
 			else if (type == typeof(AudioClip))
 			{
@@ -349,22 +319,7 @@ namespace UnityEngine
 			}
 			else if (type == typeof(TextAsset))
 			{
-				byte[] content = Base64(e, "bytes");
-				if (content == null && e.TryGetProperty("text", out JsonElement text))
-				{
-					content = Encoding.UTF8.GetBytes(text.GetString());
-				}
-				asset = new TextAsset(assetName, content ?? new byte[0]);
-			}
-			else if (type == typeof(Material))
-			{
-				string shader = e.TryGetProperty("shader", out JsonElement s) ? s.GetString() : "Sprites/Default";
-				Material material = new Material(Shader.Find(shader)) { name = assetName };
-				if (e.TryGetProperty("color", out JsonElement c))
-				{
-					material.color = (Color)BundleReader.ConvertPlain(c, typeof(Color));
-				}
-				asset = material;
+				asset = new TextAsset(assetName, Convert.FromBase64String(e.GetProperty("bytes").GetString()));
 			}
 			else if (type == typeof(AssetBundleManifest))
 			{
@@ -379,42 +334,18 @@ namespace UnityEngine
 			return asset;
 		}
 
-		private static Sprite MakeSprite(string spriteName, JsonElement e)
+		/// <summary>
+		/// A sprite of w x h pixels that fills its own white texture, 100 pixels to the unit.
+		/// </summary>
+		private static Sprite MakeSprite(string spriteName, int w, int h)
 		{
-			int w = Int(e, "width", 100);
-			int h = Int(e, "height", 100);
-			int texW = w;
-			int texH = h;
-			float x = 0;
-			float y = 0;
-			if (e.TryGetProperty("tex", out JsonElement tex))
-			{
-				texW = tex[0].GetInt32();
-				texH = tex[1].GetInt32();
-			}
-			if (e.TryGetProperty("rect", out JsonElement rect))
-			{
-				x = rect[0].GetSingle();
-				y = rect[1].GetSingle();
-			}
-			float ppu = e.TryGetProperty("ppu", out JsonElement p) ? p.GetSingle() : 100f;
-			Texture2D texture = new Texture2D(texW, texH, Base64(e, "pixels")) { name = spriteName };
-			return new Sprite(spriteName, texture, new Rect(x, y, w, h), ppu);
-		}
-
-		private static int Int(JsonElement e, string property, int defaultValue)
-		{
-			return e.TryGetProperty(property, out JsonElement v) ? v.GetInt32() : defaultValue;
-		}
-
-		private static byte[] Base64(JsonElement e, string property)
-		{
-			return e.TryGetProperty(property, out JsonElement v) ? Convert.FromBase64String(v.GetString()) : null;
+			Texture2D texture = new Texture2D(w, h) { name = spriteName };
+			return new Sprite(spriteName, texture, new Rect(0, 0, w, h), 100f);
 		}
 
 		/// <summary>
 		/// The asset a member value names: this bundle's, else another loaded bundle's, else (for
-		/// the plain asset types) a blank one made once per name.
+		/// a sprite or a material) a blank one made once per name.
 		/// </summary>
 		internal Object Reference(string assetName, Type type)
 		{
@@ -441,31 +372,11 @@ namespace UnityEngine
 			}
 			if (type == typeof(Sprite))
 			{
-				blank = new Sprite(assetName, new Texture2D(100, 100, null) { name = assetName }, new Rect(0, 0, 100, 100), 100f);
-			}
-			else if (type == typeof(Texture2D))
-			{
-				blank = new Texture2D(100, 100, null) { name = assetName };
-			}
-			else if (type == typeof(AudioClip))
-			{
-				blank = new AudioClip(assetName, 1f);
-			}
-			else if (type == typeof(Font))
-			{
-				blank = new Font(assetName);
-			}
-			else if (type == typeof(TextAsset))
-			{
-				blank = new TextAsset(assetName, new byte[0]);
+				blank = MakeSprite(assetName, 100, 100);
 			}
 			else if (type == typeof(Material))
 			{
 				blank = new Material(Shader.Find(assetName)) { name = assetName };
-			}
-			else if (type == typeof(Shader))
-			{
-				return Shader.Find(assetName);
 			}
 			else
 			{
@@ -507,17 +418,14 @@ namespace UnityEngine
 		internal AssetBundleManifest(string name, JsonElement e)
 		{
 			this.name = name;
-			if (e.TryGetProperty("bundles", out JsonElement bundles))
+			foreach (JsonProperty p in e.GetProperty("bundles").EnumerateObject())
 			{
-				foreach (JsonProperty p in bundles.EnumerateObject())
+				List<string> deps = new List<string>();
+				foreach (JsonElement d in p.Value.EnumerateArray())
 				{
-					List<string> deps = new List<string>();
-					foreach (JsonElement d in p.Value.EnumerateArray())
-					{
-						deps.Add(d.GetString());
-					}
-					dependencies[p.Name] = deps.ToArray();
+					deps.Add(d.GetString());
 				}
+				dependencies[p.Name] = deps.ToArray();
 			}
 		}
 
@@ -550,8 +458,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// A download of a file path or file:// URL; done one frame after it was started. Its
-	/// assetBundle is read from the downloaded bytes on first use.
+	/// A download of a file path; done one frame after it was started. Its assetBundle is read
+	/// from the downloaded bytes on first use.
 	/// </summary>
 	public sealed class WWW : AsyncOperation, IDisposable
 	{
@@ -563,9 +471,9 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			path = url != null && url.StartsWith("file://", StringComparison.Ordinal) ? url.Substring("file://".Length) : url;
+			path = url;
 			requestFrame = Time.frameCount;
-			if (!string.IsNullOrEmpty(path) && File.Exists(path))
+			if (File.Exists(path))
 			{
 				bytes = File.ReadAllBytes(path);
 			}
@@ -639,8 +547,7 @@ namespace UnityEngine
 		/// </summary>
 		internal GameObject BuildTree(JsonElement node, Transform parent)
 		{
-			string nodeName = node.TryGetProperty("name", out JsonElement n) ? n.GetString() : "GameObject";
-			GameObject go = new GameObject(nodeName, true);
+			GameObject go = new GameObject(node.GetProperty("name").GetString(), true);
 			if (parent != null)
 			{
 				go.transform.SetParentInternal(parent);
@@ -653,23 +560,17 @@ namespace UnityEngine
 			{
 				go.layer = layer.GetInt32();
 			}
-			if (node.TryGetProperty("tag", out JsonElement tag))
-			{
-				go.tag = tag.GetString();
-			}
 			if (node.TryGetProperty("pos", out JsonElement pos))
 			{
 				go.transform.localPosition = (Vector3)ConvertPlain(pos, typeof(Vector3));
 			}
 			if (node.TryGetProperty("rot", out JsonElement rot))
 			{
-				go.transform.localEulerAngles = rot.ValueKind == JsonValueKind.Number
-					? new Vector3(0, 0, rot.GetSingle()) : (Vector3)ConvertPlain(rot, typeof(Vector3));
+				go.transform.localEulerAngles = new Vector3(0, 0, rot.GetSingle());
 			}
 			if (node.TryGetProperty("scale", out JsonElement scale))
 			{
-				go.transform.localScale = scale.ValueKind == JsonValueKind.Number
-					? Vector3.one * scale.GetSingle() : Scale(scale);
+				go.transform.localScale = (Vector3)ConvertPlain(scale, typeof(Vector3));
 			}
 			if (node.TryGetProperty("components", out JsonElement components))
 			{
@@ -692,15 +593,10 @@ namespace UnityEngine
 			return go;
 		}
 
-		private static Vector3 Scale(JsonElement e)
-		{
-			return new Vector3(e[0].GetSingle(), e[1].GetSingle(), e.GetArrayLength() > 2 ? e[2].GetSingle() : 1f);
-		}
-
 		private void AddComponent(GameObject go, JsonElement c)
 		{
-			string typeName = c.TryGetProperty("type", out JsonElement t) ? t.GetString() : null;
-			Type type = typeName == null ? null : ComponentType(typeName);
+			string typeName = c.GetProperty("type").GetString();
+			Type type = ComponentType(typeName);
 			if (type == null)
 			{
 				Debug.LogError("The AssetBundle '" + bundle.name + "': no component type '" + typeName + "' (on " + go.name + ").");
@@ -711,8 +607,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A component type by full or short name, from any loaded assembly; the engine stand-ins
-		/// win when a short name is shared.
+		/// A component type by short name, from any loaded assembly.
 		/// </summary>
 		private static Type ComponentType(string typeName)
 		{
@@ -720,7 +615,6 @@ namespace UnityEngine
 			{
 				return cached;
 			}
-			Type found = null;
 			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
@@ -734,30 +628,14 @@ namespace UnityEngine
 				}
 				foreach (Type type in types)
 				{
-					if (type == null || type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
+					if (type != null && type.Name == typeName && !type.IsAbstract && typeof(Component).IsAssignableFrom(type))
 					{
-						continue;
-					}
-					if (type.FullName == typeName)
-					{
-						found = type;
-						break;
-					}
-					if (type.Name == typeName && (found == null || (type.Namespace ?? "").StartsWith("UnityEngine", StringComparison.Ordinal)))
-					{
-						found = type;
+						componentTypes[typeName] = type;
+						return type;
 					}
 				}
-				if (found != null && found.FullName == typeName)
-				{
-					break;
-				}
 			}
-			if (found != null)
-			{
-				componentTypes[typeName] = found;
-			}
-			return found;
+			return null;
 		}
 
 		/// <summary>
@@ -780,17 +658,11 @@ namespace UnityEngine
 		private void SetMember(object target, string member, JsonElement value)
 		{
 			Type type = target.GetType();
-			const BindingFlags pub = BindingFlags.Instance | BindingFlags.Public;
-			FieldInfo field = type.GetField(member, pub);
-			PropertyInfo property = field == null ? Property(type, member, pub) : null;
+			FieldInfo field = type.GetField(member, BindingFlags.Instance | BindingFlags.Public);
+			PropertyInfo property = field == null ? type.GetProperty(member, BindingFlags.Instance | BindingFlags.Public) : null;
 			if (field == null && property == null)
 			{
-				for (Type t = type; t != null && field == null && property == null; t = t.BaseType)
-				{
-					const BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-					field = t.GetField(member, own);
-					property = field == null ? Property(t, member, own) : null;
-				}
+				field = type.GetField(member, BindingFlags.Instance | BindingFlags.NonPublic);
 			}
 			if (field == null && property == null)
 			{
@@ -809,35 +681,14 @@ namespace UnityEngine
 			}
 		}
 
-		private static PropertyInfo Property(Type type, string member, BindingFlags flags)
-		{
-			PropertyInfo property = type.GetProperty(member, flags);
-			return property != null && property.CanWrite && property.GetIndexParameters().Length == 0 ? property : null;
-		}
-
 		/// <summary>
 		/// A JSON value as a value of the given type, references included.
 		/// </summary>
 		private object Convert(JsonElement v, Type type)
 		{
-			if (v.ValueKind == JsonValueKind.Null)
-			{
-				return type.IsValueType ? Activator.CreateInstance(type) : null;
-			}
 			if (typeof(Object).IsAssignableFrom(type))
 			{
 				return Resolve(v.GetString(), type);
-			}
-			if (type.IsArray)
-			{
-				Type element = type.GetElementType();
-				Array array = Array.CreateInstance(element, v.GetArrayLength());
-				int i = 0;
-				foreach (JsonElement item in v.EnumerateArray())
-				{
-					array.SetValue(Convert(item, element), i++);
-				}
-				return array;
 			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
@@ -861,13 +712,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A JSON value as a number, bool, string, enum, vector, rotation, colour or rect.
+		/// A JSON value as a number, bool, string, enum, vector or colour.
 		/// </summary>
-		internal static object ConvertPlain(JsonElement v, Type type)
+		private static object ConvertPlain(JsonElement v, Type type)
 		{
 			if (type == typeof(string))
 			{
-				return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+				return v.GetString();
 			}
 			if (type == typeof(bool))
 			{
@@ -875,9 +726,9 @@ namespace UnityEngine
 			}
 			if (type.IsEnum)
 			{
-				return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString(), true) : Enum.ToObject(type, v.GetInt64());
+				return Enum.Parse(type, v.GetString());
 			}
-			if (type.IsPrimitive || type == typeof(decimal))
+			if (type.IsPrimitive)
 			{
 				return System.Convert.ChangeType(v.GetDouble(), type, CultureInfo.InvariantCulture);
 			}
@@ -886,66 +737,39 @@ namespace UnityEngine
 			{
 				f[i] = v[i].GetSingle();
 			}
-			float At(int i, float otherwise) => i < f.Length ? f[i] : otherwise;
 			if (type == typeof(Vector2))
 			{
 				return new Vector2(f[0], f[1]);
 			}
 			if (type == typeof(Vector3))
 			{
-				return new Vector3(f[0], f[1], At(2, 0));
-			}
-			if (type == typeof(Quaternion))
-			{
-				return Quaternion.Euler(f[0], f[1], f[2]);
+				return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0);
 			}
 			if (type == typeof(Color))
 			{
-				return new Color(f[0], f[1], f[2], At(3, 1));
-			}
-			if (type == typeof(Color32))
-			{
-				return new Color32((byte)f[0], (byte)f[1], (byte)f[2], (byte)At(3, 255));
-			}
-			if (type == typeof(Rect))
-			{
-				return new Rect(f[0], f[1], f[2], f[3]);
+				return new Color(f[0], f[1], f[2], f[3]);
 			}
 			throw new NotSupportedException("Bundle values of type " + type.Name + " are not supported.");
 		}
 
 		/// <summary>
-		/// An object of the prefab ("@path"), a GameObject asset, or a plain asset, by name.
+		/// A component of the prefab ("@path"), or an asset by name.
 		/// </summary>
 		private Object Resolve(string reference, Type type)
 		{
-			bool sceneLike = typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type);
-			GameObject go = null;
-			if (reference.StartsWith("@", StringComparison.Ordinal))
-			{
-				string path = reference.Substring(1).Trim('/');
-				Transform top = root.gameObject.transform;
-				Transform t = path.Length == 0 ? top : top.Find(path);
-				if (t == null)
-				{
-					Debug.LogWarning("The AssetBundle '" + bundle.name + "': no object '" + path + "' under " + root.name + ".");
-					return null;
-				}
-				go = t.gameObject;
-			}
-			else if (sceneLike)
-			{
-				go = bundle.Reference(reference, typeof(GameObject)) as GameObject;
-			}
-			else
+			if (!reference.StartsWith("@", StringComparison.Ordinal))
 			{
 				return bundle.Reference(reference, type);
 			}
-			if (go == null || type == typeof(GameObject) || type == typeof(Object))
+			string path = reference.Substring(1);
+			// The root's Transform may have been replaced by a RectTransform since it was kept.
+			Transform t = root.gameObject.transform.Find(path);
+			if (t == null)
 			{
-				return go;
+				Debug.LogWarning("The AssetBundle '" + bundle.name + "': no object '" + path + "' under " + root.name + ".");
+				return null;
 			}
-			return go.GetComponent(type);
+			return t.gameObject.GetComponent(type);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the asset types (Sprite, Texture2D, AudioClip, Font, TextAsset, Shader, Material).
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -13,14 +12,13 @@ namespace UnityEngine
 	{
 		private readonly int texWidth;
 		private readonly int texHeight;
-		// Made on first use: a blank texture is white.
+		// Made on first use: a new texture is white.
 		private byte[] data;
 
-		internal Texture2D(int width, int height, byte[] data)
+		internal Texture2D(int width, int height)
 		{
 			texWidth = width;
 			texHeight = height;
-			this.data = data;
 		}
 
 		public int width { get { return texWidth; } }
@@ -66,7 +64,7 @@ namespace UnityEngine
 		/// Uploads the pixels to the graphics card in the engine; here the CPU bytes are already
 		/// what the texture shows, so there is nothing left to copy.
 		/// </summary>
-		public void Apply(bool updateMipmaps = true)
+		public void Apply(bool updateMipmaps)
 		{
 		}
 	}
@@ -93,7 +91,6 @@ namespace UnityEngine
 		/// <summary>The sprite's place in its texture, in pixels.</summary>
 		public Rect textureRect { get { return spriteRect; } }
 		public Rect rect { get { return spriteRect; } }
-		public float pixelsPerUnit { get { return ppu; } }
 
 		/// <summary>Its extent in local units around the pivot (the centre).</summary>
 		public Bounds bounds
@@ -144,7 +141,6 @@ namespace UnityEngine
 		}
 
 		public byte[] bytes { get { return (byte[])content.Clone(); } }
-		public string text { get { return Encoding.UTF8.GetString(content); } }
 	}
 
 	/// <summary>
@@ -177,7 +173,6 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		private Shader materialShader;
-		private Color materialColor = Color.white;
 
 		public Material(Shader shader)
 		{
@@ -186,13 +181,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A copy of another material: same shader, colour and property values.
+		/// A copy of another material: same shader and property values.
 		/// </summary>
 		public Material(Material source)
 		{
 			name = source.name;
 			materialShader = source.materialShader;
-			materialColor = source.materialColor;
 			foreach (KeyValuePair<string, float> kv in source.floats)
 			{
 				floats[kv.Key] = kv.Value;
@@ -203,12 +197,6 @@ namespace UnityEngine
 		{
 			get { return materialShader; }
 			set { materialShader = value; }
-		}
-
-		public Color color
-		{
-			get { return materialColor; }
-			set { materialColor = value; }
 		}
 
 		public void SetFloat(string property, float value)

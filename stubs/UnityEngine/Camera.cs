@@ -2,12 +2,12 @@
 namespace UnityEngine
 {
 	/// <summary>
-	/// The screen size in pixels; the host may set it (default 1024 x 768).
+	/// The screen size in pixels: 1024 x 768.
 	/// </summary>
 	public static class Screen
 	{
-		public static int width { get; set; } = 1024;
-		public static int height { get; set; } = 768;
+		public static int width { get { return 1024; } }
+		public static int height { get { return 768; } }
 	}
 
 	/// <summary>
@@ -16,14 +16,8 @@ namespace UnityEngine
 	/// </summary>
 	public class Camera : Behaviour
 	{
-		/// <summary>Only orthographic projection is modelled.</summary>
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-
-		/// <summary>Width over height of the screen.</summary>
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>
 		/// The first enabled camera on an active scene object tagged "MainCamera", or null.

@@ -18,12 +18,6 @@ namespace UnityEngine
 			set { if (owner != null) owner.name = value; else base.name = value; }
 		}
 
-		public string tag
-		{
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
 		internal virtual void Attach(GameObject go)
 		{
 			owner = go;
@@ -40,9 +34,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
@@ -65,26 +56,9 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		private bool enabledFlag = true;
+		public bool enabled { get; set; } = true;
 
-		public bool enabled
-		{
-			get { return enabledFlag; }
-			set
-			{
-				if (enabledFlag != value)
-				{
-					enabledFlag = value;
-					OnEnabledChanged();
-				}
-			}
-		}
-
-		public bool isActiveAndEnabled { get { return enabledFlag && gameObject != null && gameObject.activeInHierarchy; } }
-
-		internal virtual void OnEnabledChanged()
-		{
-		}
+		public bool isActiveAndEnabled { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 	}
 
 	/// <summary>
@@ -95,14 +69,14 @@ namespace UnityEngine
 	{
 		internal bool awoken;
 		internal bool started;
-		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal List<Coroutine> coroutines = new List<Coroutine>();
 
 		internal override Component CloneComponent()
 		{
 			MonoBehaviour copy = (MonoBehaviour)base.CloneComponent();
 			copy.awoken = false;
 			copy.started = false;
-			typeof(MonoBehaviour).GetField("coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(copy, new List<Coroutine>());
+			copy.coroutines = new List<Coroutine>();
 			return copy;
 		}
 
@@ -114,15 +88,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(Coroutine co)
-		{
-			if (co != null)
-			{
-				co.done = true;
-				coroutines.Remove(co);
-			}
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in coroutines)
@@ -131,18 +96,9 @@ namespace UnityEngine
 			}
 			coroutines.Clear();
 		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -152,7 +108,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
@@ -160,7 +116,7 @@ namespace UnityEngine
 	/// An asynchronous operation such as loading an asset bundle; a coroutine that yields it
 	/// resumes once isDone.
 	/// </summary>
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public virtual bool isDone { get { return true; } }
 	}
@@ -168,7 +124,7 @@ namespace UnityEngine
 	/// <summary>
 	/// A running coroutine: a stack of enumerators and what the top one waits for.
 	/// </summary>
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal enum Phase
 		{
@@ -199,8 +155,6 @@ namespace UnityEngine
 					return Time.time < resumeTime;
 				case WaitForEndOfFrame _:
 					return phase != Phase.EndOfFrame;
-				case Coroutine co:
-					return !co.done;
 				case AsyncOperation op:
 					return !op.isDone;
 				default:

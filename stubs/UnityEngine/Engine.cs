@@ -8,12 +8,12 @@ namespace UnityEngine
 	/// <summary>
 	/// The engine's frame loop, which the host (the example, or a test) drives with Step. Each
 	/// frame: Start, physics, Update, coroutines, tweens, LateUpdate, end-of-frame coroutines,
-	/// then the destroys that are due.
+	/// then the objects that Destroy was called on.
 	/// </summary>
 	public static class Engine
 	{
 		internal static readonly List<Transform> roots = new List<Transform>();
-		private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+		private static readonly List<Object> pendingDestroys = new List<Object>();
 		private static readonly Dictionary<string, MethodInfo> messageCache = new Dictionary<string, MethodInfo>();
 
 		/// <summary>Runs before Update each frame (2D physics).</summary>
@@ -125,14 +125,11 @@ namespace UnityEngine
 					}
 				}
 			}
-			for (int i = 0; i < pendingDestroys.Count; i++)
+			while (pendingDestroys.Count > 0)
 			{
-				if (pendingDestroys[i].Value <= Time.time)
-				{
-					Object obj = pendingDestroys[i].Key;
-					pendingDestroys.RemoveAt(i--);
-					obj.DestroyNow();
-				}
+				Object obj = pendingDestroys[0];
+				pendingDestroys.RemoveAt(0);
+				obj.DestroyNow();
 			}
 			EndOfFrame?.Invoke();
 		}
@@ -148,13 +145,13 @@ namespace UnityEngine
 			}
 			roots.Clear();
 			pendingDestroys.Clear();
-			AssetBundle.UnloadAllAssetBundles(true);
+			AssetBundle.UnloadAll();
 			Time.Reset();
 		}
 
-		internal static void ScheduleDestroy(Object obj, float delay)
+		internal static void ScheduleDestroy(Object obj)
 		{
-			pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+			pendingDestroys.Add(obj);
 		}
 
 		/// <summary>

@@ -5,13 +5,6 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-	/// <summary>
-	/// Base of the UI components.
-	/// </summary>
-	public class UIBehaviour : MonoBehaviour
-	{
-	}
-
 	public interface IEventSystemHandler
 	{
 	}
@@ -67,17 +60,14 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		internal readonly EventSystem system;
-
 		public BaseEventData(EventSystem eventSystem)
 		{
-			system = eventSystem;
 		}
 	}
 
 	/// <summary>
-	/// One pointer's state: where it is, where it was pressed, how far it moved this frame, and
-	/// which objects took its press and its drag.
+	/// One pointer's state: where it is, where it was pressed, and which objects took its press
+	/// and its drag.
 	/// </summary>
 	public class PointerEventData : BaseEventData
 	{
@@ -87,19 +77,14 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
-		/// <summary>The movement since the last frame, in pixels.</summary>
-		public Vector2 delta { get; set; }
-		/// <summary>The object under the pointer when it was pressed.</summary>
-		public GameObject rawPointerPress { get; set; }
 		/// <summary>The object that took the press (the down handler, or else the click handler).</summary>
 		public GameObject pointerPress { get; set; }
 		/// <summary>The object that takes the drag events.</summary>
 		public GameObject pointerDrag { get; set; }
 		/// <summary>The object that gets the exit when the pointer leaves it.</summary>
 		public GameObject pointerEnter { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
+		/// <summary>True once the pointer has moved far enough to drag; a drag is not a click.</summary>
 		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; }
 	}
 
 	/// <summary>
@@ -115,10 +100,10 @@ namespace UnityEngine.EventSystems
 	/// GraphicRaycasters and sends it the pointer events. An event goes to the first object from
 	/// the hit up through its parents that has a handler for it.
 	/// </summary>
-	public class EventSystem : UIBehaviour
+	public class EventSystem : MonoBehaviour
 	{
 		/// <summary>Pixels the pointer must move while pressed before a drag begins.</summary>
-		public int pixelDragThreshold = 10;
+		private const int DragThreshold = 10;
 
 		/// <summary>The pressed pointer's state, null while the mouse button is up.</summary>
 		private PointerEventData pointer;
@@ -181,9 +166,7 @@ namespace UnityEngine.EventSystems
 		{
 			List<RaycastResult> hits = new List<RaycastResult>();
 			RaycastAll(eventData, hits);
-			RaycastResult first = hits.Count > 0 ? hits[0] : new RaycastResult();
-			eventData.pointerCurrentRaycast = first;
-			return first.gameObject;
+			return hits.Count > 0 ? hits[0].gameObject : null;
 		}
 
 		private void Press(Vector2 pos)
@@ -191,10 +174,7 @@ namespace UnityEngine.EventSystems
 			pointer = new PointerEventData(this);
 			pointer.position = pos;
 			pointer.pressPosition = pos;
-			pointer.delta = Vector2.zero;
-			pointer.eligibleForClick = true;
 			GameObject hit = FrontHit(pointer);
-			pointer.rawPointerPress = hit;
 			pointer.pointerEnter = GetEventHandler<IPointerExitHandler>(hit);
 			inside = pointer.pointerEnter != null;
 			pointer.pointerDrag = GetEventHandler<IDragHandler>(hit);
@@ -204,12 +184,11 @@ namespace UnityEngine.EventSystems
 
 		private void Move(Vector2 pos)
 		{
-			pointer.delta = pos - pointer.position;
-			pointer.position = pos;
-			if (pointer.delta == Vector2.zero)
+			if (pos == pointer.position)
 			{
 				return;
 			}
+			pointer.position = pos;
 			GameObject hit = FrontHit(pointer);
 			GameObject exitTarget = pointer.pointerEnter;
 			if (exitTarget != null)
@@ -225,12 +204,11 @@ namespace UnityEngine.EventSystems
 			{
 				return;
 			}
-			if (!pointer.dragging && (pos - pointer.pressPosition).magnitude >= pixelDragThreshold)
+			if (!pointer.dragging && (pos - pointer.pressPosition).magnitude >= DragThreshold)
 			{
 				Execute<IBeginDragHandler>(pointer.pointerDrag, pointer, (h, d) => h.OnBeginDrag(d));
 				pointer.dragging = true;
-				// A drag is not a click; a press taken by another object than the drag is let go.
-				pointer.eligibleForClick = false;
+				// A press taken by another object than the drag is let go.
 				if (pointer.pointerPress != null && pointer.pointerPress != pointer.pointerDrag)
 				{
 					Execute<IPointerUpHandler>(pointer.pointerPress, pointer, (h, d) => h.OnPointerUp(d));
@@ -247,28 +225,26 @@ namespace UnityEngine.EventSystems
 		{
 			PointerEventData data = pointer;
 			pointer = null;
-			data.delta = pos - data.position;
 			data.position = pos;
 			GameObject hit = FrontHit(data);
 			if (data.pointerPress != null)
 			{
 				Execute<IPointerUpHandler>(data.pointerPress, data, (h, d) => h.OnPointerUp(d));
 				GameObject clickTarget = GetEventHandler<IPointerClickHandler>(hit);
-				if (data.eligibleForClick && clickTarget != null && clickTarget == data.pointerPress)
+				if (!data.dragging && clickTarget != null && clickTarget == data.pointerPress)
 				{
 					Execute<IPointerClickHandler>(clickTarget, data, (h, d) => h.OnPointerClick(d));
 				}
 			}
-			if (data.dragging && data.pointerDrag != null)
+			if (data.dragging)
 			{
 				Execute<IEndDragHandler>(data.pointerDrag, data, (h, d) => h.OnEndDrag(d));
 			}
-			data.dragging = false;
 		}
 
 		/// <summary>
-		/// For the host: sends one pointer event to the target (bubbling up to the first object
-		/// with a handler for it), as if the pointer were at the target's centre on screen.
+		/// For the host: sends one pointer down, up or click to the target (bubbling up to the first
+		/// object with a handler for it), as if the pointer were at the target's centre on screen.
 		/// </summary>
 		public void SendPointer(GameObject target, EventTriggerType type)
 		{
@@ -279,12 +255,9 @@ namespace UnityEngine.EventSystems
 				Rect r = rt.rect;
 				centre = rt.TransformPoint(new Vector3(r.x + r.width * 0.5f, r.y + r.height * 0.5f, 0));
 			}
-			Vector2 screen = RectTransformUtility.WorldToScreenPoint(GraphicRaycaster.CameraFor(target.transform), centre);
+			Vector2 screen = GraphicRaycaster.CameraFor(target.transform).WorldToScreenPoint(centre);
 			data.position = screen;
 			data.pressPosition = screen;
-			data.rawPointerPress = target;
-			data.pointerCurrentRaycast = new RaycastResult { gameObject = target };
-			data.eligibleForClick = true;
 			switch (type)
 			{
 				case EventTriggerType.PointerDown:
@@ -295,18 +268,6 @@ namespace UnityEngine.EventSystems
 					break;
 				case EventTriggerType.PointerClick:
 					ExecuteHierarchy<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick(d));
-					break;
-				case EventTriggerType.PointerExit:
-					ExecuteHierarchy<IPointerExitHandler>(target, data, (h, d) => h.OnPointerExit(d));
-					break;
-				case EventTriggerType.BeginDrag:
-					ExecuteHierarchy<IBeginDragHandler>(target, data, (h, d) => h.OnBeginDrag(d));
-					break;
-				case EventTriggerType.Drag:
-					ExecuteHierarchy<IDragHandler>(target, data, (h, d) => h.OnDrag(d));
-					break;
-				case EventTriggerType.EndDrag:
-					ExecuteHierarchy<IEndDragHandler>(target, data, (h, d) => h.OnEndDrag(d));
 					break;
 			}
 		}

@@ -3,43 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-
 	public delegate void UnityAction<T0>(T0 arg0);
-
-	/// <summary>
-	/// A list of listeners called in the order they were added.
-	/// </summary>
-	public class UnityEvent
-	{
-		private readonly List<UnityAction> listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
-		/// <summary>
-		/// Calls every listener; listeners added or removed meanwhile take effect next time.
-		/// </summary>
-		public void Invoke()
-		{
-			foreach (UnityAction call in listeners.ToArray())
-			{
-				call();
-			}
-		}
-	}
 
 	/// <summary>
 	/// A list of listeners taking one argument, called in the order they were added.
@@ -53,18 +17,8 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		/// <summary>
-		/// Calls every listener; listeners added or removed meanwhile take effect next time.
+		/// Calls every listener; listeners added meanwhile take effect next time.
 		/// </summary>
 		public void Invoke(T0 arg0)
 		{

@@ -137,12 +137,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : default(T);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -169,29 +163,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Finds an active object by name, or by a path such as "Canvas/UILayer" from a root.
+		/// Finds an active object of the scene by name.
 		/// </summary>
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Trim('/').Split('/');
 			foreach (Transform root in Engine.roots.ToArray())
 			{
-				if (!root.gameObject.activeInHierarchy)
-				{
-					continue;
-				}
-				if (parts.Length > 1)
-				{
-					if (root.name == parts[0])
-					{
-						Transform t = root.Find(string.Join("/", parts, 1, parts.Length - 1));
-						if (t != null && t.gameObject.activeInHierarchy)
-						{
-							return t.gameObject;
-						}
-					}
-					continue;
-				}
 				GameObject found = FindInTree(root, name);
 				if (found != null)
 				{
@@ -269,6 +246,8 @@ namespace UnityEngine
 
 		private static GameObject CopyNode(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
+			// A child is made as an asset so that it does not join the scene's roots before it is
+			// placed under its parent.
 			GameObject go = new GameObject(src.name, parent != null);
 			go.isAsset = false;
 			go.layer = src.layer;

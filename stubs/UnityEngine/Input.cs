@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Input (the mouse, driven by the host; no touches), Touch and TouchPhase.
-using System;
-
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -32,7 +30,6 @@ namespace UnityEngine
 		private static bool held;
 		private static bool pressedThisFrame;
 		private static bool releasedThisFrame;
-		private static readonly Touch[] noTouches = new Touch[0];
 
 		static Input()
 		{
@@ -49,15 +46,12 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 
 		/// <summary>A new empty array each call, as the engine returns a copy.</summary>
-		public static Touch[] touches { get { return (Touch[])noTouches.Clone(); } }
+		public static Touch[] touches { get { return new Touch[0]; } }
 
+		/// <summary>There are no touches: any index is out of range.</summary>
 		public static Touch GetTouch(int index)
 		{
-			if (index < 0 || index >= touchCount)
-			{
-				throw new ArgumentException("Index out of bounds.");
-			}
-			return noTouches[index];
+			return touches[index];
 		}
 
 		public static bool GetMouseButtonDown(int button)

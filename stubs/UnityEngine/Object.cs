@@ -1,8 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Object): names, identity, Instantiate and Destroy.
-using System;
-using System.Collections.Generic;
-using System.Reflection;
-
 namespace UnityEngine
 {
 	/// <summary>
@@ -17,11 +13,6 @@ namespace UnityEngine
 		{
 			get { return objectName; }
 			set { objectName = value; }
-		}
-
-		public static implicit operator bool(Object obj)
-		{
-			return !IsNull(obj);
 		}
 
 		private static bool IsNull(Object obj)
@@ -69,46 +60,25 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			T clone = Instantiate(original);
-			GameObject go = clone as GameObject ?? (clone as Component)?.gameObject;
-			go?.transform.SetParent(parent, false);
-			return clone;
-		}
-
 		public static Object Instantiate(Object original)
 		{
-			if (IsNull(original))
-			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			}
-			if (original is GameObject go)
-			{
-				return GameObject.CloneTree(go);
-			}
 			if (original is Component comp)
 			{
-				GameObject clone = GameObject.CloneTree(comp.gameObject);
-				return clone.GetComponent(comp.GetType());
+				return GameObject.CloneTree(comp.gameObject).GetComponent(comp.GetType());
 			}
-			Object copy = (Object)original.MemberwiseClone();
-			copy.destroyed = false;
-			return copy;
+			return GameObject.CloneTree((GameObject)original);
 		}
 
+		/// <summary>
+		/// Destroys the object at the end of the frame.
+		/// </summary>
 		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float delay)
 		{
 			if (IsNull(obj))
 			{
 				return;
 			}
-			Engine.ScheduleDestroy(obj, delay);
+			Engine.ScheduleDestroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -118,10 +88,6 @@ namespace UnityEngine
 				return;
 			}
 			obj.DestroyNow();
-		}
-
-		public static void DontDestroyOnLoad(Object obj)
-		{
 		}
 
 		/// <summary>

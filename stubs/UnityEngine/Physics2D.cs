@@ -117,13 +117,11 @@ namespace UnityEngine
 	{
 		Dynamic,
 		Kinematic,
-		Static,
 	}
 
 	/// <summary>
 	/// Makes the colliders on its object and below one body, which takes part in trigger
-	/// contacts. Bodies are not moved by the stand-in (no gravity or forces); a Static body
-	/// counts as no body for triggers.
+	/// contacts. Bodies are not moved by the stand-in (no gravity or forces).
 	/// </summary>
 	public class Rigidbody2D : Component
 	{
@@ -316,8 +314,8 @@ namespace UnityEngine
 		/// <summary>
 		/// One frame of trigger contacts: pairs that stopped overlapping (or whose collider went
 		/// away) get OnTriggerExit2D, new overlapping pairs get OnTriggerEnter2D. A pair counts
-		/// when at least one is a trigger, at least one belongs to a non-static body, and the two
-		/// do not belong to the same body.
+		/// when at least one is a trigger, at least one belongs to a body, and the two do not
+		/// belong to the same body.
 		/// </summary>
 		private static void Step()
 		{
@@ -373,9 +371,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			bool xMoves = bx != null && bx.bodyType != RigidbodyType2D.Static;
-			bool yMoves = by != null && by.bodyType != RigidbodyType2D.Static;
-			if (!xMoves && !yMoves)
+			if (bx == null && by == null)
 			{
 				return false;
 			}

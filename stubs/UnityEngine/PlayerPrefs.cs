@@ -11,7 +11,7 @@ namespace UnityEngine
 	/// persistentDataPath/PlayerPrefs.json: {"int":{key:n}, "float":{key:x}, "string":{key:"s"}}.
 	/// The file is read on first use (and again when persistentDataPath changes) and written on
 	/// every Set and Delete, so a restarted program sees them. A key holds one kind of value:
-	/// setting it as another kind replaces it, and reading it as another kind gives the default.
+	/// setting it as another kind replaces it, and reading it as another kind gives 0 or "".
 	/// </summary>
 	public static class PlayerPrefs
 	{
@@ -46,22 +46,22 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static int GetInt(string key, int defaultValue = 0)
+		public static int GetInt(string key)
 		{
 			Load();
-			return ints.TryGetValue(key, out int value) ? value : defaultValue;
+			return ints.TryGetValue(key, out int value) ? value : 0;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
+		public static float GetFloat(string key)
 		{
 			Load();
-			return floats.TryGetValue(key, out float value) ? value : defaultValue;
+			return floats.TryGetValue(key, out float value) ? value : 0f;
 		}
 
-		public static string GetString(string key, string defaultValue = "")
+		public static string GetString(string key)
 		{
 			Load();
-			return strings.TryGetValue(key, out string value) ? value : defaultValue;
+			return strings.TryGetValue(key, out string value) ? value : "";
 		}
 
 		public static bool HasKey(string key)
@@ -76,19 +76,10 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void DeleteAll()
-		{
-			Load();
-			ints.Clear();
-			floats.Clear();
-			strings.Clear();
-			Save();
-		}
-
 		/// <summary>
 		/// Writes every pair to the file.
 		/// </summary>
-		public static void Save()
+		private static void Save()
 		{
 			Load();
 			Directory.CreateDirectory(Path.GetDirectoryName(loadedPath));

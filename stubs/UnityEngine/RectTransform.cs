@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: RectTransform, RectTransformUtility, Canvas and CanvasGroup.
+// Stand-in for the Unity engine: RectTransform, RectTransformUtility and CanvasGroup.
 namespace UnityEngine
 {
 	/// <summary>
@@ -50,21 +50,13 @@ namespace UnityEngine
 	public static class RectTransformUtility
 	{
 		/// <summary>
-		/// The screen point on the rectangle's plane, in the rectangle's local space. With no camera
-		/// the screen point is taken as the world point.
+		/// The screen point, seen through the camera, on the rectangle's plane, in the rectangle's
+		/// local space.
 		/// </summary>
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
-			Vector3 world;
-			if (cam == null)
-			{
-				world = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
-			}
-			else
-			{
-				float depth = rect.position.z - cam.transform.position.z;
-				world = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, depth));
-			}
+			float depth = rect.position.z - cam.transform.position.z;
+			Vector3 world = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, depth));
 			Vector3 local = rect.InverseTransformPoint(world);
 			localPoint = new Vector2(local.x, local.y);
 			return true;
@@ -78,33 +70,13 @@ namespace UnityEngine
 			Vector2 local;
 			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
 		}
-
-		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-		{
-			return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
-		}
 	}
 
 	/// <summary>
-	/// The root of a UI tree. worldCamera, when set, is the camera its raycasts use.
-	/// </summary>
-	public sealed class Canvas : Behaviour
-	{
-		public Camera worldCamera { get; set; }
-
-		internal override void Attach(GameObject go)
-		{
-			base.Attach(go);
-			RectTransform.Require(go);
-		}
-	}
-
-	/// <summary>
-	/// Group settings for a UI subtree: its alpha, and whether its graphics take raycasts.
+	/// Group settings for a UI subtree: its alpha.
 	/// </summary>
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 }

@@ -1,19 +1,23 @@
-// Stand-in for the Unity engine: renderers, light, animator, particles and audio source (state only; nothing is drawn or heard).
+// Stand-in for the Unity engine: sprite renderer, light, animator, particles and audio source (state only; nothing is drawn or heard).
 namespace UnityEngine
 {
 	/// <summary>
-	/// Something drawn: its material and sorting. Reading material gives the renderer its own
-	/// copy of the shared material on first use, as the engine does.
+	/// Draws a sprite, tinted by color. Reading material gives the renderer its own copy of the
+	/// shared material on first use, as the engine does.
 	/// </summary>
-	public class Renderer : Component
+	public class SpriteRenderer : Component
 	{
 		private Material currentMaterial;
-		// True once currentMaterial is this renderer's own (copied on first read, or assigned).
+		// True once currentMaterial is this renderer's own copy (made on the first read).
 		private bool ownsMaterial;
 
-		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
+		public Sprite sprite;
+		public Color color = Color.white;
+
+		public SpriteRenderer()
+		{
+			sharedMaterial = Material.DefaultSprite;
+		}
 
 		public Material sharedMaterial
 		{
@@ -38,53 +42,27 @@ namespace UnityEngine
 				ownsMaterial = true;
 				return currentMaterial;
 			}
-			set
-			{
-				currentMaterial = value;
-				ownsMaterial = true;
-			}
-		}
-
-		/// <summary>The world box around what it draws.</summary>
-		public virtual Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 
 		internal override Component CloneComponent()
 		{
 			// A copy shares the material it was made with and copies it on its own first read.
-			Renderer copy = (Renderer)base.CloneComponent();
+			SpriteRenderer copy = (SpriteRenderer)base.CloneComponent();
 			copy.ownsMaterial = false;
 			return copy;
-		}
-	}
-
-	/// <summary>
-	/// Draws a sprite, tinted by color.
-	/// </summary>
-	public class SpriteRenderer : Renderer
-	{
-		public Sprite sprite;
-		public Color color = Color.white;
-		public bool flipX;
-
-		public SpriteRenderer()
-		{
-			sharedMaterial = Material.DefaultSprite;
 		}
 
 		/// <summary>
 		/// The world box of the sprite's rectangle through the transform (position, rotation and
 		/// scale); a point at the position when there is no sprite.
 		/// </summary>
-		public override Bounds bounds
+		public Bounds bounds
 		{
 			get
 			{
 				if (sprite == null)
 				{
-					return base.bounds;
+					return new Bounds(transform.position, Vector3.zero);
 				}
 				Bounds local = sprite.bounds;
 				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
@@ -107,34 +85,23 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public Color color = Color.white;
 	}
 
 	/// <summary>
-	/// Plays animation states by name. There are no clips here: it keeps the state it was told
-	/// to play and when.
+	/// Plays animation states by name. There are no clips here, so a state played changes
+	/// nothing.
 	/// </summary>
 	public class Animator : Behaviour
 	{
-		internal string stateName;
-		internal int stateLayer;
-		internal float stateStartTime;
-
-		public void Play(string stateName, int layer = -1)
+		public void Play(string stateName, int layer)
 		{
-			this.stateName = stateName;
-			stateLayer = layer;
-			stateStartTime = Time.time;
 		}
 	}
 
 	public enum ParticleSystemGradientMode
 	{
 		Color,
-		Gradient,
 		TwoColors,
-		TwoGradients,
-		RandomColor,
 	}
 
 	/// <summary>
@@ -160,10 +127,10 @@ namespace UnityEngine
 			get { return playing && (loop || Time.time - playStartTime < duration); }
 		}
 
-		/// <summary>Starts it, and the systems under it unless withChildren is false.</summary>
-		public void Play(bool withChildren = true)
+		/// <summary>Starts it and the systems under it.</summary>
+		public void Play()
 		{
-			foreach (ParticleSystem ps in Systems(withChildren))
+			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true))
 			{
 				if (!ps.isPlaying)
 				{
@@ -171,19 +138,6 @@ namespace UnityEngine
 					ps.playStartTime = Time.time;
 				}
 			}
-		}
-
-		public void Stop(bool withChildren = true)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				ps.playing = false;
-			}
-		}
-
-		private ParticleSystem[] Systems(bool withChildren)
-		{
-			return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 		}
 
 		public struct MainModule
@@ -199,12 +153,6 @@ namespace UnityEngine
 			{
 				get { return system.loop; }
 				set { system.loop = value; }
-			}
-
-			public float duration
-			{
-				get { return system.duration; }
-				set { system.duration = value; }
 			}
 
 			public MinMaxGradient startColor
@@ -230,19 +178,6 @@ namespace UnityEngine
 				this.color = color;
 				colorMin = color;
 				colorMax = color;
-			}
-
-			public MinMaxGradient(Color min, Color max)
-			{
-				mode = ParticleSystemGradientMode.TwoColors;
-				color = max;
-				colorMin = min;
-				colorMax = max;
-			}
-
-			public static implicit operator MinMaxGradient(Color color)
-			{
-				return new MinMaxGradient(color);
 			}
 		}
 	}

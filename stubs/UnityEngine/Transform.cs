@@ -14,13 +14,7 @@ namespace UnityEngine
 		// The angles last set, returned while the rotation is unchanged, as the engine does.
 		private Vector3? eulerHint = Vector3.zero;
 
-		public Transform parent
-		{
-			get { return parentTransform; }
-			set { SetParent(value, true); }
-		}
-
-		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
+		public Transform parent { get { return parentTransform; } }
 		public int childCount { get { return children.Count; } }
 
 		public Vector3 localPosition
@@ -80,9 +74,6 @@ namespace UnityEngine
 			get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
 		}
 
-		public Vector3 right { get { return rotation * new Vector3(1, 0, 0); } }
-		public Vector3 up { get { return rotation * new Vector3(0, 1, 0); } }
-
 		private bool IsParentUnrotated()
 		{
 			for (Transform t = parentTransform; t != null; t = t.parentTransform)
@@ -115,21 +106,6 @@ namespace UnityEngine
 		private static float Div(float a, float b)
 		{
 			return b == 0 ? 0 : a / b;
-		}
-
-		public void Rotate(Vector3 euler)
-		{
-			localRotation = localRot * Quaternion.Euler(euler);
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
-		}
-
-		public void Translate(Vector3 delta)
-		{
-			position = position + rotation * delta;
 		}
 
 		public void SetParent(Transform newParent)
@@ -248,28 +224,13 @@ namespace UnityEngine
 			return current;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
+		public void SetAsLastSibling()
 		{
 			if (parentTransform != null)
 			{
 				parentTransform.children.Remove(this);
-				parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
+				parentTransform.children.Add(this);
 			}
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public bool IsChildOf(Transform other)

@@ -7,13 +7,12 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	/// <summary>
-	/// A UI element that is drawn over its RectTransform's rectangle and can take raycasts.
+	/// A UI element that is drawn over its RectTransform's rectangle and takes raycasts.
 	/// </summary>
-	public class Graphic : UIBehaviour
+	public class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
 		public Material material { get; set; }
-		public bool raycastTarget { get; set; } = true;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
@@ -60,22 +59,13 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>
-	/// A clickable element: a click on it (or a child) calls onClick.
+	/// A clickable element: it takes the clicks on it and its children. The game listens to
+	/// them through its own handlers, so the button itself calls nothing.
 	/// </summary>
-	public class Button : UIBehaviour, IPointerClickHandler
+	public class Button : MonoBehaviour, IPointerClickHandler
 	{
-		public UnityEvent onClick { get; set; } = new UnityEvent();
-
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			onClick.Invoke();
-		}
-
-		internal override Component CloneComponent()
-		{
-			Button copy = (Button)base.CloneComponent();
-			copy.onClick = new UnityEvent();
-			return copy;
 		}
 	}
 
@@ -84,7 +74,7 @@ namespace UnityEngine.UI
 	/// position is 0 when the content's left (bottom) edge is at the viewport's, and 1 when its
 	/// right (top) edge is at the viewport's.
 	/// </summary>
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		/// <summary>
 		/// Clamped keeps the content over the viewport while dragging; Unrestricted lets it go
@@ -101,7 +91,6 @@ namespace UnityEngine.UI
 		}
 
 		public RectTransform content;
-		public bool horizontal = true;
 		public bool vertical = true;
 		public MovementType movementType = MovementType.Clamped;
 
@@ -135,7 +124,6 @@ namespace UnityEngine.UI
 		{
 			ScrollRect copy = (ScrollRect)base.CloneComponent();
 			copy.onValueChanged = new ScrollRectEvent();
-			copy.isDragging = false;
 			return copy;
 		}
 
@@ -160,10 +148,6 @@ namespace UnityEngine.UI
 
 		private float GetNormalized(int axis)
 		{
-			if (content == null)
-			{
-				return 0f;
-			}
 			float viewMin, viewSize, contentMin, contentSize;
 			GetBounds(axis, out viewMin, out viewSize, out contentMin, out contentSize);
 			float hidden = contentSize - viewSize;
@@ -172,10 +156,6 @@ namespace UnityEngine.UI
 
 		private void SetNormalized(int axis, float value)
 		{
-			if (content == null)
-			{
-				return;
-			}
 			float viewMin, viewSize, contentMin, contentSize;
 			GetBounds(axis, out viewMin, out viewSize, out contentMin, out contentSize);
 			float offset = viewMin - value * (contentSize - viewSize) - contentMin;
@@ -206,12 +186,8 @@ namespace UnityEngine.UI
 			return local;
 		}
 
-		public virtual void OnBeginDrag(PointerEventData eventData)
+		public void OnBeginDrag(PointerEventData eventData)
 		{
-			if (content == null || !isActiveAndEnabled)
-			{
-				return;
-			}
 			float viewMin, viewSize, minX, minY, size;
 			GetBounds(0, out viewMin, out viewSize, out minX, out size);
 			GetBounds(1, out viewMin, out viewSize, out minY, out size);
@@ -224,9 +200,9 @@ namespace UnityEngine.UI
 		/// <summary>
 		/// Moves the content with the pointer since the drag began, clamped unless Unrestricted.
 		/// </summary>
-		public virtual void OnDrag(PointerEventData eventData)
+		public void OnDrag(PointerEventData eventData)
 		{
-			if (!isDragging || content == null)
+			if (!isDragging)
 			{
 				return;
 			}
@@ -234,7 +210,7 @@ namespace UnityEngine.UI
 			Vector2 delta = Vector2.zero;
 			for (int axis = 0; axis < 2; axis++)
 			{
-				if (!(axis == 0 ? horizontal : vertical))
+				if (axis == 1 && !vertical)
 				{
 					continue;
 				}
@@ -258,7 +234,7 @@ namespace UnityEngine.UI
 			MoveContent(delta);
 		}
 
-		public virtual void OnEndDrag(PointerEventData eventData)
+		public void OnEndDrag(PointerEventData eventData)
 		{
 			isDragging = false;
 		}
@@ -267,24 +243,14 @@ namespace UnityEngine.UI
 	/// <summary>
 	/// Finds the graphics under its object that are hit at a screen point.
 	/// </summary>
-	public class GraphicRaycaster : UIBehaviour
+	public class GraphicRaycaster : MonoBehaviour
 	{
 		/// <summary>
-		/// The canvas's worldCamera if set, else a child camera named "UICamera", else the main camera.
+		/// The camera of its child named "UICamera".
 		/// </summary>
 		public Camera eventCamera
 		{
-			get
-			{
-				Canvas canvas = GetComponent<Canvas>();
-				if (canvas != null && canvas.worldCamera != null)
-				{
-					return canvas.worldCamera;
-				}
-				Transform child = transform.Find("UICamera");
-				Camera cam = child != null ? child.GetComponent<Camera>() : null;
-				return cam != null ? cam : Camera.main;
-			}
+			get { return transform.Find("UICamera").GetComponent<Camera>(); }
 		}
 
 		/// <summary>
@@ -304,9 +270,8 @@ namespace UnityEngine.UI
 		}
 
 		/// <summary>
-		/// Adds the active, enabled raycast-target graphics under this object that contain the
-		/// event's position, front-most (last in hierarchy order) first. Graphics under a
-		/// CanvasGroup that does not block raycasts are skipped.
+		/// Adds the active, enabled graphics under this object that contain the event's position,
+		/// front-most (last in hierarchy order) first.
 		/// </summary>
 		public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
@@ -315,7 +280,7 @@ namespace UnityEngine.UI
 			for (int i = graphics.Length - 1; i >= 0; i--)
 			{
 				Graphic g = graphics[i];
-				if (!g.isActiveAndEnabled || !g.raycastTarget || g.rectTransform == null || !BlocksRaycasts(g.transform))
+				if (!g.isActiveAndEnabled)
 				{
 					continue;
 				}
@@ -324,21 +289,6 @@ namespace UnityEngine.UI
 					resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
 				}
 			}
-		}
-
-		private static bool BlocksRaycasts(Transform t)
-		{
-			for (Transform p = t; p != null; p = p.parent)
-			{
-				foreach (CanvasGroup group in p.GetComponents<CanvasGroup>())
-				{
-					if (group.enabled && !group.blocksRaycasts)
-					{
-						return false;
-					}
-				}
-			}
-			return true;
 		}
 	}
 }

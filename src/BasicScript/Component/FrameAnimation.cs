@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace BasicScript.Component
 {
 	/// <summary>
-	/// Steps through a list of sprites on the SpriteRenderer (or UI Image) of its object at
-	/// frameRate frames a second, forwards or backwards, once or in a loop. The prefab sets
-	/// sprites, frameRate, loop and playOnAwake.
+	/// Steps through a list of sprites on the SpriteRenderer of its object at frameRate frames
+	/// a second, forwards or backwards, once or in a loop. The prefab sets sprites, frameRate,
+	/// loop and playOnAwake.
 	/// </summary>
 	public class FrameAnimation : MonoBehaviour
 	{
@@ -79,7 +78,7 @@ namespace BasicScript.Component
 		public void Continue()
 		{
 			timer = 0f;
-			playing = sprites.Count > 0;
+			playing = true;
 		}
 
 		public void GotoFirstFrame()
@@ -93,28 +92,24 @@ namespace BasicScript.Component
 		}
 
 		/// <summary>
-		/// Shows the frame at index (clamped to the list) without changing whether it plays.
+		/// Shows the frame at index without changing whether it plays.
 		/// </summary>
 		public void JumpToFrame(int index)
 		{
-			if (sprites.Count == 0)
-			{
-				return;
-			}
-			frame = System.Math.Max(0, System.Math.Min(index, sprites.Count - 1));
+			frame = index;
 			ShowFrame();
 		}
 
 		private void StartFrom(int index)
 		{
 			timer = 0f;
-			playing = sprites.Count > 0;
+			playing = true;
 			JumpToFrame(index);
 		}
 
 		private void Update()
 		{
-			if (!playing || frameRate <= 0f)
+			if (!playing)
 			{
 				return;
 			}
@@ -146,18 +141,7 @@ namespace BasicScript.Component
 
 		private void ShowFrame()
 		{
-			Sprite sprite = sprites[frame];
-			SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
-			if (spriteRenderer != null)
-			{
-				spriteRenderer.sprite = sprite;
-				return;
-			}
-			Image image = GetComponent<Image>();
-			if (image != null)
-			{
-				image.sprite = sprite;
-			}
+			GetComponent<SpriteRenderer>().sprite = sprites[frame];
 		}
 	}
 }

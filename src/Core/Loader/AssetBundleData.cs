@@ -33,7 +33,6 @@ namespace Game.Core.Loader
 				assetBundle.Unload(false);
 				assetBundle = null;
 			}
-			referenceCount = 0;
 		}
 
 		/// <summary>

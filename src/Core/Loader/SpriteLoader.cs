@@ -12,7 +12,6 @@ namespace Game.Core.Loader
 	public class SpriteLoader : EventObject
 	{
 		public string path;
-		public string resourceName;
 		/// <summary>Every sprite of the bundle.</summary>
 		public Sprite[] resource;
 
@@ -23,7 +22,6 @@ namespace Game.Core.Loader
 		public SpriteLoader(string path, string resourceName)
 		{
 			this.path = path;
-			this.resourceName = resourceName;
 		}
 
 		public void Load()
@@ -60,9 +58,9 @@ namespace Game.Core.Loader
 		}
 
 		/// <summary>
-		/// Unbinds every listener and lets the bundle go; unloadAllLoadedObjects false keeps the
-		/// sprites already handed out. A load still running stops without firing and lets its
-		/// bundles go when they are in.
+		/// Unbinds every listener and lets the bundle go; the sprites already handed out stay
+		/// usable (callers pass unloadAllLoadedObjects false). A load still running stops without
+		/// firing and lets its bundles go when they are in.
 		/// </summary>
 		public void Destroy(bool unloadAllLoadedObjects)
 		{
@@ -72,17 +70,6 @@ namespace Game.Core.Loader
 			if (isLoading)
 			{
 				return;
-			}
-			if (unloadAllLoadedObjects)
-			{
-				for (int i = 0; i < heldBundles.Count; i++)
-				{
-					if (heldBundles[i].referenceCount == 1 && heldBundles[i].assetBundle != null)
-					{
-						heldBundles[i].assetBundle.Unload(true);
-						heldBundles[i].assetBundle = null;
-					}
-				}
 			}
 			AssetBundleData.Release(heldBundles);
 		}

@@ -91,17 +91,6 @@ namespace Game.Main.Controller
 		}
 
 		/// <summary>
-		/// Saves the place being played, if any (the application pauses or quits).
-		/// </summary>
-		public void SaveScene()
-		{
-			if (isPlaceOpen)
-			{
-				Scene.Instance.SaveMapArchive();
-			}
-		}
-
-		/// <summary>
 		/// The splash ends (its run is over or it was tapped): the title comes next. Only the
 		/// first call counts.
 		/// </summary>
