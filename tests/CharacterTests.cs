@@ -1,6 +1,4 @@
-using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Game.Component;
 using Game.Component.Character;
@@ -8,6 +6,7 @@ using Game.Main.Model;
 using Game.Main.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -18,22 +17,6 @@ namespace Game.Tests
 	public class CharacterTests
 	{
 		private const int GIRL = 100, BOY = 101, MOM = 102, KID = 103, SURFER = 105, DAD = 106;
-
-		private static void Place(int n)
-		{
-			Harness.Start();
-			if (n > 1)
-			{
-				Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MainView") != null);
-				Harness.Unlock();
-			}
-			Harness.EnterPlace(n);
-		}
-
-		private static BaseItem Item(int id)
-		{
-			return Scene.Instance.GetItemById(id);
-		}
 
 		private static CharacterItem Chr(int id)
 		{
@@ -53,11 +36,6 @@ namespace Game.Tests
 			return t.GetComponent<Collider2D>().bounds.center;
 		}
 
-		private static float CameraX
-		{
-			get { return Camera.main.transform.position.x; }
-		}
-
 		private static void Do(string command, Vector2 p)
 		{
 			Harness.Command(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, p.x, p.y));
@@ -69,13 +47,13 @@ namespace Game.Tests
 		/// </summary>
 		private static void View(float x)
 		{
-			for (int i = 0; i < 5 && Mathf.Abs(Mathf.Clamp(x, 5.12f, 15.36f) - CameraX) > 0.05f; i++)
+			for (int i = 0; i < 5 && Mathf.Abs(Mathf.Clamp(x, 5.12f, 15.36f) - CameraX()) > 0.05f; i++)
 			{
-				float d = Mathf.Clamp(Mathf.Clamp(x, 5.12f, 15.36f) - CameraX, -4.5f, 4.5f);
-				Do("down", new Vector2(CameraX, 3.75f));
-				Do("move", new Vector2(CameraX - d, 3.75f));
+				float d = Mathf.Clamp(Mathf.Clamp(x, 5.12f, 15.36f) - CameraX(), -4.5f, 4.5f);
+				Do("down", new Vector2(CameraX(), 3.75f));
+				Do("move", new Vector2(CameraX() - d, 3.75f));
 				Harness.Run(0.5f);
-				Do("up", new Vector2(CameraX - d, 3.75f));
+				Do("up", new Vector2(CameraX() - d, 3.75f));
 				Harness.Run(0.5f);
 			}
 		}
@@ -86,18 +64,18 @@ namespace Game.Tests
 		/// </summary>
 		private static void Hold(Vector2 from, Vector2 to, float hold = 0.4f)
 		{
-			if (Mathf.Abs(from.x - CameraX) > 3f)
+			if (Mathf.Abs(from.x - CameraX()) > 3f)
 			{
 				View(from.x);
 			}
 			Do("down", from);
 			float goal = Mathf.Clamp(to.x, 5.12f, 15.36f);
-			for (int i = 0; i < 300 && Mathf.Abs(to.x - CameraX) > 2.5f && Mathf.Abs(goal - CameraX) > 0.2f; i++)
+			for (int i = 0; i < 300 && Mathf.Abs(to.x - CameraX()) > 2.5f && Mathf.Abs(goal - CameraX()) > 0.2f; i++)
 			{
-				from = new Vector2(CameraX + Mathf.Sign(goal - CameraX) * 4.9f, to.y);
+				from = new Vector2(CameraX() + Mathf.Sign(goal - CameraX()) * 4.9f, to.y);
 				Do("move", from);
 			}
-			from.x = Mathf.Clamp(from.x, CameraX - 3f, CameraX + 3f);
+			from.x = Mathf.Clamp(from.x, CameraX() - 3f, CameraX() + 3f);
 			for (int i = 1; i <= 4; i++)
 			{
 				Do("move", Vector2.Lerp(from, to, i / 4f));
@@ -136,25 +114,6 @@ namespace Game.Tests
 		{
 			Vector2 grip = Mid(item.model);
 			Hold(grip, foot + grip - (Vector2)item.transform.position, hold);
-		}
-
-		/// <summary>
-		/// What the game prints while the action runs.
-		/// </summary>
-		private static string Heard(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter heard = new StringWriter();
-			Console.SetOut(heard);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(old);
-			}
-			return heard.ToString();
 		}
 
 		private static void Tap(Transform t)

@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
-using System.IO;
 using Game.Component;
 using Game.Core;
 using Game.Main.View;
 using Game.Manager;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -26,21 +26,9 @@ namespace Game.Tests
 				.Find(item => item.itemData.id == id && item.archiveData.layer != 9);
 		}
 
-		private static string At(float x, float y)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1}", x, y);
-		}
-
-		private static void Tap(float x, float y)
-		{
-			Harness.Command("down " + At(x, y));
-			Harness.Command("up " + At(x, y));
-			Harness.Run(0.1f);
-		}
-
 		/// <summary>
-		/// Presses at one world point, moves to another in steps, holds there and lets go. The
-		/// camera is put where both points are out of its edge bands, which would pan it.
+		/// Harness.Drag, waiting 1.5 s after; the camera is first put where both points are out of
+		/// its edge bands, which would pan it.
 		/// </summary>
 		private static void Drag(float x0, float y0, float x1, float y1, float hold = 0.4f)
 		{
@@ -49,55 +37,7 @@ namespace Game.Tests
 			{
 				Singleton<CameraManager>.Instance.SetPositionX((x0 + x1) / 2);
 			}
-			Harness.Command("down " + At(x0, y0));
-			for (int i = 1; i <= 4; i++)
-			{
-				Harness.Command("move " + At(x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4));
-			}
-			Harness.Run(hold);
-			Harness.Command("up " + At(x1, y1));
-			Harness.Run(1.5f);
-		}
-
-		/// <summary>
-		/// What the game prints (its sounds among it) while the action runs.
-		/// </summary>
-		private static string Heard(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter heard = new StringWriter();
-			Console.SetOut(heard);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(old);
-			}
-			return heard.ToString();
-		}
-
-		private static void Place(int n)
-		{
-			Harness.Start();
-			if (n > 1)
-			{
-				Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MainView") != null);
-				Harness.Unlock();
-			}
-			Harness.EnterPlace(n);
-		}
-
-		/// <summary>
-		/// Back to the town map (which saves the place) and into the place again.
-		/// </summary>
-		private static void Reenter(int n)
-		{
-			Harness.Command("tap Canvas/UILayer/GameView/BtnBack");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MapView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-			Harness.Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnScene" + "CDBFAE"[n - 1] + "/Image");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/GameView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
+			Harness.Drag(x0, y0, x1, y1, hold, 1.5f);
 		}
 
 		/// <summary>
@@ -222,7 +162,7 @@ namespace Game.Tests
 				Assert.Equal(0.8f, Item(427).model.localPosition.y, 3);
 				Assert.Equal(-2.4f, Item(428).model.localPosition.x, 3);
 				Assert.Equal(9f, Item(428).model.localPosition.y, 3);
-				Reenter(1);
+				Leave(1);
 				Assert.Equal(0.8f, Item(427).model.localPosition.y, 3);
 				Assert.Equal(-2.4f, Item(428).model.localPosition.x, 3);
 			});
@@ -307,7 +247,7 @@ namespace Game.Tests
 			StatueItem statue = (StatueItem)Item(418);
 			Assert.False(statue.model.Find("Platform").GetComponent<Collider2D>().enabled);
 			statue.OpenStatue();
-			Reenter(1);
+			Leave(1);
 			Assert.Equal(photo, SpriteOf(Item(409), null));
 			Assert.True(Item(418).model.Find("Platform").GetComponent<Collider2D>().enabled);
 			Assert.False(Item(418).model.GetComponent<Collider2D>().enabled);
@@ -367,7 +307,7 @@ namespace Game.Tests
 			Assert.Equal(y, blue.model.position.y, 3);
 			Assert.Equal(y + 0.2f, red.model.position.y, 3);
 			Drag(5.9f, 1.0f, 5.9f, 1.8f, 0.1f);
-			Reenter(1);
+			Leave(1);
 			Assert.Equal(new Color32(40, 80, 220, 255), BoardAt(5.6f, 1.3f));
 			Assert.Equal(new Color32(220, 40, 40, 255), BoardAt(5.9f, 1.6f));
 			Drag(6.5f, 1.6f, 6.7f, 1.6f, 0.1f);
@@ -397,7 +337,7 @@ namespace Game.Tests
 			Assert.Equal(-1.1f, door.model.localPosition.x, 3);
 			Drag(16.6f, -1f, 16.9f, -1f, 0.1f);
 			Assert.Equal(-0.8f, door.model.localPosition.x, 3);
-			Reenter(1);
+			Leave(1);
 			Assert.Equal(-0.8f, Item(405).model.localPosition.x, 3);
 		}
 

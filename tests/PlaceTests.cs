@@ -14,6 +14,7 @@ using Game.Manager;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -25,25 +26,6 @@ namespace Game.Tests
 		private const string STORE = UI + "PurchaseView";
 		private const string GATE = UI + "ValidationView";
 		private const string DRAWER_LOCK = "StorageBox/Floor/Anchor/LockMask";
-
-		/// <summary>From the town map into place n, until it is built.</summary>
-		private static void Enter(int n)
-		{
-			Harness.Command("tap " + MAP + "/ScrollView/Area/BtnScene" + "CDBFAE"[n - 1] + "/Image");
-			Harness.RunUntil(() => Harness.Find(GAME) != null && Harness.Find(UI + "LoadingView") == null);
-		}
-
-		/// <summary>GameView's back button, until the town map is shown.</summary>
-		private static void Back()
-		{
-			Harness.Command("tap " + GAME + "/BtnBack");
-			Harness.RunUntil(() => Harness.Find(MAP) != null && Harness.Find(UI + "LoadingView") == null);
-		}
-
-		private static float CameraX()
-		{
-			return Camera.main.transform.position.x;
-		}
 
 		/// <summary>The mouse pressed at from, dragged to to and let go, then the place settles.</summary>
 		private static void Drag(Vector3 from, Vector3 to)

@@ -1,11 +1,9 @@
-using System;
-using System.Globalization;
-using System.IO;
 using Game.Component;
 using Game.Core;
 using Game.Main.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -15,36 +13,12 @@ namespace Game.Tests
 	/// </summary>
 	public class PlayTests
 	{
-		private static BaseItem Item(int id)
-		{
-			return Scene.Instance.GetItemById(id);
-		}
-
 		private static void Do(params string[] lines)
 		{
 			foreach (string line in lines)
 			{
 				Harness.Command(line);
 			}
-		}
-
-		private static string At(float x, float y)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1}", x, y);
-		}
-
-		/// <summary>
-		/// Presses at one world point, moves to another in steps, holds there and lets go.
-		/// </summary>
-		private static void Drag(float x0, float y0, float x1, float y1, float hold = 0.4f)
-		{
-			Harness.Command("down " + At(x0, y0));
-			for (int i = 1; i <= 4; i++)
-			{
-				Harness.Command("move " + At(x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4));
-			}
-			Harness.Run(hold);
-			Harness.Command("up " + At(x1, y1));
 		}
 
 		/// <summary>
@@ -59,54 +33,12 @@ namespace Game.Tests
 			Harness.Run(0.5f);
 		}
 
-		/// <summary>
-		/// Leaves the place for the town map and enters place n.
-		/// </summary>
-		private static void Leave(int n)
-		{
-			Harness.Command("tap Canvas/UILayer/GameView/BtnBack");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MapView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-			Harness.Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnScene" + "CDBFAE"[n - 1] + "/Image");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/GameView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-		}
-
-		/// <summary>
-		/// What the game prints (its sounds among it) while the action runs.
-		/// </summary>
-		private static string Heard(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter heard = new StringWriter();
-			Console.SetOut(heard);
-			try
-			{
-				action();
-				Harness.Run(0.2f);
-			}
-			finally
-			{
-				Console.SetOut(old);
-			}
-			return heard.ToString();
-		}
-
-		private static void Place(int n, bool unlock = false)
-		{
-			Harness.Start();
-			if (unlock)
-			{
-				Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MainView") != null);
-				Harness.Unlock();
-			}
-			Harness.EnterPlace(n);
-		}
-
 		[Fact]
 		public void TapPlaysTheClickSoundAndOnlyAQuickTapReachesQuicklyTouch()
 		{
 			Place(1);
-			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.9", "up 9 -2.9")));
-			string quick = Heard(() => Do("down 14 -1.9", "up 14 -1.9"));
+			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.9", "up 9 -2.9"), 0.2f));
+			string quick = Heard(() => Do("down 14 -1.9", "up 14 -1.9"), 0.2f);
 			// Picked up and let go where it was, the teddy is put back on its table.
 			Assert.Equal(21, Item(3).parentItem.itemData.id);
 			string slow = Heard(() =>
@@ -114,7 +46,7 @@ namespace Game.Tests
 				Harness.Command("down 14 -1.9");
 				Harness.Run(0.5f);
 				Harness.Command("up 14 -1.9");
-			});
+			}, 0.2f);
 			Assert.Contains("play sound sound_paper", quick);
 			Assert.DoesNotContain("sound_paper", slow);
 		}

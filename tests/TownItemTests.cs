@@ -1,11 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using Game.Component;
 using Game.Main.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
@@ -16,74 +14,11 @@ namespace Game.Tests
 	public class TownItemTests
 	{
 		/// <summary>
-		/// Starts the game, unlocks it through the store and enters place n.
-		/// </summary>
-		private static void Place(int n)
-		{
-			Harness.Start();
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MainView") != null);
-			Harness.Unlock();
-			Harness.EnterPlace(n);
-			Harness.Run(0.5f);
-		}
-
-		private static BaseItem Item(int id)
-		{
-			return Scene.Instance.GetItemById(id);
-		}
-
-		private static string At(float x, float y)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1}", x, y);
-		}
-
-		private static void Tap(float x, float y)
-		{
-			Harness.Command("down " + At(x, y));
-			Harness.Command("up " + At(x, y));
-		}
-
-		/// <summary>
-		/// Presses at one world point, moves to another in steps, holds there, lets go and waits.
-		/// </summary>
-		private static void Drag(float x0, float y0, float x1, float y1, float hold = 0.3f)
-		{
-			Harness.Command("down " + At(x0, y0));
-			for (int i = 1; i <= 4; i++)
-			{
-				Harness.Command("move " + At(x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4));
-			}
-			Harness.Run(hold);
-			Harness.Command("up " + At(x1, y1));
-			Harness.Run(1.5f);
-		}
-
-		/// <summary>
 		/// Drags the empty sky to the left: the camera goes to the right end (x 10.24 to 20.48 in view).
 		/// </summary>
 		private static void LookRight()
 		{
-			Drag(9f, 1f, 1f, 1f);
-		}
-
-		/// <summary>
-		/// What the game prints (its sounds and any exception) while the action runs.
-		/// </summary>
-		private static string Heard(Action action)
-		{
-			TextWriter old = Console.Out;
-			StringWriter heard = new StringWriter();
-			Console.SetOut(heard);
-			try
-			{
-				action();
-				Harness.Run(0.2f);
-			}
-			finally
-			{
-				Console.SetOut(old);
-			}
-			return heard.ToString();
+			Drag(9f, 1f, 1f, 1f, 0.3f, 1.5f);
 		}
 
 		private static Color32 ColorOf(BaseItem item, string path)
@@ -94,7 +29,7 @@ namespace Game.Tests
 		[Fact]
 		public void DraggedCarRunsItsEngineAndTurnsItsWheels()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			Transform wheel = Item(700).transform.Find("Model/Front/Body/LeftTyre");
 			float angle = 0;
 			string heard = Heard(() =>
@@ -104,7 +39,7 @@ namespace Game.Tests
 				Harness.Command("move 3 -1.6");
 				angle = wheel.eulerAngles.z;
 				Harness.Command("up 3 -1.6");
-			});
+			}, 0.2f);
 			Assert.Contains("play looped audio sound_car_1", heard);
 			Assert.Contains("stop audio sound_car_1", heard);
 			Assert.NotEqual(0f, angle);
@@ -113,7 +48,7 @@ namespace Game.Tests
 		[Fact]
 		public void SprayBlendsTheCarPartItIsHeldOverToItsColourInThreeSeconds()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
 			BaseItem car = Item(701);
 			// The spray's nozzle box (up and to its left) over the roof (Color2) only.
@@ -133,7 +68,7 @@ namespace Game.Tests
 		[Fact]
 		public void SprayOverTheThirdPartBlendsTheSecondPartFromItsOwnColour()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
 			BaseItem car = Item(701);
 			// Only the spoiler (Color3) under the nozzle box: it paints the roof (Color2).
@@ -149,8 +84,8 @@ namespace Game.Tests
 		[Fact]
 		public void TyreDroppedOnAWheelReplacesItAndTheOldTyrePopsOut()
 		{
-			Place(4);
-			Drag(9.85f, -2.1f, 0.4f, -2.0f);
+			Place(4, true, 0.5f);
+			Drag(9.85f, -2.1f, 0.4f, -2.0f, 0.3f, 1.5f);
 			BaseItem car = Item(700);
 			Assert.Equal("tyre_2", car.transform.Find("Model/Front/Body/LeftTyre").GetComponent<SpriteRenderer>().sprite.name);
 			Assert.Null(Item(703));
@@ -160,7 +95,7 @@ namespace Game.Tests
 		[Fact]
 		public void CarMopWobblesOnlyWhileDragged()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
 			Transform tool = Item(708).transform.Find("Model/Tool");
 			Harness.Command("down 15.6 -1");
@@ -179,14 +114,14 @@ namespace Game.Tests
 		[Fact]
 		public void LiftTapsCycleThroughThreeHeightsWithTheCarOnIt()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
 			Transform car = Item(701).transform;
 			float y0 = car.position.y;
 			float[] heights = new float[3];
 			for (int i = 0; i < 3; i++)
 			{
-				Tap(16.2f, -2.2f);
+				Tap(16.2f, -2.2f, 0);
 				Harness.Run(1f);
 				heights[i] = car.position.y - y0;
 			}
@@ -198,17 +133,17 @@ namespace Game.Tests
 		[Fact]
 		public void KiddieRideBouncesTwiceWhenTappedEmptyAndRocksWhileRidden()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
 			Transform seat = Item(709).transform.Find("Model/SitPoint");
 			float rest = seat.localPosition.y;
-			string heard = Heard(() => Tap(11.5f, -1.5f));
+			string heard = Heard(() => Tap(11.5f, -1.5f, 0), 0.2f);
 			Assert.Contains("play looped audio sound_kiddie_ride", heard);
 			Assert.True(seat.localPosition.y > rest);
-			heard = Heard(() => Harness.Run(1.2f));
+			heard = Heard(() => Harness.Run(1.2f), 0.2f);
 			Assert.Contains("stop audio sound_kiddie_ride", heard);
 			Assert.Equal(rest, seat.localPosition.y, 3);
-			Drag(5f, -1.4f, 11.5f, 0f);
+			Drag(5f, -1.4f, 11.5f, 0f, 0.3f, 1.5f);
 			Assert.Same(Item(709), Item(104).parentItem);
 			float low = float.MaxValue, high = float.MinValue;
 			for (int i = 0; i < 60; i++)
@@ -223,15 +158,15 @@ namespace Game.Tests
 		[Fact]
 		public void AtmPaysUpToItsLimitThenShowsEmpty()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			string heard = Heard(() =>
 			{
 				for (int i = 0; i < 4; i++)
 				{
-					Tap(0.8f, -1.5f);
+					Tap(0.8f, -1.5f, 0);
 					Harness.Run(1f);
 				}
-			});
+			}, 0.2f);
 			BaseItem atm = Item(740);
 			Assert.Equal(3, atm.archiveData.createIndexs.Count);
 			Assert.Equal("atm_empty", atm.transform.Find("Model").GetComponent<SpriteRenderer>().sprite.name);
@@ -241,19 +176,19 @@ namespace Game.Tests
 		[Fact]
 		public void GashaponMachineDropsACapsuleThatATapTurnsIntoItsToy()
 		{
-			Place(6);
-			Tap(2.3f, -2f);
+			Place(6, true, 0.5f);
+			Tap(2.3f, -2f, 0);
 			Harness.Run(1.5f);
 			BaseItem capsule = Scene.Instance.GetItemsByScriptType(34).Find(c => c.parentItem == null);
 			int toy = capsule.itemData.createIds[0];
 			Vector3 at = capsule.transform.position;
 			string heard = Heard(() =>
 			{
-				Tap(at.x, at.y + 0.15f);
+				Tap(at.x, at.y + 0.15f, 0);
 				Harness.Run(1f);
 				// Another drop sorts the place again: the capsule left nothing behind in it.
-				Drag(at.x, at.y + 0.2f, 4.5f, -1f);
-			});
+				Drag(at.x, at.y + 0.2f, 4.5f, -1f, 0.3f, 1.5f);
+			}, 0.2f);
 			Assert.NotNull(Item(toy));
 			Assert.Equal(2, Scene.Instance.GetItemsByScriptType(34).Count);
 			Assert.DoesNotContain("Exception", heard);
@@ -262,10 +197,10 @@ namespace Game.Tests
 		[Fact]
 		public void VendingButtonGivesColasAtTheMachinesPointAndHidesAtItsLimit()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			for (int i = 0; i < 3; i++)
 			{
-				Tap(3.6f, -0.7f);
+				Tap(3.6f, -0.7f, 0);
 				Harness.Run(1f);
 			}
 			List<BaseItem> colas = Scene.Instance.GetItemsByScriptType(0).FindAll(c => c.itemData.id == 757);
@@ -277,14 +212,14 @@ namespace Game.Tests
 		[Fact]
 		public void CatHouseDoorSlidesOpenAndTheKittenCanBeTakenOnlyThen()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			Collider2D kitten = Item(762).transform.Find("Model").GetComponent<Collider2D>();
 			Assert.False(kitten.enabled);
-			Tap(8.5f, -1.6f);
+			Tap(8.5f, -1.6f, 0);
 			Harness.Run(1.2f);
 			Assert.Equal(1.42f, Item(760).transform.Find("Model").localPosition.x, 3);
 			Assert.True(kitten.enabled);
-			Tap(9.5f, -1.6f);
+			Tap(9.5f, -1.6f, 0);
 			Harness.Run(1.2f);
 			Assert.Equal(0f, Item(760).transform.Find("Model").localPosition.x, 3);
 			Assert.False(kitten.enabled);
@@ -293,19 +228,19 @@ namespace Game.Tests
 		[Fact]
 		public void PackerBoxesWhatIsPutOnItAndATapBurstsTheBox()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			LookRight();
 			BaseItem card = Item(771);
-			Drag(13.5f, -1.7f, 15.45f, -0.8f);
+			Drag(13.5f, -1.7f, 15.45f, -0.8f, 0.3f, 1.5f);
 			BaseItem box = Scene.Instance.GetItemsByScriptType(32)[0];
 			Assert.Same(box, card.parentItem);
 			Assert.False(card.gameObject.activeSelf);
 			Vector3 at = box.transform.position;
 			string heard = Heard(() =>
 			{
-				Tap(at.x, at.y + 0.3f);
+				Tap(at.x, at.y + 0.3f, 0);
 				Harness.Run(2f);
-			});
+			}, 0.2f);
 			Assert.Null(Scene.Instance.GetItem(box.archiveData.index));
 			Assert.Contains("play sound sound_explode", heard);
 			Assert.DoesNotContain("Exception", heard);
@@ -314,18 +249,18 @@ namespace Game.Tests
 		[Fact]
 		public void IdReaderTakesOnlyItsOwnCard()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			LookRight();
-			Drag(14.37f, -1.6f, 11.85f, -0.6f);
+			Drag(14.37f, -1.6f, 11.85f, -0.6f, 0.3f, 1.5f);
 			Assert.Null(Item(790).parentItem);
-			Drag(13.5f, -1.7f, 11.85f, -0.6f);
+			Drag(13.5f, -1.7f, 11.85f, -0.6f, 0.3f, 1.5f);
 			Assert.Same(Item(770), Item(771).parentItem);
 		}
 
 		[Fact]
 		public void WaterFloatsTheBuoyAndTheSurfboardTakesOneLevelRider()
 		{
-			Place(5);
+			Place(5, true, 0.5f);
 			LookRight();
 			BaseItem buoy = Item(722);
 			BaseItem board = Item(721);
@@ -338,16 +273,16 @@ namespace Game.Tests
 				high = Mathf.Max(high, buoy.transform.position.y);
 			}
 			Assert.True(high - low > 0.01f);
-			Drag(17.4f, -1.7f, 13.2f, -1f);
+			Drag(17.4f, -1.7f, 13.2f, -1f, 0.3f, 1.5f);
 			Assert.Same(board, buoy.parentItem);
-			Drag(11.05f, -1.3f, 13.2f, -1f);
+			Drag(11.05f, -1.3f, 13.2f, -1f, 0.3f, 1.5f);
 			Assert.Single(board.childItems);
 		}
 
 		[Fact]
 		public void OilBottleShowsItsSprayOnlyWhileHeld()
 		{
-			Place(5);
+			Place(5, true, 0.5f);
 			Transform spray = Item(723).transform.Find("Model/DragEfc");
 			Harness.Command("down 3.5 -1.1");
 			Harness.Command("move 4 -0.5");
@@ -359,7 +294,7 @@ namespace Game.Tests
 		[Fact]
 		public void SunFollowsTheCameraAndATapTurnsDayToNightAndBack()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			SunItem sun = (SunItem)Item(712);
 			Light light = Harness.Find("Light").GetComponent<Light>();
 			float day = light.intensity;
@@ -368,12 +303,12 @@ namespace Game.Tests
 			Assert.True(sun.transform.localPosition.x > left);
 			GameObject stars = Item(713).transform.Find("Model").gameObject;
 			Vector3 at = sun.transform.position;
-			Tap(at.x, at.y);
+			Tap(at.x, at.y, 0);
 			Harness.Run(4.5f);
 			Assert.Equal(SunItem.State.Moon, sun.state);
 			Assert.True(light.intensity < day);
 			Assert.True(stars.activeSelf);
-			Tap(at.x, at.y);
+			Tap(at.x, at.y, 0);
 			Harness.Run(4.5f);
 			Assert.Equal(SunItem.State.Sun, sun.state);
 			Assert.Equal(day, light.intensity, 3);
@@ -387,7 +322,7 @@ namespace Game.Tests
 		[Fact]
 		public void EachNightShowsTheStarsItPlacesAndHidesTheRestOfThePool()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			SunItem sun = (SunItem)Item(712);
 			Transform stars = Item(713).transform.Find("Model");
 			Transform star1 = stars.Find("Star1"), star2 = stars.Find("Star2");
@@ -432,7 +367,7 @@ namespace Game.Tests
 		[Fact]
 		public void ScannerMovesTheDisplaysPictureWhichLightsWhileTheVibratorIsUsed()
 		{
-			Place(3);
+			Place(3, true, 0.5f);
 			Transform scanner = Item(173).transform.Find("Model");
 			Transform screen = Item(174).transform.Find("Model/Displayer");
 			Vector3 screen0 = screen.localPosition;
@@ -446,7 +381,7 @@ namespace Game.Tests
 			Assert.Equal(screen0.y + 0.364f, screen.localPosition.y, 3);
 			Assert.Equal(Color.black, screen.GetComponent<SpriteRenderer>().color);
 			LookRight();
-			Drag(3.1f, -1.4f, 14f, 0f);
+			Drag(3.1f, -1.4f, 14f, 0f, 0.3f, 1.5f);
 			Assert.Same(Item(172), Item(102).parentItem);
 			Assert.True(screen.GetComponent<SpriteRenderer>().color.r >= 1f);
 			Harness.Command("tap Canvas/UILayer/GameView/BtnBack");
@@ -460,17 +395,17 @@ namespace Game.Tests
 		[Fact]
 		public void CarWashBrushSoundsAndTheDryerBlowsFromOpenUntilClosed()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
-			Assert.Contains("play sound sound_car_brush_", Heard(() => Tap(13.4f, -1.5f)));
-			Drag(12f, 1f, 20f, 1f);
-			string open = Heard(() => Tap(8f, -1.5f));
+			Assert.Contains("play sound sound_car_brush_", Heard(() => Tap(13.4f, -1.5f, 0), 0.2f));
+			Drag(12f, 1f, 20f, 1f, 0.3f, 1.5f);
+			string open = Heard(() => Tap(8f, -1.5f, 0), 0.2f);
 			Transform model = Item(711).transform.Find("Model");
 			Assert.Contains("play sound sound_dryer_open", open);
 			Assert.Contains("play looped audio sound_car_dryer", open);
 			Assert.True(model.Find("Open").gameObject.activeSelf);
 			Harness.Run(0.5f);
-			string close = Heard(() => Tap(8f, -1.5f));
+			string close = Heard(() => Tap(8f, -1.5f, 0), 0.2f);
 			Assert.Contains("play sound sound_dryer_close", close);
 			Assert.Contains("stop audio sound_car_dryer", close);
 			Assert.True(model.Find("Close").gameObject.activeSelf);
@@ -479,16 +414,16 @@ namespace Game.Tests
 		[Fact]
 		public void SlotMachineSpinsThenPaysACoinOrLoses()
 		{
-			Place(6);
+			Place(6, true, 0.5f);
 			LookRight();
 			BaseItem slot = Item(775);
 			string heard = Heard(() =>
 			{
-				Tap(18.65f, -1.5f);
+				Tap(18.65f, -1.5f, 0);
 				Harness.Run(0.5f);
-				Tap(18.65f, -1.5f);
+				Tap(18.65f, -1.5f, 0);
 				Harness.Run(1.5f);
-			});
+			}, 0.2f);
 			Assert.Equal(1, heard.Split("play sound sound_slot_machine_1").Length - 1);
 			Assert.Contains("play looped audio sound_slot_machine_2", heard);
 			bool won = heard.Contains("sound_slot_machine_success");
@@ -503,9 +438,9 @@ namespace Game.Tests
 		[Fact]
 		public void ElevatorCarriesWhoStandsInItToTheNextPlacesElevator()
 		{
-			Place(4);
+			Place(4, true, 0.5f);
 			LookRight();
-			Drag(5f, -1.4f, 19.85f, 0f);
+			Drag(5f, -1.4f, 19.85f, 0f, 0.3f, 1.5f);
 			BaseItem rider = Item(104);
 			Assert.Same(Item(780), rider.parentItem);
 			Vector3 spot = rider.transform.localPosition;
