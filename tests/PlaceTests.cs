@@ -30,13 +30,13 @@ namespace Game.Tests
 		/// <summary>The mouse pressed at from, dragged to to and let go, then the place settles.</summary>
 		private static void Drag(Vector3 from, Vector3 to)
 		{
-			Harness.Command("down " + from.x + " " + from.y);
+			Harness.Command("down " + Harness.At(from.x, from.y));
 			for (int i = 1; i <= 5; i++)
 			{
 				Vector3 at = Vector3.Lerp(from, to, i / 5f);
-				Harness.Command("move " + at.x + " " + at.y);
+				Harness.Command("move " + Harness.At(at.x, at.y));
 			}
-			Harness.Command("up " + to.x + " " + to.y);
+			Harness.Command("up " + Harness.At(to.x, to.y));
 			Harness.Run(2f);
 		}
 
