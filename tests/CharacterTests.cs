@@ -308,6 +308,20 @@ namespace Game.Tests
 			Do("up", Mid(character.model));
 		}
 
+		[Fact]
+		public void ABedTakesOneCharacterLyingInItsCentre()
+		{
+			Place(3);
+			BaseItem bed = Item(169);
+			Vector2 top = new Vector2(bed.model.position.x, bed.model.position.y + 0.1f);
+			Walk(Chr(MOM), top);
+			Walk(Chr(KID), top);
+			Harness.Run(1f);
+
+			Assert.Same(bed, Chr(MOM).parentItem);
+			Assert.NotSame(bed, Chr(KID).parentItem);
+		}
+
 		// 5. Eat
 
 		[Fact]

@@ -261,6 +261,37 @@ namespace Game.Tests
 			Assert.True(Harness.Find(DRAWER_LOCK).activeSelf);
 		}
 
+		/// <summary>
+		/// The store speaks the player's language, and its dimming mask stays while the parental
+		/// gate over it closes, until the store itself closes.
+		/// </summary>
+		[Fact]
+		public void StoreInItalianKeepsItsMaskUntilItCloses()
+		{
+			CultureInfo before = CultureInfo.CurrentUICulture;
+			CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
+			try
+			{
+				Harness.Start();
+				Harness.EnterPlace(2);
+			}
+			finally
+			{
+				CultureInfo.CurrentUICulture = before;
+			}
+			Harness.Command("tap " + GAME + "/LockMask/BtnUnlock");
+			Harness.RunUntil(() => Harness.Find(STORE + "/Block1/BtnPurchase") != null, 2f);
+			Assert.Equal("Sblocca tutto", Harness.Find(STORE + "/Block1/TxtTitle").GetComponent<Text>().text);
+			Harness.Command("tap " + STORE + "/Block1/BtnPurchase");
+			Harness.RunUntil(() => Harness.Find(GATE + "/BtnClose") != null, 2f);
+			Harness.Command("tap " + GATE + "/BtnClose");
+			Harness.Run(0.5f);
+			Assert.Null(Harness.Find(GATE));
+			Assert.True(Harness.Find(GAME + "/Mask").activeSelf);
+			Harness.Command("tap " + STORE + "/BtnClose");
+			Assert.False(Harness.Find(GAME + "/Mask").activeSelf);
+		}
+
 		[Fact]
 		public void PaidStoreUnlocksTheOpenPlaceAndItsDrawer()
 		{
@@ -330,8 +361,7 @@ namespace Game.Tests
 			CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
 			try
 			{
-				Harness.Start();
-				Harness.EnterPlace(5);
+				Harness.Place(5);
 				float x = CameraX();
 				Drag(new Vector3(x + 1f, 3.7f), new Vector3(x, 3.7f));
 				float cameraX = CameraX();
@@ -341,6 +371,11 @@ namespace Game.Tests
 				{
 					saved.Add(new KeyValuePair<int, Vector3>(item.itemData.id, item.transform.position));
 				}
+				// The surfer is saved again while place 3 is played, and the scanner's display there.
+				Back();
+				Enter(3);
+				Harness.Drag(8.2f, 0.85f, 8.7f, 0.85f, 0f);
+				Vector3 display = Item(174).transform.Find("Model/Displayer").localPosition;
 				Back();
 				Enter(5);
 				Assert.Equal(cameraX, CameraX(), 3);
@@ -353,6 +388,9 @@ namespace Game.Tests
 					Assert.True(same != null, "item " + item.Key + " at " + item.Value + " moved");
 					back.Remove(same);
 				}
+				Back();
+				Enter(3);
+				Assert.Equal(display, Item(174).transform.Find("Model/Displayer").localPosition);
 			}
 			finally
 			{

@@ -890,7 +890,8 @@ namespace Game.Component
                 for (int i = 0; i < childItems.Count; i++)
                 {
                     if (childItems[i].attachType == AttachType.LieLeft ||
-                        childItems[i].attachType == AttachType.LieRight)
+                        childItems[i].attachType == AttachType.LieRight ||
+                        childItems[i].attachType == AttachType.LieCenter)
                     {
                         return false;
                     }

@@ -1209,8 +1209,8 @@ namespace Game.Component
                 }
                 else
                 {
-                    obj["59"] = archiveData.mapX.ToString("F5");
-                    obj["60"] = archiveData.mapY.ToString("F5");
+                    obj["59"] = archiveData.mapX.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj["60"] = archiveData.mapY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }

@@ -54,6 +54,10 @@ namespace Game.Const
             {
                 InitIndonesian();
             }
+            else if (Application.systemLanguage == SystemLanguage.Italian)
+            {
+                InitItalian();
+            }
             else if (Application.systemLanguage == SystemLanguage.Japanese)
             {
                 InitJapanese();

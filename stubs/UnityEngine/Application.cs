@@ -17,6 +17,7 @@ namespace UnityEngine
 		French,
 		German,
 		Indonesian,
+		Italian,
 		Japanese,
 		Korean,
 		Portuguese,
@@ -80,6 +81,8 @@ namespace UnityEngine
 						return SystemLanguage.German;
 					case "id":
 						return SystemLanguage.Indonesian;
+					case "it":
+						return SystemLanguage.Italian;
 					case "ja":
 						return SystemLanguage.Japanese;
 					case "ko":

@@ -277,7 +277,8 @@ namespace Game.Main.Controller
 				validationView.Destroy();
 				validationView = null;
 			}
-			SetMaskActive(isMask);
+			// The store beneath keeps its mask until it closes.
+			SetMaskActive(isMask || purchaseView != null);
 		}
 
 		private void SetMaskActive(bool val)
