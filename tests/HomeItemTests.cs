@@ -529,6 +529,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PopperShakesOnATapThenPopsOnePopcornBesideItIgnoringTapsWhileShaking()
+		{
+			Place(2);
+			BaseItem popper = Item(514);
+			Tap(17.2f, -1f);
+			Harness.Run(0.5f);
+			Tap(17.2f, -1f);
+			Harness.Run(0.5f);
+			BaseItem popcorn = Assert.Single(popper.childItems, item => item.itemData.id == 516);
+			Assert.InRange(popcorn.transform.position.x, 16.8f, 17.6f);
+			Assert.Equal(17.2f, popper.transform.position.x, 3);
+			Harness.Run(1f);
+			Assert.Single(popper.childItems, item => item.itemData.id == 516);
+		}
+
+		[Fact]
 		public void CharcoalOnTheGrillBurnsWithSmoke()
 		{
 			Place(2);

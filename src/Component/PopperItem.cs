@@ -10,7 +10,7 @@ using Game.Manager;
 namespace Game.Component
 {
 	/// <summary>
-	/// Popcorn popper; the shake animation fields are not driven because LateUpdate is emptied out.
+	/// Popcorn popper: a quick touch shakes it for one second, then one popcorn pops out over it.
 	/// </summary>
 	public class PopperItem : BaseItem
 	{
@@ -35,6 +35,32 @@ namespace Game.Component
 
 		protected override void LateUpdate()
 		{
+			if (anim == Anim.Shake)
+			{
+				animTime += Time.deltaTime;
+				if (animTime >= 1.0f)
+				{
+					anim = Anim.Static;
+					SetPosition(originalPos.x, originalPos.y);
+					CreatePopcorn();
+				}
+				else
+				{
+					SetPosition(originalPos.x + UnityEngine.Random.Range(-0.04f, 0.04f), originalPos.y + UnityEngine.Random.Range(-0.04f, 0.04f));
+				}
+			}
+		}
+
+		public override void QuicklyTouch(TouchEventData touchEventData)
+		{
+			base.QuicklyTouch(touchEventData);
+			if (anim != Anim.Static)
+			{
+				return;
+			}
+			anim = Anim.Shake;
+			animTime = 0.0f;
+			originalPos = transform.position;
 		}
 			
 		private void CreatePopcorn()
