@@ -373,12 +373,13 @@ namespace Game.Tests
 			Vector3 screen0 = screen.localPosition;
 			Harness.Command("down 8.2 0.85");
 			Harness.Command("move 8.7 0.85");
-			Harness.Command("move 9.2 0.45");
-			Harness.Command("up 9.2 0.45");
-			Assert.Equal(1f, scanner.localPosition.x, 3);
-			Assert.Equal(-0.4f, scanner.localPosition.y, 3);
-			Assert.Equal(screen0.x - 0.3f, screen.localPosition.x, 3);
-			Assert.Equal(screen0.y + 0.364f, screen.localPosition.y, 3);
+			Harness.Command("move 13 -3.95");
+			Harness.Command("up 13 -3.95");
+			// Held at its reach: the picture (0.9 x 0.6) at the edge of its screen (1.0 x 0.8).
+			Assert.Equal(0.05f / 0.3f, scanner.localPosition.x, 3);
+			Assert.Equal(-0.1f / 0.91f, scanner.localPosition.y, 3);
+			Assert.Equal(screen0.x - 0.05f, screen.localPosition.x, 3);
+			Assert.Equal(screen0.y + 0.1f, screen.localPosition.y, 3);
 			Assert.Equal(Color.black, screen.GetComponent<SpriteRenderer>().color);
 			LookRight();
 			Drag(3.1f, -1.4f, 14f, 0f, 0.3f, 1.5f);
@@ -388,8 +389,8 @@ namespace Game.Tests
 			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MapView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
 			Harness.Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnSceneB/Image");
 			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/GameView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-			Assert.Equal(-0.4f, Item(173).transform.Find("Model").localPosition.y, 3);
-			Assert.Equal(screen0.x - 0.3f, Item(174).transform.Find("Model/Displayer").localPosition.x, 3);
+			Assert.Equal(-0.1f / 0.91f, Item(173).transform.Find("Model").localPosition.y, 3);
+			Assert.Equal(screen0.x - 0.05f, Item(174).transform.Find("Model/Displayer").localPosition.x, 3);
 		}
 
 		[Fact]

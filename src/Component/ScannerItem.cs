@@ -34,12 +34,13 @@ namespace Game.Component
 
 		/// <summary>
 		/// Moves the model by the finger's move since the last event, and the displayer's screen
-		/// with it.
+		/// with it; each axis is clamped, as the hose's, to the offsets at which the displayer's
+		/// picture (90 x 60 px, moved by -0.3 x and -0.91 y) stays on its screen (100 x 80 px).
 		/// </summary>
 		public override void TouchMove(TouchEventData touchEventData)
 		{
 			Vector2 move = touchEventData.curPos - lastTouchPoint;
-			model.localPosition = new Vector3(model.localPosition.x + move.x, model.localPosition.y + move.y, model.localPosition.z);
+			model.localPosition = new Vector3(Mathf.Clamp(model.localPosition.x + move.x, originalPos.x - 0.05f / 0.3f, originalPos.x + 0.05f / 0.3f), Mathf.Clamp(model.localPosition.y + move.y, originalPos.y - 0.1f / 0.91f, originalPos.y + 0.1f / 0.91f), model.localPosition.z);
 			lastTouchPoint = touchEventData.curPos;
 
 			ScannerDisplayerItem displayer = Scene.Instance.GetItemByScriptType(72) as ScannerDisplayerItem;
