@@ -349,7 +349,7 @@ namespace Game.Tests
 			Assert.Equal("efc_fire_1", efc.GetChild(0).name);
 			Assert.True(efc.GetChild(0).GetComponent<ParticleSystem>().main.loop);
 			BaseItem speaker = Item(417);
-			Drag(10.68f, -1.95f, 9.5f, -1.95f);
+			Drag(10.68f, -1.65f, 9.5f, -1.65f);
 			Assert.Equal(9.5f, speaker.transform.position.x, 1);
 			Assert.Contains("sound_take_photo", Heard(() => Tap(10.5f, -0.2f)));
 			string water = Heard(() =>

@@ -137,6 +137,13 @@ namespace Game.Tests
 					}
 				}
 			}
+			// Loose items off the platforms stand on the ground, as the characters do.
+			float ground = Harness.Find("Map/Ground").GetComponentsInChildren<Collider2D>()[0].bounds.max.y;
+			foreach (Transform child in Harness.Find("Map/SceneLayer/Item").transform)
+			{
+				BaseItem item = child.GetComponent<BaseItem>();
+				Assert.False(item.itemData.canDrag && child.position.y < ground - 0.01f, "item " + item.itemData.id + " of map " + n + " is under the ground");
+			}
 			// The drawer holds the characters its prefab names.
 			List<int> waiting = new List<int>();
 			CollectIds(Child(Child(Child(Child(Bundle("prefabs/map/storagebox"), "Floor"), "Anchor"), "Box"), "Item"), waiting);

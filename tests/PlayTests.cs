@@ -37,7 +37,7 @@ namespace Game.Tests
 		public void TapPlaysTheClickSoundAndOnlyAQuickTapReachesQuicklyTouch()
 		{
 			Place(1);
-			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.9", "up 9 -2.9"), 0.2f));
+			Assert.Contains("play sound sound_cabinet_open", Heard(() => Do("down 9 -2.2", "up 9 -2.2"), 0.2f));
 			string quick = Heard(() => Do("down 14 -1.9", "up 14 -1.9"), 0.2f);
 			// Picked up and let go where it was, the teddy is put back on its table.
 			Assert.Equal(21, Item(3).parentItem.itemData.id);
@@ -96,7 +96,7 @@ namespace Game.Tests
 				// The camera shows the right end first, so the finger stays over the place.
 				Pan(12);
 			}
-			Drag(10.65f, -2.8f, dropX, 3.3f);
+			Drag(10.65f, -2.2f, dropX, 3.3f);
 			Harness.Run(2f);
 			Transform ball = Item(1).transform;
 			Assert.Equal(expectedX, ball.position.x, 2);
@@ -129,7 +129,7 @@ namespace Game.Tests
 		{
 			Place(1);
 			Transform camera = Camera.main.transform;
-			Do("down 7 -2.9", "move 9.5 -2.5");
+			Do("down 7 -2.3", "move 9.5 -2.5");
 			Harness.Run(1f);
 			Assert.InRange(camera.position.x, 9f, 12f);
 			Do("up " + At(9.5f + camera.position.x - 5.12f, -2.5f));
@@ -147,7 +147,7 @@ namespace Game.Tests
 		public void DroppingAnItemOnItsPairMakesTheResultWithItsEffect()
 		{
 			Place(1);
-			Drag(7, -2.9f, 7.7f, -2.7f);
+			Drag(7, -2.3f, 7.7f, -2.1f);
 			Assert.Null(Item(4));
 			Assert.Null(Item(5));
 			BaseItem tower = Item(6);
@@ -162,7 +162,7 @@ namespace Game.Tests
 			Place(1);
 			BaseItem block = Item(4);
 			Transform can = Item(406).transform;
-			Drag(7, -2.9f, 5.2f, -1.85f);
+			Drag(7, -2.3f, 5.2f, -1.8f);
 			Assert.Same(Item(406), block.parentItem);
 			float least = 1f, widest = 1f;
 			for (int i = 0; i < 20; i++)
@@ -291,7 +291,7 @@ namespace Game.Tests
 		{
 			Place(1);
 			Drag(0.5f, -0.3f, 7.3f, 2f);
-			Drag(7, -2.9f, 1.6f, -1f);
+			Drag(7, -2.3f, 1.6f, -1f);
 			Pan(12);
 			Do("down 18.7 -0.2", "up 18.7 -0.2");
 			BaseItem holder = Item(401), tissue = holder.childItems[0];
@@ -334,7 +334,7 @@ namespace Game.Tests
 			Place(1);
 			Pan(6);
 			BaseItem table = Item(21);
-			Drag(10.65f, -2.8f, 14.5f, -1.2f);
+			Drag(10.65f, -2.2f, 14.5f, -1.2f);
 			Harness.Run(1.5f);
 			Assert.Equal(2, table.childItems.Count);
 			GlobalEventSystem.Fire(new BaseEvent("game.remove_item", table.archiveData.index));
