@@ -580,6 +580,7 @@ namespace Game.Tests
 			DragTo(hat, Mid(holder.model.Find("Head")));
 			Assert.Same(holder, hat.parentItem);
 			Assert.Equal(BaseItem.AttachType.PutHead, hat.attachType);
+			Assert.Same(holder.model.Find("Head"), hat.transform.parent);
 		}
 
 		[Fact]

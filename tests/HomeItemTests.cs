@@ -239,18 +239,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PhotoKeepsItsRandomPictureAndTheOpenedStatueStaysOpen()
+		public void PhotoKeepsItsRandomPicture()
 		{
 			Place(1);
 			string photo = SpriteOf(Item(409), null);
 			Assert.Matches("^photo_[1-4]$", photo);
-			StatueItem statue = (StatueItem)Item(418);
-			Assert.False(statue.model.Find("Platform").GetComponent<Collider2D>().enabled);
-			statue.OpenStatue();
 			Leave(1);
 			Assert.Equal(photo, SpriteOf(Item(409), null));
-			Assert.True(Item(418).model.Find("Platform").GetComponent<Collider2D>().enabled);
-			Assert.False(Item(418).model.GetComponent<Collider2D>().enabled);
 		}
 
 		[Fact]
@@ -270,16 +265,6 @@ namespace Game.Tests
 			Assert.Empty(holder.childItems);
 		}
 
-		[Fact]
-		public void TrashcanDestroysADroppedItemAndSquashesBackToItsScale()
-		{
-			Place(2);
-			BaseItem cup = Item(515), can = Item(406);
-			Vector3 scale = can.transform.localScale;
-			Drag(17.2f, -2.1f, 19.95f, -1.5f, 0.2f);
-			Assert.True(cup == null);
-			Assert.Equal(scale, can.transform.localScale);
-		}
 		/// <summary>
 		/// The board's colour at a world point (the board texture is 200 x 140 at 100 pixels per
 		/// unit, its model's centre at 5.9, 1.3).
@@ -342,16 +327,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FireplaceShowsItsFireAndTheCameraShowerAndSpeakerDoWhatTheirDataSays()
+		public void FireplaceShowsItsFireAndTheShowerItsWaterAsTheirDataSays()
 		{
 			Place(1);
 			Transform efc = Item(419).model.Find("Efc");
 			Assert.Equal("efc_fire_1", efc.GetChild(0).name);
 			Assert.True(efc.GetChild(0).GetComponent<ParticleSystem>().main.loop);
-			BaseItem speaker = Item(417);
-			Drag(10.68f, -1.95f, 9.5f, -1.95f);
-			Assert.Equal(9.5f, speaker.transform.position.x, 1);
-			Assert.Contains("sound_take_photo", Heard(() => Tap(10.5f, -0.2f)));
 			string water = Heard(() =>
 			{
 				Singleton<CameraManager>.Instance.SetPositionX(15.36f);

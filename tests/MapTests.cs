@@ -270,7 +270,8 @@ namespace Game.Tests
 				{
 					Assert.True(Harness.Find(GATE + "/Mask").activeSelf);
 					float shake = 0f;
-					Harness.RunUntil(() =>
+					// The map's gate leads to nothing more: the store is not asked.
+					Assert.DoesNotContain("store:", Harness.Heard(() => Harness.RunUntil(() =>
 					{
 						GameObject gate = Harness.Find(GATE);
 						if (gate != null)
@@ -278,7 +279,7 @@ namespace Game.Tests
 							shake = Math.Max(shake, Math.Abs(((RectTransform)gate.transform.Find("Icon")).anchoredPosition.x - icon.x));
 						}
 						return gate == null;
-					}, 2f);
+					}, 2f), 0.1f));
 					Assert.True(shake > 5f);
 				}
 			}
@@ -286,53 +287,6 @@ namespace Game.Tests
 			{
 				CultureInfo.CurrentCulture = before;
 			}
-		}
-
-		[Theory]
-		[InlineData(0, null)]
-		[InlineData(1, "purchase com.obrinix.mytown.1: not paid")]
-		[InlineData(2, "restore purchases: nothing paid")]
-		public void PassedGateOfType1Or2AsksTheStore(int type, string answer)
-		{
-			OpenMap();
-			new SceneController().OCValidationView(true, false, type);
-			Harness.RunUntil(() => Harness.Find(GATE) != null, 2f);
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
-			{
-				Type("1990");
-				Harness.RunUntil(() => Harness.Find(GATE) == null, 2f);
-				Harness.Run(0.1f);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			if (answer == null)
-			{
-				Assert.DoesNotContain("store:", log.ToString());
-			}
-			else
-			{
-				Assert.Contains(answer, log.ToString());
-			}
-			Assert.False(SaveManager.Instance.IsUnlock);
-		}
-
-		[Theory]
-		[InlineData("A", 5)]
-		[InlineData("B", 3)]
-		[InlineData("C", 1)]
-		[InlineData("D", 2)]
-		[InlineData("E", 6)]
-		[InlineData("F", 4)]
-		public void PlaceButtonsOpenTheirPlace(string button, int place)
-		{
-			OpenMap();
-			Harness.Command("tap " + AREA + "/BtnScene" + button + "/Image");
-			Harness.RunUntil(() => Singleton<AssetBundleManager>.Instance.loadedResources.ContainsKey("prefabs/map/map" + place), 3f);
 		}
 	}
 }

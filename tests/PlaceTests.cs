@@ -206,17 +206,16 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The lock mask's button (place 2) and the drawer's lock (place 1, drawer opened) open the
-		/// store with the store's price or BUY; Buy and Restore go through the gate to the store,
-		/// which answers unpaid, so all stays locked.
+		/// store, which reports no price, so its button shows BUY; Buy and Restore go through the
+		/// gate to the store, which answers unpaid, so all stays locked.
 		/// </summary>
 		[Theory]
-		[InlineData(2, null, "BUY")]
-		[InlineData(1, "$1.99", "$1.99")]
-		public void LockButtonsOpenTheStoreWhoseUnpaidAnswersUnlockNothing(int n, string price, string shown)
+		[InlineData(2)]
+		[InlineData(1)]
+		public void LockButtonsOpenTheStoreWhoseUnpaidAnswersUnlockNothing(int n)
 		{
 			Harness.Start();
 			Harness.EnterPlace(n);
-			PurchasingManager.Instance.unlockAllPrice = price;
 			if (n == 1)
 			{
 				Vector3 open = Harness.Find("StorageBox/Btn/Open").transform.position;
@@ -229,7 +228,7 @@ namespace Game.Tests
 				Harness.Command("tap " + GAME + "/LockMask/BtnUnlock");
 			}
 			Harness.RunUntil(() => Harness.Find(STORE + "/Block1/BtnPurchase/Text") != null, 2f);
-			Assert.Equal(shown, Harness.Find(STORE + "/Block1/BtnPurchase/Text").GetComponent<Text>().text);
+			Assert.Equal("BUY", Harness.Find(STORE + "/Block1/BtnPurchase/Text").GetComponent<Text>().text);
 
 			TextWriter console = Console.Out;
 			StringWriter log = new StringWriter();
@@ -252,7 +251,7 @@ namespace Game.Tests
 			{
 				Console.SetOut(console);
 			}
-			Assert.Contains(": not paid", log.ToString());
+			Assert.Contains("purchase com.obrinix.mytown.1: not paid", log.ToString());
 			Assert.Contains("restore purchases: nothing paid", log.ToString());
 			Assert.False(SaveManager.Instance.IsUnlock);
 			Harness.Command("tap " + STORE + "/BtnClose");

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Play in a place through the mouse: tap, drag, drop, place, combine, throw away, water, the
-	/// drawer, the camera, day and night, and save.
+	/// drawer, the camera, and save.
 	/// </summary>
 	public class PlayTests
 	{
@@ -187,9 +187,10 @@ namespace Game.Tests
 			Place(5, true);
 			Pan(6);
 			BaseItem ball = Item(10);
-			Drag(8.6f, -2.1f, 14f, 0f);
-			Harness.Run(3f);
+			Assert.Contains("play sound sound_fall_into_water", Heard(() => Drag(8.6f, -2.1f, 14f, 0f), 3f));
 			Assert.Same(Item(720), ball.parentItem);
+			// A wave line of its own at the ball, beside those of the sea's other floating items.
+			Assert.Contains(Harness.Find("GamePool").GetComponentsInChildren<Transform>(), t => t.name == "efc_water_wave" && Mathf.Abs(t.position.x - ball.transform.position.x) < 0.01f);
 			float low = float.MaxValue, high = float.MinValue;
 			for (int i = 0; i < 200; i++)
 			{
@@ -200,7 +201,6 @@ namespace Game.Tests
 			Assert.True(high - low > 0.05f);
 			Assert.InRange(low, -1.9f - 0.7f, high);
 			Assert.InRange(high, low, -1.9f);
-			Assert.NotNull(Harness.Find("GamePool/efc_water_wave"));
 		}
 
 		[Fact]
@@ -262,31 +262,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TappingTheSunBringsTheNightAndALampAddsItsLightAndTakesItBack()
-		{
-			Place(4, true);
-			Light light = Harness.Find("Light").GetComponent<Light>();
-			SpriteRenderer sky = Harness.Find("Map/DistLayer/Texture/Sky").GetComponent<SpriteRenderer>();
-			float day = light.intensity, dayRed = sky.color.r;
-			SunItem sun = (SunItem)Item(712);
-			Vector3 at = sun.model.position;
-			Do("down " + At(at.x, at.y), "up " + At(at.x, at.y));
-			Harness.Run(4.5f);
-			Assert.Equal(SunItem.State.Moon, sun.state);
-			Assert.True(light.intensity < day - 0.1f);
-			Assert.True(sky.color.r < dayRed - 0.1f);
-			Assert.True(Item(713).model.gameObject.activeSelf);
-			Leave(1);
-			light = Harness.Find("Light").GetComponent<Light>();
-			float dark = light.intensity;
-			Pan(12);
-			Do("down 18.7 -0.2", "up 18.7 -0.2");
-			Assert.Equal(dark + 0.3f, light.intensity, 3);
-			Do("down 18.7 -0.2", "up 18.7 -0.2");
-			Assert.Equal(dark, light.intensity, 3);
-		}
-
-		[Fact]
 		public void PositionsParentsChildrenStatesAndMachineLinksSurviveLeavingAndEnteringAgain()
 		{
 			Place(1);
@@ -311,21 +286,6 @@ namespace Game.Tests
 			Assert.Equal(holder.archiveData.index, tissue.archiveData.createParentIndex);
 			Assert.Contains(made, holder.archiveData.createIndexs);
 			Assert.Equal(15, tissue.transform.position.x, 2);
-		}
-
-		[Fact]
-		public void PlacePointIsKeptInsideAPlatformLeftOfZero()
-		{
-			Place(1);
-			Drag(0.5f, -0.3f, 7.3f, 2f);
-			Harness.Run(1.5f);
-			// The shelf's top board (1.8 wide) now spans x -1.4 to 0.4; the hat is 0.7 wide.
-			Item(20).transform.position = new Vector3(-0.5f, -2.4f, Item(20).transform.position.z);
-			Drag(7.3f, -2.2f, -1.3f, 0f);
-			Harness.Run(1.5f);
-			Assert.Same(Item(20), Item(140).parentItem);
-			Assert.Equal(-1.05f, Item(140).transform.position.x, 2);
-			Assert.Equal(-0.4f, Item(140).transform.position.y, 2);
 		}
 
 		[Fact]

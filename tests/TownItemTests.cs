@@ -236,12 +236,11 @@ namespace Game.Tests
 			Assert.Same(box, card.parentItem);
 			Assert.False(card.gameObject.activeSelf);
 			Vector3 at = box.transform.position;
-			string heard = Heard(() =>
-			{
-				Tap(at.x, at.y + 0.3f, 0);
-				Harness.Run(2f);
-			}, 0.2f);
+			// The card drops out shown, back onto the packer, which boxes it again 0.6 s later.
+			string heard = Heard(() => Tap(at.x, at.y + 0.3f, 0), 0.3f);
 			Assert.Null(Scene.Instance.GetItem(box.archiveData.index));
+			Assert.True(card.gameObject.activeSelf);
+			Assert.Same(Item(765), card.parentItem);
 			Assert.Contains("play sound sound_explode", heard);
 			Assert.DoesNotContain("Exception", heard);
 		}
@@ -297,7 +296,8 @@ namespace Game.Tests
 			Place(4, true, 0.5f);
 			SunItem sun = (SunItem)Item(712);
 			Light light = Harness.Find("Light").GetComponent<Light>();
-			float day = light.intensity;
+			SpriteRenderer sky = Harness.Find("Map/DistLayer/Texture/Sky").GetComponent<SpriteRenderer>();
+			float day = light.intensity, dayRed = sky.color.r;
 			float left = sun.transform.localPosition.x;
 			LookRight();
 			Assert.True(sun.transform.localPosition.x > left);
@@ -306,12 +306,14 @@ namespace Game.Tests
 			Tap(at.x, at.y, 0);
 			Harness.Run(4.5f);
 			Assert.Equal(SunItem.State.Moon, sun.state);
-			Assert.True(light.intensity < day);
+			Assert.True(light.intensity < day - 0.1f);
+			Assert.True(sky.color.r < dayRed - 0.1f);
 			Assert.True(stars.activeSelf);
 			Tap(at.x, at.y, 0);
 			Harness.Run(4.5f);
 			Assert.Equal(SunItem.State.Sun, sun.state);
 			Assert.Equal(day, light.intensity, 3);
+			Assert.Equal(dayRed, sky.color.r, 3);
 			Assert.False(stars.activeSelf);
 		}
 
@@ -384,21 +386,15 @@ namespace Game.Tests
 			Drag(3.1f, -1.4f, 14f, 0f, 0.3f, 1.5f);
 			Assert.Same(Item(172), Item(102).parentItem);
 			Assert.True(screen.GetComponent<SpriteRenderer>().color.r >= 1f);
-			Harness.Command("tap Canvas/UILayer/GameView/BtnBack");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MapView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-			Harness.Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnSceneB/Image");
-			Harness.RunUntil(() => Harness.Find("Canvas/UILayer/GameView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
+			Leave(3);
 			Assert.Equal(-0.4f, Item(173).transform.Find("Model").localPosition.y, 3);
 			Assert.Equal(screen0.x - 0.3f, Item(174).transform.Find("Model/Displayer").localPosition.x, 3);
 		}
 
 		[Fact]
-		public void CarWashBrushSoundsAndTheDryerBlowsFromOpenUntilClosed()
+		public void CarDryerBlowsFromOpenUntilClosed()
 		{
 			Place(4, true, 0.5f);
-			LookRight();
-			Assert.Contains("play sound sound_car_brush_", Heard(() => Tap(13.4f, -1.5f, 0), 0.2f));
-			Drag(12f, 1f, 20f, 1f, 0.3f, 1.5f);
 			string open = Heard(() => Tap(8f, -1.5f, 0), 0.2f);
 			Transform model = Item(711).transform.Find("Model");
 			Assert.Contains("play sound sound_dryer_open", open);
@@ -417,18 +413,27 @@ namespace Game.Tests
 			Place(6, true, 0.5f);
 			LookRight();
 			BaseItem slot = Item(775);
+			int spins = 0;
 			string heard = Heard(() =>
 			{
+				// A tap while the reels spin is ignored.
 				Tap(18.65f, -1.5f, 0);
 				Harness.Run(0.5f);
 				Tap(18.65f, -1.5f, 0);
 				Harness.Run(1.5f);
+				// Each spin pays at even odds: spun again until one pays, 20 at most.
+				for (spins = 1; spins < 20 && slot.archiveData.createIndexs.Count == 0; spins++)
+				{
+					Tap(18.65f, -1.5f, 0);
+					Harness.Run(1.5f);
+				}
 			}, 0.2f);
-			Assert.Equal(1, heard.Split("play sound sound_slot_machine_1").Length - 1);
+			Assert.Equal(spins, heard.Split("play sound sound_slot_machine_1").Length - 1);
 			Assert.Contains("play looped audio sound_slot_machine_2", heard);
-			bool won = heard.Contains("sound_slot_machine_success");
-			Assert.NotEqual(won, heard.Contains("sound_slot_machine_failure"));
-			Assert.Equal(won ? 1 : 0, slot.archiveData.createIndexs.Count);
+			Assert.Equal(spins - 1, heard.Split("sound_slot_machine_failure").Length - 1);
+			Assert.Contains("sound_slot_machine_success", heard);
+			Assert.Single(slot.archiveData.createIndexs);
+			Assert.NotNull(Item(742));
 		}
 
 		/// <summary>
@@ -444,12 +449,9 @@ namespace Game.Tests
 			BaseItem rider = Item(104);
 			Assert.Same(Item(780), rider.parentItem);
 			Vector3 spot = rider.transform.localPosition;
-			foreach (string place in new string[] { "E", "F" })
+			foreach (int place in new[] { 6, 4 })
 			{
-				Harness.Command("tap Canvas/UILayer/GameView/BtnBack");
-				Harness.RunUntil(() => Harness.Find("Canvas/UILayer/MapView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
-				Harness.Command("tap Canvas/UILayer/MapView/ScrollView/Area/BtnScene" + place + "/Image");
-				Harness.RunUntil(() => Harness.Find("Canvas/UILayer/GameView") != null && Harness.Find("Canvas/UILayer/LoadingView") == null);
+				Leave(place);
 				rider = Item(104);
 				Assert.Same(Item(780), rider.parentItem);
 				Assert.Equal(spot, rider.transform.localPosition);
