@@ -214,15 +214,25 @@ namespace Game.Tests
 		/// <summary>
 		/// The lock mask's button (place 2) and the drawer's lock (place 1, drawer opened) open the
 		/// store, which reports no price, so its button shows BUY; Buy and Restore go through the
-		/// gate to the store, which answers unpaid, so all stays locked.
+		/// gate to the store, which answers unpaid, so all stays locked. The store speaks the
+		/// player's language and keeps its dimming mask over the gate until it closes.
 		/// </summary>
 		[Theory]
 		[InlineData(2)]
 		[InlineData(1)]
 		public void LockButtonsOpenTheStoreWhoseUnpaidAnswersUnlockNothing(int n)
 		{
-			Harness.Start();
-			Harness.EnterPlace(n);
+			CultureInfo before = CultureInfo.CurrentUICulture;
+			CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
+			try
+			{
+				Harness.Start();
+				Harness.EnterPlace(n);
+			}
+			finally
+			{
+				CultureInfo.CurrentUICulture = before;
+			}
 			if (n == 1)
 			{
 				Vector3 open = Harness.Find("StorageBox/Btn/Open").transform.position;
@@ -236,6 +246,7 @@ namespace Game.Tests
 			}
 			Harness.RunUntil(() => Harness.Find(STORE + "/Block1/BtnPurchase/Text") != null, 2f);
 			Assert.Equal("BUY", Harness.Find(STORE + "/Block1/BtnPurchase/Text").GetComponent<Text>().text);
+			Assert.Equal("Sblocca tutto", Harness.Find(STORE + "/Block1/TxtTitle").GetComponent<Text>().text);
 
 			TextWriter console = Console.Out;
 			StringWriter log = new StringWriter();
@@ -252,6 +263,7 @@ namespace Game.Tests
 					}
 					Harness.RunUntil(() => Harness.Find(GATE) == null, 2f);
 					Harness.Run(0.2f);
+					Assert.True(Harness.Find(GAME + "/Mask").activeSelf);
 				}
 			}
 			finally
@@ -263,39 +275,9 @@ namespace Game.Tests
 			Assert.False(SaveManager.Instance.IsUnlock);
 			Harness.Command("tap " + STORE + "/BtnClose");
 			Assert.Null(Harness.Find(STORE));
+			Assert.False(Harness.Find(GAME + "/Mask").activeSelf);
 			Assert.Equal(n != 1, Harness.Find(GAME + "/LockMask").activeSelf);
 			Assert.True(Harness.Find(DRAWER_LOCK).activeSelf);
-		}
-
-		/// <summary>
-		/// The store speaks the player's language, and its dimming mask stays while the parental
-		/// gate over it closes, until the store itself closes.
-		/// </summary>
-		[Fact]
-		public void StoreInItalianKeepsItsMaskUntilItCloses()
-		{
-			CultureInfo before = CultureInfo.CurrentUICulture;
-			CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
-			try
-			{
-				Harness.Start();
-				Harness.EnterPlace(2);
-			}
-			finally
-			{
-				CultureInfo.CurrentUICulture = before;
-			}
-			Harness.Command("tap " + GAME + "/LockMask/BtnUnlock");
-			Harness.RunUntil(() => Harness.Find(STORE + "/Block1/BtnPurchase") != null, 2f);
-			Assert.Equal("Sblocca tutto", Harness.Find(STORE + "/Block1/TxtTitle").GetComponent<Text>().text);
-			Harness.Command("tap " + STORE + "/Block1/BtnPurchase");
-			Harness.RunUntil(() => Harness.Find(GATE + "/BtnClose") != null, 2f);
-			Harness.Command("tap " + GATE + "/BtnClose");
-			Harness.Run(0.5f);
-			Assert.Null(Harness.Find(GATE));
-			Assert.True(Harness.Find(GAME + "/Mask").activeSelf);
-			Harness.Command("tap " + STORE + "/BtnClose");
-			Assert.False(Harness.Find(GAME + "/Mask").activeSelf);
 		}
 
 		[Fact]
