@@ -16,7 +16,10 @@ namespace Game.Tests
 		{
 			Harness.Start();
 			Harness.Run(1f);
-			Assert.NotNull(Harness.Find("Canvas/UILayer/SplashView"));
+			GameObject icon = Harness.Find("Canvas/UILayer/SplashView/Icon");
+			float x = icon.transform.position.x;
+			Harness.Run(0.5f);
+			Assert.True(icon.activeInHierarchy && icon.transform.position.x > x);
 			Assert.Null(Harness.Find(MAIN_VIEW));
 			Harness.RunUntil(() => Harness.Find(MAIN_VIEW) != null && Harness.Find("Canvas/UILayer/LoadingView") == null, 12f);
 			Assert.Null(Harness.Find("Canvas/UILayer/SplashView"));

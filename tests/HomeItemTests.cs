@@ -76,6 +76,7 @@ namespace Game.Tests
 			BaseItem suitcase = Item(429);
 			Assert.Contains("sound_cabinet_open", Heard(() => Tap(5.95f, -2f)));
 			Assert.False(Shown(suitcase, "Open"));
+			Assert.Equal(0.6f, suitcase.model.GetComponent<BoxCollider2D>().size.y, 2);
 			Assert.Contains("sound_drag", Heard(() => Tap(5.95f, -2f)));
 			Assert.True(Shown(suitcase, "Open"));
 			Assert.Same(Item(407), suitcase.parentItem);

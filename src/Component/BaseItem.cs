@@ -236,8 +236,8 @@ namespace Game.Component
 
         /// <summary>
         /// Expects a child named "Model". Its collider is put on layer 9, and the Front and Back
-        /// masks get a small z offset so they sort just in front of and behind the sprites. The
-        /// sprites lookup runs even when Model is missing.
+        /// masks get a small z offset so they sort just in front of and behind the sprites, which
+        /// are looked up under Model.
         /// </summary>
         public virtual void Init(ItemArchiveData data)
         {
@@ -259,12 +259,12 @@ namespace Game.Component
                 backMask = model.Find("Back");
                 XHTransform.SetLocalZ(backMask, 0.00001f);
                 InitPlatform();
+                sprites = model.GetComponentsInChildren<SpriteRenderer>();
             }
 
             depthSystem = new DepthSystem(this);
 
             SetCollilderTriggerEnabled(false);
-            sprites = model.GetComponentsInChildren<SpriteRenderer>();
         }
 
         /// <summary>
@@ -601,41 +601,35 @@ namespace Game.Component
             }
             else if (moveAnimType == MoveAnimType.WalkToLocalPoint)
             {
-                // In this branch newX is never assigned and newY holds X values in some paths. The
-                // end test below compares newY with moveEndPoint.x.
+                // The item walks down to the end's y at 4 units per second, then right to its x; one
+                // right of it steps straight there.
                 if (transform.localPosition.y > moveEndPoint.y)
                 {
+                    newX = transform.localPosition.x;
                     newY = transform.localPosition.y - 4 * Time.deltaTime;
                     if (newY <= moveEndPoint.y)
-                    {
-                        newY = moveEndPoint.y;
-                    }
-                    else
                     {
                         newY = moveEndPoint.y;
                     }
                 }
                 else
                 {
+                    newY = moveEndPoint.y;
                     if (transform.localPosition.x < moveEndPoint.x)
                     {
-                        newY = transform.localPosition.x + 4 * Time.deltaTime;
-                        if (newY >= moveEndPoint.x)
+                        newX = transform.localPosition.x + 4 * Time.deltaTime;
+                        if (newX >= moveEndPoint.x)
                         {
-                            newY = moveEndPoint.x;
-                        }
-                        else
-                        {
-                            newY = moveEndPoint.y;
+                            newX = moveEndPoint.x;
                         }
                     }
                     else
                     {
-                        newY = moveEndPoint.x;
+                        newX = moveEndPoint.x;
                     }
                 }
 
-                if (newY == moveEndPoint.x)
+                if (newX == moveEndPoint.x && newY == moveEndPoint.y)
                 {
                     SetLocalPosition(moveEndPoint.x, moveEndPoint.y);
                     moveAnimType = MoveAnimType.Static;

@@ -114,6 +114,10 @@ namespace Game.Component
             else if ((collData.trigger.type == ItemComponentTrigger.Type.Mouth) && (this.fillAmount > 0f))
             {
                 this.state = State.MinusFill;
+                if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                {
+                    ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
+                }
                 this.targetItem = collData.trigger;
                 // Script type 1 is a character. Its mouth opens while it drinks, and the cup tilts
                 // 30 degrees.

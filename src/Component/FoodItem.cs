@@ -153,6 +153,10 @@ namespace Game.Component
             {
                 isChangeWhenFall = false;
                 BaseItem newItem = Game.Core.Singleton<Game.Main.View.Scene>.Instance.ChangeItem(this, itemData.changeId);
+                if (newItem == null)
+                {
+                    return;
+                }
                 newItem.DropDown(newItem.transform.position);
                 Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_explode");
                 Vector3 expEffPos = newItem.transform.position;

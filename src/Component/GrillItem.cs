@@ -223,16 +223,16 @@ namespace Game.Component
                         }
                     }
                 }
-                // Effects are spawned once per slot; if the pool returns null for any slot the
-                // counts stay unequal and spawning is tried again next time.
+                // Effects are spawned once per slot, in slot order; if the pool returns null for a
+                // slot the counts stay unequal and the missing slots are tried again next time.
                 if (efcTrans.Count != smokeEfcs.Count)
                 {
-                    for (int i = 0; i < efcTrans.Count; i++)
+                    for (int i = smokeEfcs.Count; i < efcTrans.Count; i++)
                     {
                         Transform _efcBg = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + itemData.effect);
                         if (_efcBg != null)
                         {
-                            _efcBg.SetParent(efcTrans[i]);
+                            _efcBg.SetParent(efcTrans[smokeEfcs.Count]);
                             _efcBg.localPosition = Vector3.zero;
                             _efcBg.localScale = Vector3.one;
                             smokeEfcs.Add(_efcBg);

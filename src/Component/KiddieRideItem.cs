@@ -151,6 +151,7 @@ namespace Game.Component
             curY = 0;
             isUp = true;
             SetKiddieRideY(curY);
+            SetSpringScaleY(1);
 
             if (state == State.Shake)
             {

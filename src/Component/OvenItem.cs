@@ -43,15 +43,15 @@ namespace Game.Component
         }
         public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
-            if (item.itemData.canBurn)
+            bool result = base.AttachItem(item, depthType, attachType, updatePosition);
+            if (result && item.itemData.canBurn)
             {
-                // Burning starts on any burnable attach, before the base attach runs, even if base
-                // later refuses the item.
+                // Burning starts only once the base attach has taken the burnable item.
                 IsBurn(true);
                 item.StartBurn();
             }
 
-            return base.AttachItem(item, depthType, attachType, updatePosition);
+            return result;
         }
 
         public override void ReleaseAttachItem(BaseItem item)

@@ -8,7 +8,11 @@ namespace Game.Component
 	/// </summary>
 	public class SuitcaseItem : BaseItem 
 	{
-		private State state;
+		/// <summary>
+		/// The prefab is built open, with the closed collider kept on CloseColl, so the state
+		/// starts as Open and a saved Close is set up on Init.
+		/// </summary>
+		private State state = State.Open;
 
 		public SuitcaseItem ()
 		{

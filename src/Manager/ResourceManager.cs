@@ -23,6 +23,10 @@ namespace Game.Manager
 
         private Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite> ();
         private Dictionary<string, AudioClip> audios = new Dictionary<string, AudioClip> ();
+        /// <summary>
+        /// Sprite bundle paths already loaded, since the sprites themselves are kept by name.
+        /// </summary>
+        private List<string> spritePaths = new List<string> ();
 
 
 
@@ -78,7 +82,7 @@ namespace Game.Manager
 	     */
         public void LoadSprite(string path) 
 		{
-            if (resources.ContainsKey(path))
+            if (spritePaths.Contains(path))
             {
                 this.Fire(new BaseEvent("game.resource_loaded", path));
                 return;
@@ -107,6 +111,7 @@ namespace Game.Manager
                 // all loaded sprite bundles.
                 sprites.Add(sprite.name, sprite);
             }
+            spritePaths.Add(path);
             if (loaders.Contains(path))
                 loaders.Remove(path);
             // Unload(false) frees the bundle but keeps the loaded sprites alive for the
@@ -236,9 +241,11 @@ namespace Game.Manager
                 this.Fire(new BaseEvent("game.resource_loaded", path));
                 return;
             }
-            // The path is not added to loaders here, so repeated calls before completion each
-            // start their own download.
-            Client.Instance.StartCoroutine(StartLoadAndPushPool(path, preloadAmount, limitAmount, cullAbove, cullMaxPerPass));
+            if (!loaders.Contains(path))
+            {
+                loaders.Add(path);
+                Client.Instance.StartCoroutine(StartLoadAndPushPool(path, preloadAmount, limitAmount, cullAbove, cullMaxPerPass));
+            }
         }
 
         IEnumerator StartLoadAndPushPool(string path, int preloadAmount, int limitAmount, int cullAbove, int cullMaxPerPass)

@@ -216,6 +216,11 @@ namespace Game.Component.Character
                 return;
             }
 
+            if (val != State.Default && val != State.Take)
+            {
+                return;
+            }
+
             state = val;
             if (val == State.Default)
             {
@@ -223,7 +228,7 @@ namespace Game.Component.Character
                 lowerArm.localScale = new Vector3(1, 1, 1);
 
                 normalUpperAngle = NORMAL_UPPER_ANGLE;
-                minUpperAngle = POWER_FACTOR;
+                minUpperAngle = 10;
                 maxUpperAngle = 84;
             }
             else if (state == State.Take)
@@ -345,7 +350,8 @@ namespace Game.Component.Character
         {
             if (downAngle > 0)
             {
-                downAngle -= val;
+                downAngle -= val * POWER_FACTOR;
+                val = -downAngle / POWER_FACTOR;
             }
 
             if (downAngle <= 0)

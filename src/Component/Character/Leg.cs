@@ -184,6 +184,7 @@ namespace Game.Component.Character
                 {
                     upperLeg.localEulerAngles = new Vector3(0, 0, LIE_LEFT_UPPER_ANGLE);
                     lowerLeg.localEulerAngles = new Vector3(0, 0, -LIE_LEFT_LOWER_ANGLE);
+                    lowerLeg.localScale = new Vector3(1, 1, 1);
                 }
                 else
                 {
@@ -206,6 +207,7 @@ namespace Game.Component.Character
                 {
                     upperLeg.localEulerAngles = new Vector3(0, 0, LIE_LEFT_UPPER_ANGLE);
                     lowerLeg.localEulerAngles = new Vector3(0, 0, -LIE_LEFT_LOWER_ANGLE);
+                    lowerLeg.localScale = new Vector3(1, 1, 1);
                 }
             }
         }

@@ -40,8 +40,8 @@ namespace Game.Main.View
 		{
 			if(prefab == null)
 			{
-                // isLoad blocks repeat loads while one is in flight. It is never reset, so after
-                // Close(true) a later Open will not load the prefab again.
+                // isLoad blocks repeat loads while one is in flight. Close(true) resets it, so a
+                // later Open loads the prefab again.
                 if (!isLoad)
                 {
                     isLoad = true;
@@ -65,6 +65,7 @@ namespace Game.Main.View
                     Singleton<UIManager>.Instance.RemoveView(this);
 					UnityEngine.Object.Destroy(prefab);
 					prefab = null;
+					isLoad = false;
 				  	Singleton<AssetBundleManager>.Instance.UnloadUnusedAssets();
                 }
 				else

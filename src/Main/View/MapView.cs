@@ -413,7 +413,7 @@ namespace Game.Main.View
                     bool needZoom = true;
                     float scale = btnReset.transform.localScale.x;
                     float zoomToScale = scale * 1.2f;
-                    while (needZoom)
+                    while (transform != null && needZoom)
                     {
                         scale += Time.deltaTime * 2;
                         if (scale >= zoomToScale)
@@ -429,6 +429,13 @@ namespace Game.Main.View
                         yield return new WaitForEndOfFrame();
                     }
 
+                    // The inner loops below also end once the view is gone (a back tap during
+                    // them), and then nothing of it is touched again.
+                    if (transform == null)
+                    {
+                        break;
+                    }
+
                     // ExitBtnReset starts the unfill coroutine. That coroutine clears the shared
                     // flag, which ends this loop's outer condition. It then sets the flag again
                     // while it empties the ring.
@@ -437,7 +444,7 @@ namespace Game.Main.View
                     yield return new WaitForSeconds(0.1f);
                     // This waits until the unfill has drained the ring and cleared the flag, so
                     // the spin below does not fight the unfill over the icon's rotation.
-                    while (isBtnResetFillAnimPlaying)
+                    while (transform != null && isBtnResetFillAnimPlaying)
                     {
                         yield return new WaitForEndOfFrame();
                     }
@@ -445,7 +452,7 @@ namespace Game.Main.View
                     rotateTime = 0;
                     // The icon makes two full turns counter-clockwise over two seconds and ends at
                     // zero rotation.
-                    while (rotateTime < 2)
+                    while (transform != null && rotateTime < 2)
                     {
                         btnResetIcon.eulerAngles = new Vector3(0, 0, -rotateTime * 360);
                         rotateTime += Time.deltaTime;
@@ -459,7 +466,10 @@ namespace Game.Main.View
                     }
 
                     // The mask is hidden again here in case the success fade is still showing it.
-                    mask.gameObject.SetActive(false);
+                    if (transform != null)
+                    {
+                        mask.gameObject.SetActive(false);
+                    }
                     // Breaking out here makes the reset happen once per completed fill.
                     break;
                 }
@@ -484,7 +494,7 @@ namespace Game.Main.View
             mask.color = new Color(1, 1, 1, 0);
             mask.gameObject.SetActive(true);
             int animIndex = 0;
-            while (needResetAnim)
+            while (transform != null && needResetAnim)
             {
                 if (animIndex == 0)
                 {

@@ -76,7 +76,7 @@ namespace Game.Main.View
             UIEventSystem.Get(this.closeMask).AddEventListener(UnityEngine.EventSystems.EventTriggerType.PointerDown, this.OnCloseMaskDown);
 
             Client.Instance.StartCoroutine(this.MainLoop());
-            this.icon.gameObject.SetActive(false);
+            this.icon.gameObject.SetActive(true);
         }
 
         public IEnumerator MainLoop()
