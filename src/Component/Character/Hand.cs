@@ -29,8 +29,8 @@ namespace Game.Component.Character
         const float DECELERATION = 140;
         const float FOLLOW_ITEM_MOVE_SPEED = 90;
         const float FOLLOW_ITEM_ANGLE = 50;
-        const float TAKE_UPPER_ANGELE = 30;
-        const float TAKE_LOWER_ANGELE = 80;
+        const float TAKE_UPPER_ANGLE = 30;
+        const float TAKE_LOWER_ANGLE = 80;
         const float NORMAL_UPPER_ANGLE = 30;
 
         float normalUpperAngle = NORMAL_UPPER_ANGLE;
@@ -78,7 +78,7 @@ namespace Game.Component.Character
 
             takePoint = trans.Find("UpperArm/LowerArm/TakePoint");
             // The take point is turned 80 + 30 = 110 degrees.
-            takePoint.localEulerAngles = new Vector3(0, 0, 80 + TAKE_UPPER_ANGELE);
+            takePoint.localEulerAngles = new Vector3(0, 0, 80 + TAKE_UPPER_ANGLE);
         }
 
         public void SetBody(int id, Transform upperCopy, Transform lowerCopy, Color32 color)
@@ -162,11 +162,11 @@ namespace Game.Component.Character
                 state = val;
                 if (state == State.Take)
                 {
-                    lowerArm.localEulerAngles = new Vector3(0, 0, TAKE_LOWER_ANGELE);
+                    lowerArm.localEulerAngles = new Vector3(0, 0, TAKE_LOWER_ANGLE);
                     lowerArm.localScale = new Vector3(-1, 1, 1);
 
-                    normalUpperAngle = TAKE_UPPER_ANGELE;
-                    minUpperAngle = POWER_FACTOR;
+                    normalUpperAngle = TAKE_UPPER_ANGLE;
+                    minUpperAngle = 20;
                     maxUpperAngle = 60;
                 }
                 else if (state == State.LieLeft)
@@ -176,14 +176,14 @@ namespace Game.Component.Character
                         // The arm on the side it lies toward is raised to 90 degrees with its
                         // forearm at 100; the other arm goes to 20 degrees with a straight
                         // forearm.
-                        SetUpperAngle(FOLLOW_ITEM_MOVE_SPEED);
+                        SetUpperAngle(90);
 
                         lowerArm.localEulerAngles = new Vector3(0, 0, 100);
                         lowerArm.localScale = new Vector3(1, 1, 1);
                     }
                     else
                     {
-                        SetUpperAngle(POWER_FACTOR);
+                        SetUpperAngle(20);
 
                         lowerArm.localEulerAngles = new Vector3(0, 0, 0);
                     }
@@ -192,13 +192,13 @@ namespace Game.Component.Character
                 {
                     if (dir == Dir.Left)
                     {
-                        SetUpperAngle(POWER_FACTOR);
+                        SetUpperAngle(20);
 
                         lowerArm.localEulerAngles = new Vector3(0, 0, 0);
                     }
                     else
                     {
-                        SetUpperAngle(FOLLOW_ITEM_MOVE_SPEED);
+                        SetUpperAngle(90);
 
                         lowerArm.localEulerAngles = new Vector3(0, 0, 100);
                         lowerArm.localScale = new Vector3(1, 1, 1);
@@ -233,11 +233,11 @@ namespace Game.Component.Character
             }
             else if (state == State.Take)
             {
-                lowerArm.localEulerAngles = new Vector3(0, 0, TAKE_LOWER_ANGELE);
+                lowerArm.localEulerAngles = new Vector3(0, 0, TAKE_LOWER_ANGLE);
                 lowerArm.localScale = new Vector3(-1, 1, 1);
 
-                normalUpperAngle = TAKE_UPPER_ANGELE;
-                minUpperAngle = POWER_FACTOR;
+                normalUpperAngle = TAKE_UPPER_ANGLE;
+                minUpperAngle = 20;
                 maxUpperAngle = 60;
             }
         }

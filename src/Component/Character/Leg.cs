@@ -174,8 +174,8 @@ namespace Game.Component.Character
             else if (state == State.ReadyToSit || state == State.Sit)
             {
                 // Both sitting poses put the upper leg at 30 degrees and the lower leg at -20.
-                upperLeg.localEulerAngles = new Vector3(0, 0, LIE_LEFT_LOWER_ANGLE);
-                lowerLeg.localEulerAngles = new Vector3(0, 0, -LIE_LEFT_UPPER_ANGLE);
+                upperLeg.localEulerAngles = new Vector3(0, 0, 30);
+                lowerLeg.localEulerAngles = new Vector3(0, 0, -20);
                 lowerLeg.localScale = new Vector3(1, 1, 1);
             }
             else if (state == State.LieLeft)
