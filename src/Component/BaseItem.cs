@@ -253,11 +253,11 @@ namespace Game.Component
                 originalModelOffsetY = model.localPosition.y;
                 curModelOffsetY = originalModelOffsetY;
                 targetModelOffsetY = curModelOffsetY;
-                model.gameObject.layer = 9;
+                model.gameObject.layer = LayerConst.ITEM;
                 frontMask = model.Find("Front");
-                XHTransform.SetLocalZ(frontMask, -0.00001f);
+                XHTransform.SetLocalZ(frontMask, -ZAxisConst.ITEM_INSIDE_GAP);
                 backMask = model.Find("Back");
-                XHTransform.SetLocalZ(backMask, 0.00001f);
+                XHTransform.SetLocalZ(backMask, ZAxisConst.ITEM_INSIDE_GAP);
                 InitPlatform();
                 sprites = model.GetComponentsInChildren<SpriteRenderer>();
             }
@@ -320,7 +320,7 @@ namespace Game.Component
                     SetPosition(
                         Mathf.Lerp(transform.position.x, dragPosition.x + dragDifVal.x, Time.deltaTime * 20),
                         Mathf.Lerp(transform.position.y, dragPosition.y + dragDifVal.y, Time.deltaTime * 20),
-                        -5 - (dragIndex * 0.00001f));
+                        ZAxisConst.DRAG_ITEM - (dragIndex * ZAxisConst.DRAG_ITEM_GAP));
                 }
 
                 OnMove();
@@ -496,7 +496,7 @@ namespace Game.Component
                                 {
                                     AudioManager.Instance.PlaySound("sound_fall_into_water");
                                     EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_water_fall",
-                                        new Vector3(transform.position.x, archiveData.y, transform.position.z - 0.0003f),
+                                        new Vector3(transform.position.x, archiveData.y, transform.position.z - ZAxisConst.ITEM_INSIDE_EFC),
                                         3);
                                 }
                             }
@@ -937,7 +937,7 @@ namespace Game.Component
                 return;
             }
 
-            if (collision.gameObject.layer == 9)
+            if (collision.gameObject.layer == LayerConst.ITEM)
             {
                 BaseItem item =  collision.transform.parent.GetComponent<BaseItem>();
                 if (item != null && !ContainerItemColl(item, null, null, itemColls))
@@ -947,7 +947,7 @@ namespace Game.Component
                     OnItemTriggerEnter(itemCollData);
                 }
             }
-            else if (collision.gameObject.layer == 11)
+            else if (collision.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
             {
                 BaseItem platformCheck = collision.transform.parent.parent.GetComponent<BaseItem>();
                 if (platformCheck != null && !ContainerItemColl(null, null, collision, platformColls))
@@ -957,7 +957,7 @@ namespace Game.Component
                     OnPlatformCheckAreaTriggerEnter(platformCollData);
                 }
             }
-            else if (collision.gameObject.layer == 12)
+            else if (collision.gameObject.layer == LayerConst.ITEM_COMPONENT)
             {
                 ItemComponentTrigger trigger = collision.gameObject.GetComponent<ItemComponentTrigger>();
                 if (trigger != null && !ContainerItemColl(null, trigger, null, itemCompColls))
@@ -972,7 +972,7 @@ namespace Game.Component
                 }
             }else if (itemData.scriptType == 1)
             {
-                if (collision.gameObject.layer == 13)
+                if (collision.gameObject.layer == LayerConst.STORAGE_BOX)
                 {
                     if (!storageBoxColls.Contains(collision))
                     {
@@ -1034,7 +1034,7 @@ namespace Game.Component
                 return;
             }
 
-            if (collision.gameObject.layer == 9)
+            if (collision.gameObject.layer == LayerConst.ITEM)
             {
                 ColliderData itemColl = RemoveColl(itemColls, collision);
                 if (itemColl != null)
@@ -1042,7 +1042,7 @@ namespace Game.Component
                     OnItemTriggerExit(itemColl);
                 }
             }
-            else if (collision.gameObject.layer == 11)
+            else if (collision.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
             {
                 ColliderData colData = RemoveColl(platformColls, collision);
                 if (colData != null)
@@ -1050,7 +1050,7 @@ namespace Game.Component
                     OnPlatformCheckAreaTriggerExit(colData);
                 }
             }
-            else if (collision.gameObject.layer == 12)
+            else if (collision.gameObject.layer == LayerConst.ITEM_COMPONENT)
             {
                 ColliderData trData = RemoveColl(itemCompColls, collision);
                 if (trData != null)
@@ -1061,7 +1061,7 @@ namespace Game.Component
                     }
                     OnItemCompTriggerExit(trData);
                 }
-            }else if (collision.gameObject.layer == 13)
+            }else if (collision.gameObject.layer == LayerConst.STORAGE_BOX)
             {
                 storageBoxColls.Remove(collision);
             }
@@ -1193,7 +1193,7 @@ namespace Game.Component
                     Transform efcParent = model.Find("DragEfc");
                     if (efcParent != null)
                     {
-                        efcParent.SetLocalZ(-0.0003f);
+                        efcParent.SetLocalZ(-ZAxisConst.ITEM_INSIDE_EFC);
                         dragEfc = GamePoolManager.Instance.Spawn(PathConst.EFFECT + itemData.dragEfc);
                         if (dragEfc != null)
                         {
@@ -1699,7 +1699,7 @@ namespace Game.Component
         {
             if (needCheckPlatform)
             {
-                RaycastHit2D[] hits = Physics2D.RaycastAll(position, Vector2.zero, 15f, 1 << 11);
+                RaycastHit2D[] hits = Physics2D.RaycastAll(position, Vector2.zero, 15f, 1 << LayerConst.PLATFORM_CHECK_AREA);
                 List<ColliderData> platforms = new List<ColliderData>();
                 for (int i = 0; i < hits.Length; i++)
                 {
@@ -1718,7 +1718,7 @@ namespace Game.Component
                 }
             }
 
-            PlacePointData poData = CheckPlatform(position, 8, null, false, true,
+            PlacePointData poData = CheckPlatform(position, LayerConst.GROUND, null, false, true,
                 itemData.normalAngle);
             if (poData.result)
             {
@@ -1882,9 +1882,9 @@ namespace Game.Component
 
                                     AudioManager.Instance.PlaySound("sound_explode");
                                     EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1",
-                                        newItem.transform.position + new Vector3(0, 0.4f, -0.0003f), 1);
+                                        newItem.transform.position + new Vector3(0, 0.4f, -ZAxisConst.ITEM_INSIDE_EFC), 1);
                                     EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1",
-                                        newItem.transform.position + new Vector3(0, 0.4f, -0.0003f), 3);
+                                        newItem.transform.position + new Vector3(0, 0.4f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
                                 }
 
                                 return;
@@ -1914,7 +1914,7 @@ namespace Game.Component
                         SetColliderEnabled(true);
                         item.AttachItem(this, DepthType.Front, AttachType.Place, false);
                         transform.DOScale(new Vector3(0.2f, 0.2f, 1), 0.35f);
-                        transform.DOJump(item.GetDestroyPoint().position + new Vector3(0,0,-0.001f), 0.6f, 1, 0.35f).onComplete = ()=>
+                        transform.DOJump(item.GetDestroyPoint().position + new Vector3(0,0,-ZAxisConst.ITEM_GAP), 0.6f, 1, 0.35f).onComplete = ()=>
                         {
                             item.PlayDestroyShakeAnim();
                             GlobalEventSystem.Fire(new BaseEvent("game.remove_item", archiveData.index));
@@ -1926,7 +1926,7 @@ namespace Game.Component
 
             // This is the fallback: land on the ground layer (8) found by a ray fan. If none is
             // found, the item stays where it was dropped and that spot is saved.
-            PlacePointData poData = CheckPlatform(transform.position, 8, null, false, true,
+            PlacePointData poData = CheckPlatform(transform.position, LayerConst.GROUND, null, false, true,
                 itemData.normalAngle);
             if (poData.result)
             {
@@ -2049,7 +2049,7 @@ namespace Game.Component
                 }
 
                 float placeAngle = CalculatePlaceAngle(platformItem);
-                PlacePointData poData = CheckPlatform(transform.position, 10,
+                PlacePointData poData = CheckPlatform(transform.position, LayerConst.PLATFORM,
                     platform.coll.transform, false, true, placeAngle);
                 if (poData.result)
                 {
@@ -2254,7 +2254,7 @@ namespace Game.Component
                     return true;
                 }
 
-                PlacePointData poData = CheckPlatform(transform.position, 10, platformTrans,
+                PlacePointData poData = CheckPlatform(transform.position, LayerConst.PLATFORM, platformTrans,
                     onlyCheckDown, true, CalculatePlaceAngle(platform));
                 if (poData.result)
                 {
@@ -2326,7 +2326,7 @@ namespace Game.Component
         /// </summary>
         public void PutBackPlatform()
         {
-            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.zero, 0, 1 << 10);
+            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.zero, 0, 1 << LayerConst.PLATFORM);
             if (hit.collider != null)
             {
                 BaseItem item = hit.collider.transform.parent.parent.parent.GetComponent<BaseItem>();
@@ -2413,7 +2413,7 @@ namespace Game.Component
                 Collider2D c2d = hit.collider;
                 if (c2d is BoxCollider2D)
                 {
-                    if (layer == 8)
+                    if (layer == LayerConst.GROUND)
                     {
                         if (c2d.gameObject.name.EndsWith("_L"))
                         {
@@ -3071,7 +3071,7 @@ namespace Game.Component
                     Transform child = model.GetChild(i);
                     if (child.name.StartsWith("Platform"))
                     {
-                        child.gameObject.layer = 11;
+                        child.gameObject.layer = LayerConst.PLATFORM_CHECK_AREA;
                         if (platforms == null)
                         {
                             platforms = new List<Transform>();
@@ -3084,7 +3084,7 @@ namespace Game.Component
                             int c1 = child.childCount;
                             for (int j = 0; j < c1; j++)
                             {
-                                child.GetChild(j).gameObject.layer = 10;
+                                child.GetChild(j).gameObject.layer = LayerConst.PLATFORM;
                             }
                         }
                     }

@@ -546,7 +546,7 @@ namespace Game.Component
                     }
                     else
                     {
-                        PlacePointData data = CheckPlatform(transform.position + new Vector3(0f, SIT_Y_GAP), 10, leftLeg.targetList[0].GetPlatform(), false, true);
+                        PlacePointData data = CheckPlatform(transform.position + new Vector3(0f, SIT_Y_GAP), LayerConst.PLATFORM, leftLeg.targetList[0].GetPlatform(), false, true);
                         if (data.result)
                         {
                             FreeFall(transform.position, data.position - new Vector2(0f, SIT_Y_GAP), true);
@@ -617,7 +617,7 @@ namespace Game.Component
         private void InitComponentTrigger(GameObject obj, ItemComponentTrigger.Type type, ItemComponentTrigger.EnterCollision onEnter, ItemComponentTrigger.ExitCollision onExit, ItemComponentTrigger.AttachItem onAttachItem)
         {
             // Layer 12 is required for the trigger callbacks to fire on these parts.
-            obj.layer = 12;
+            obj.layer = LayerConst.ITEM_COMPONENT;
             ItemComponentTrigger trigger = obj.AddComponent<ItemComponentTrigger>();
             trigger.Init(this, type, onEnter, onExit, onAttachItem);
         }
