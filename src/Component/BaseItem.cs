@@ -490,7 +490,7 @@ namespace Game.Component
                         // on later bounces.
                         if (reboundNum == 0)
                         {
-                            if (inWater && parentItem != null && parentItem.itemData.scriptType == 40)
+                            if (inWater && parentItem != null && parentItem.itemData.scriptType == ItemScriptTypeConst.WATER)
                             {
                                 if (!isMuteInWater)
                                 {
@@ -970,7 +970,7 @@ namespace Game.Component
                     }
                     OnItemCompTriggerEnter(triggerCollData);
                 }
-            }else if (itemData.scriptType == 1)
+            }else if (itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
                 if (collision.gameObject.layer == LayerConst.STORAGE_BOX)
                 {
@@ -1310,7 +1310,7 @@ namespace Game.Component
 
         public bool ParentIsWater()
         {
-            if (inWater && parentItem != null && parentItem.itemData.scriptType == 40)
+            if (inWater && parentItem != null && parentItem.itemData.scriptType == ItemScriptTypeConst.WATER)
             {
                 return true;
             }
@@ -1322,7 +1322,7 @@ namespace Game.Component
         {
             if (parentItem != null)
             {
-                if (parentItem.itemData.scriptType == 1)
+                if (parentItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     return true;
                 }
@@ -1828,7 +1828,7 @@ namespace Game.Component
                     // In this loop a null trigger is not checked for, unlike the loops above.
                     if (itemCompColls[i].trigger.type == ItemComponentTrigger.Type.Mouth)
                     {
-                        if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+                        if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                         {
                             CharacterItem character = (CharacterItem) itemCompColls[i].trigger.owner;
                             if (character.CanEatThings())
@@ -2007,7 +2007,7 @@ namespace Game.Component
 
         protected virtual bool CanPlaceOnPlatform(BaseItem item)
         {
-             if(item.itemData.scriptType == 40)
+             if(item.itemData.scriptType == ItemScriptTypeConst.WATER)
              {
                 return false;
              }
@@ -2043,7 +2043,7 @@ namespace Game.Component
                 }
 
                 BaseItem platformItem = platform.item;
-                if (platformItem.itemData.scriptType != 40)
+                if (platformItem.itemData.scriptType != ItemScriptTypeConst.WATER)
                 {
                     continue;
                 }
@@ -2280,7 +2280,7 @@ namespace Game.Component
                     int type = itemData.canPlaceTypes[i];
                     if ((type == 0 && item.itemData.placeType != type) ||
                         (type != 0 && type == item.itemData.placeType) ||
-                        (type == 1024 && item.itemData.scriptType == 1))
+                        (type == PlaceTypeConst.CHARACTER && item.itemData.scriptType == ItemScriptTypeConst.CHARACTER))
                     {
                         return true;
                     }
@@ -2334,7 +2334,7 @@ namespace Game.Component
                 {
                     if (PlaceOnPlatform(item, hit.transform, true, true))
                     {
-                        if (item.itemData.scriptType == 40)
+                        if (item.itemData.scriptType == ItemScriptTypeConst.WATER)
                         {
                             waterHeight = archiveData.y;
                             waterY = archiveData.y;
@@ -2636,7 +2636,7 @@ namespace Game.Component
             }
             else if (attachType == AttachType.Sit)
             {
-                if (item.itemData.scriptType == 1)
+                if (item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     ((CharacterItem) item).ChangeAnimation(CharacterAnimator.AnimName.Sit);
                 }
@@ -2664,7 +2664,7 @@ namespace Game.Component
             }
             else if (attachType == AttachType.LieLeft)
             {
-                if (item.itemData.scriptType == 1)
+                if (item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     CharacterItem character = (CharacterItem) item;
                     character.ChangeAnimation(CharacterAnimator.AnimName.LieLeft);
@@ -2689,7 +2689,7 @@ namespace Game.Component
             }
             else if (attachType == AttachType.LieRight)
             {
-                if (item.itemData.scriptType == 1)
+                if (item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     CharacterItem character = (CharacterItem) item;
                     character.ChangeAnimation(CharacterAnimator.AnimName.LieRight);
@@ -2713,7 +2713,7 @@ namespace Game.Component
                 }
             }else if (attachType == AttachType.LieCenter)
             {
-                if (item.itemData.scriptType == 1)
+                if (item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     CharacterItem character = (CharacterItem) item;
                     character.ChangeAnimation(CharacterAnimator.AnimName.LieCenter);
@@ -3228,7 +3228,7 @@ namespace Game.Component
                 }
             }
 
-            if (parentItem != null && parentItem.itemData.scriptType == 73)
+            if (parentItem != null && parentItem.itemData.scriptType == ItemScriptTypeConst.ELEVATOR)
             {
                 obj["56"] = 1;
                 obj["57"] = transform.localPosition.x;
@@ -3316,7 +3316,7 @@ namespace Game.Component
             itemArchiveData.resetPlace = obj["61"] == 1;
             itemArchiveData.placeX = obj["62"];
             itemArchiveData.placeY = obj["63"];
-            if (itemData.scriptType == 1)
+            if (itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
                 itemArchiveData.headId = obj["13"];
                 itemArchiveData.hairId = obj["14"];
@@ -3337,45 +3337,45 @@ namespace Game.Component
                 itemArchiveData.mapX = obj["59"];
                 itemArchiveData.mapY = obj["60"];
             }
-            else if (itemData.scriptType == 2)
+            else if (itemData.scriptType == ItemScriptTypeConst.PAINT_BOARD)
             {
                 itemArchiveData.pixels = Compressor.UncompressToBytes(SaveManager.Instance.paintBoard);
                 itemArchiveData.paintColor = new Color32((byte) (int) obj["30"],
                     (byte) (int) obj["31"], (byte) (int) obj["32"], 255);
             }
-            else if (itemData.scriptType == 3)
+            else if (itemData.scriptType == ItemScriptTypeConst.BRUSH)
             {
                 itemArchiveData.paintColor = new Color32((byte) (int) obj["30"],
                     (byte) (int) obj["31"], (byte) (int) obj["32"], 255);
             }
-            else if (itemData.scriptType == 8)
+            else if (itemData.scriptType == ItemScriptTypeConst.SLIDING_DOOR)
             {
                 itemArchiveData.modelX = obj["34"];
             }
-            else if (itemData.scriptType == 17)
+            else if (itemData.scriptType == ItemScriptTypeConst.CLOTHING_MACHINE)
             {
                 itemArchiveData.intParam1 = obj["35"];
             }
-            else if (itemData.scriptType == 14)
+            else if (itemData.scriptType == ItemScriptTypeConst.CLOTHING)
             {
                 itemArchiveData.topsIconId = obj["17"];
             }
-            else if (itemData.scriptType == 20)
+            else if (itemData.scriptType == ItemScriptTypeConst.PUSH_PULL_CABINET)
             {
                 itemArchiveData.intParam1 = obj["36"];
                 itemArchiveData.intParam2 = obj["37"];
             }
-            else if (itemData.scriptType == 21)
+            else if (itemData.scriptType == ItemScriptTypeConst.FAN)
             {
                 itemArchiveData.intParam1 = obj["38"];
             }
-            else if (itemData.scriptType == 22 || itemData.scriptType == 71 ||
-                     itemData.scriptType == 72 || itemData.scriptType == 74)
+            else if (itemData.scriptType == ItemScriptTypeConst.WATER_PIPE || itemData.scriptType == ItemScriptTypeConst.SCANNER ||
+                     itemData.scriptType == ItemScriptTypeConst.SCANNER_DISPLAYER || itemData.scriptType == ItemScriptTypeConst.CURTAIN_B)
             {
                 itemArchiveData.modelX = obj["34"];
                 itemArchiveData.modelY = obj["39"];
             }
-            else if (itemData.scriptType == 24)
+            else if (itemData.scriptType == ItemScriptTypeConst.CAR)
             {
                 itemArchiveData.intParam1 = obj["40"];
                 itemArchiveData.intParam2 = obj["41"];
@@ -3384,21 +3384,21 @@ namespace Game.Component
                 itemArchiveData.paintColor = new Color32((byte) (int) obj["45"],
                     (byte) (int) obj["46"], (byte) (int) obj["47"], 255);
             }
-            else if (itemData.scriptType == 30)
+            else if (itemData.scriptType == ItemScriptTypeConst.FOOD)
             {
                 itemArchiveData.bodyColor = new Color32((byte) (int) obj["27"],
                     (byte) (int) obj["28"], (byte) (int) obj["29"], 255);
-            }else if (itemData.scriptType == 33)
+            }else if (itemData.scriptType == ItemScriptTypeConst.GASHAPON_MACHINE)
             {
                 itemArchiveData.intList = UnpackIntList(obj["48"]);
-            }else if (itemData.scriptType == 67)
+            }else if (itemData.scriptType == ItemScriptTypeConst.FACE_LIFT_MACHINE)
             {
                 itemArchiveData.browId = obj["20"];
                 itemArchiveData.eyeId = obj["21"];
                 itemArchiveData.noseId = obj["22"];
                 itemArchiveData.mouthId = obj["23"];
                 itemArchiveData.featureId = obj["55"];
-            }else if (itemData.scriptType == 36)
+            }else if (itemData.scriptType == ItemScriptTypeConst.CUP)
             {
                 itemArchiveData.modelY = obj["39"];
                 itemArchiveData.bodyColor = new Color32((byte) (int) obj["27"],
@@ -3474,7 +3474,7 @@ namespace Game.Component
                 itemArchiveData.waterY = y;
             }
 
-            if (itemData.scriptType == 1)
+            if (itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
                 itemArchiveData.headId = itemData.headId;
                 itemArchiveData.hairId = itemData.hairId;
@@ -3493,32 +3493,32 @@ namespace Game.Component
                 itemArchiveData.mapX = x;
                 itemArchiveData.mapY = y;
             }
-            else if (itemData.scriptType == 2)
+            else if (itemData.scriptType == ItemScriptTypeConst.PAINT_BOARD)
             {
                 itemArchiveData.pixels = null;
                 itemArchiveData.paintColor = itemData.color;
             }
-            else if (itemData.scriptType == 3)
+            else if (itemData.scriptType == ItemScriptTypeConst.BRUSH)
             {
                 itemArchiveData.paintColor = itemData.color;
             }
-            else if (itemData.scriptType == 14)
+            else if (itemData.scriptType == ItemScriptTypeConst.CLOTHING)
             {
                 itemArchiveData.topsIconId = itemData.topsIconId;
             }
-            else if (itemData.scriptType == 20)
+            else if (itemData.scriptType == ItemScriptTypeConst.PUSH_PULL_CABINET)
             {
                 itemArchiveData.intParam1 = 0;
                 itemArchiveData.intParam2 = 1;
             }
-            else if (itemData.scriptType == 24)
+            else if (itemData.scriptType == ItemScriptTypeConst.CAR)
             {
                 itemArchiveData.bodyColor = itemData.bodyColor;
                 itemArchiveData.paintColor = itemData.color;
                 itemArchiveData.intParam1 = itemData.tyreId;
                 itemArchiveData.intParam2 = itemData.tyreId;
             }
-            else if (itemData.scriptType == 67)
+            else if (itemData.scriptType == ItemScriptTypeConst.FACE_LIFT_MACHINE)
             {
                 itemArchiveData.browId = 4;
                 itemArchiveData.eyeId = 2;

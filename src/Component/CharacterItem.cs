@@ -176,7 +176,7 @@ namespace Game.Component
                 // Only the first worn top is released, because of the break. A top that was never
                 // a separate item, such as the starting one, has no child, so the branch below
                 // spawns a fresh item for it.
-                if (child.attachType == AttachType.Wear && child.itemData.scriptType == 14)
+                if (child.attachType == AttachType.Wear && child.itemData.scriptType == ItemScriptTypeConst.CLOTHING)
                 {
                     child.SetPosition(transform.position.x, transform.position.y + SIT_Y_GAP);
                     ReleaseAttachItem(child);
