@@ -185,9 +185,9 @@ namespace Game.Component
 
         protected RotateAnimType rotateAnimType;
 
-        protected float ap;
+        protected float curRotateAngle;
 
-        protected float aq;
+        protected float targetRotateAngle;
 
         private bool forceStand;
 
@@ -732,19 +732,19 @@ namespace Game.Component
                 // The angle gap is folded to the shortest way round, so 359 against 1 counts as 2.
                 // It snaps when under 0.4 degrees, because LerpAngle only approaches the target
                 // without reaching it.
-                angleDif = Mathf.Abs(ap - aq);
-                float c1 = (angleDif > 180) ? Mathf.Abs(angleDif - 360) : angleDif;
-                if (c1 < 0.4f)
+                angleDif = Mathf.Abs(curRotateAngle - targetRotateAngle);
+                float shortestDif = (angleDif > 180) ? Mathf.Abs(angleDif - 360) : angleDif;
+                if (shortestDif < 0.4f)
                 {
-                    ap = aq;
+                    curRotateAngle = targetRotateAngle;
                     rotateAnimType = RotateAnimType.Static;
                 }
                 else
                 {
-                    ap = Mathf.LerpAngle(ap, aq, Time.deltaTime * 10);
+                    curRotateAngle = Mathf.LerpAngle(curRotateAngle, targetRotateAngle, Time.deltaTime * 10);
                 }
 
-                SetLocalRotation(new Vector3(0, 0, ap));
+                SetLocalRotation(new Vector3(0, 0, curRotateAngle));
             }
         }
 
@@ -940,7 +940,7 @@ namespace Game.Component
             if (collision.gameObject.layer == LayerConst.ITEM)
             {
                 BaseItem item =  collision.transform.parent.GetComponent<BaseItem>();
-                if (item != null && !ContainerItemColl(item, null, null, itemColls))
+                if (item != null && !ContainsItemColl(item, null, null, itemColls))
                 {
                     ColliderData itemCollData = new ColliderData(collision, item);
                     itemColls.Add(itemCollData);
@@ -950,7 +950,7 @@ namespace Game.Component
             else if (collision.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
             {
                 BaseItem platformCheck = collision.transform.parent.parent.GetComponent<BaseItem>();
-                if (platformCheck != null && !ContainerItemColl(null, null, collision, platformColls))
+                if (platformCheck != null && !ContainsItemColl(null, null, collision, platformColls))
                 {
                     ColliderData platformCollData = new ColliderData(collision, platformCheck);
                     platformColls.Add(platformCollData);
@@ -960,7 +960,7 @@ namespace Game.Component
             else if (collision.gameObject.layer == LayerConst.ITEM_COMPONENT)
             {
                 ItemComponentTrigger trigger = collision.gameObject.GetComponent<ItemComponentTrigger>();
-                if (trigger != null && !ContainerItemColl(null, trigger, null, itemCompColls))
+                if (trigger != null && !ContainsItemColl(null, trigger, null, itemCompColls))
                 {
                     ColliderData triggerCollData = new ColliderData(collision, trigger);
                     itemCompColls.Add(triggerCollData);
@@ -997,7 +997,7 @@ namespace Game.Component
         /// <summary>
         /// Only one key is compared, the first non-null of item, trigger or coll, in that order.
         /// </summary>
-        private bool ContainerItemColl(BaseItem item, ItemComponentTrigger trigger, Collider2D coll,
+        private bool ContainsItemColl(BaseItem item, ItemComponentTrigger trigger, Collider2D coll,
             List<ColliderData> list)
         {
             for (int i = 0; i < list.Count; i++)
@@ -1488,10 +1488,10 @@ namespace Game.Component
 
         public void RotateToAngle(float angle)
         {
-            aq = angle;
-            ap = GetLocalRotation().eulerAngles.z;
+            targetRotateAngle = angle;
+            curRotateAngle = GetLocalRotation().eulerAngles.z;
 
-            if (ap != aq)
+            if (curRotateAngle != targetRotateAngle)
             {
                 rotateAnimType = RotateAnimType.Rotation;
             }
@@ -1704,7 +1704,7 @@ namespace Game.Component
                 for (int i = 0; i < hits.Length; i++)
                 {
                     BaseItem platformCheck = hits[i].collider.transform.parent.parent.GetComponent<BaseItem>();
-                    if (platformCheck != null && !ContainerItemColl(null, null, hits[i].collider, platforms))
+                    if (platformCheck != null && !ContainsItemColl(null, null, hits[i].collider, platforms))
                     {
                         ColliderData colData = new ColliderData(hits[i].collider, platformCheck);
                         platforms.Add(colData);
@@ -2649,7 +2649,7 @@ namespace Game.Component
                         item.SetParent(GetSitPoint());
                         if (updatePosition)
                         {
-                            item.SetLocalPosition(0, -0.852f);
+                            item.SetLocalPosition(0, -CharacterItem.SIT_Y_GAP);
                         }
                     }
                     else
@@ -3081,8 +3081,8 @@ namespace Game.Component
 
                         if (itemData.placeAttachType == 0)
                         {
-                            int c1 = child.childCount;
-                            for (int j = 0; j < c1; j++)
+                            int surfaceCount = child.childCount;
+                            for (int j = 0; j < surfaceCount; j++)
                             {
                                 child.GetChild(j).gameObject.layer = LayerConst.PLATFORM;
                             }
