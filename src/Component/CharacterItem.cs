@@ -62,24 +62,24 @@ namespace Game.Component
             // front hair's local y.
             hairStartY = headStartY + frontHair.transform.localPosition.y;
 
-            GameObject obj = model.Find("Body/LeftHand/UpperArm").gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.LeftHand, OnComponentEnterTrigger, OnComponentExitTrigger, OnComponentAttachItemTrigger);
-            obj = model.Find("Body/RightHand/UpperArm").gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.RightHand, OnComponentEnterTrigger, OnComponentExitTrigger, OnComponentAttachItemTrigger);
-            obj = leftLeg.transform.gameObject;
+            GameObject part = model.Find("Body/LeftHand/UpperArm").gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.LeftHand, OnComponentEnterTrigger, OnComponentExitTrigger, OnComponentAttachItemTrigger);
+            part = model.Find("Body/RightHand/UpperArm").gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.RightHand, OnComponentEnterTrigger, OnComponentExitTrigger, OnComponentAttachItemTrigger);
+            part = leftLeg.transform.gameObject;
             // Legs get enter and exit callbacks but no attach callback, so items can be sat on but
             // never held by the legs.
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.LeftLeg, OnComponentEnterTrigger, OnComponentExitTrigger, null);
-            obj = rightLeg.transform.gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.RightLeg, OnComponentEnterTrigger, OnComponentExitTrigger, null);
-            obj = head.transform.gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.Head, null, null, OnComponentAttachItemTrigger);
-            obj = face.transform.gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.Face, null, null, OnComponentAttachItemTrigger);
-            obj = face.mouth.gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.Mouth, OnComponentEnterTrigger, OnComponentExitTrigger, null);
-            obj = body.transform.gameObject;
-            InitComponentTrigger(obj, ItemComponentTrigger.Type.Body, null, null, OnComponentAttachItemTrigger);
+            InitComponentTrigger(part, ItemComponentTrigger.Type.LeftLeg, OnComponentEnterTrigger, OnComponentExitTrigger, null);
+            part = rightLeg.transform.gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.RightLeg, OnComponentEnterTrigger, OnComponentExitTrigger, null);
+            part = head.transform.gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.Head, null, null, OnComponentAttachItemTrigger);
+            part = face.transform.gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.Face, null, null, OnComponentAttachItemTrigger);
+            part = face.mouth.gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.Mouth, OnComponentEnterTrigger, OnComponentExitTrigger, null);
+            part = body.transform.gameObject;
+            InitComponentTrigger(part, ItemComponentTrigger.Type.Body, null, null, OnComponentAttachItemTrigger);
 
             animator = new CharacterAnimator(leftHand, rightHand, leftLeg, rightLeg);
 
@@ -614,11 +614,11 @@ namespace Game.Component
             ChangeAnimation(CharacterAnimator.AnimName.Idle);
         }
 
-        private void InitComponentTrigger(GameObject obj, ItemComponentTrigger.Type type, ItemComponentTrigger.EnterCollision onEnter, ItemComponentTrigger.ExitCollision onExit, ItemComponentTrigger.AttachItem onAttachItem)
+        private void InitComponentTrigger(GameObject part, ItemComponentTrigger.Type type, ItemComponentTrigger.EnterCollision onEnter, ItemComponentTrigger.ExitCollision onExit, ItemComponentTrigger.AttachItem onAttachItem)
         {
             // Layer 12 is required for the trigger callbacks to fire on these parts.
-            obj.layer = LayerConst.ITEM_COMPONENT;
-            ItemComponentTrigger trigger = obj.AddComponent<ItemComponentTrigger>();
+            part.layer = LayerConst.ITEM_COMPONENT;
+            ItemComponentTrigger trigger = part.AddComponent<ItemComponentTrigger>();
             trigger.Init(this, type, onEnter, onExit, onAttachItem);
         }
 
