@@ -264,7 +264,7 @@ namespace Game.Component
 
             depthSystem = new DepthSystem(this);
 
-            SetCollilderTriggerEnabled(false);
+            SetColliderTriggerEnabled(false);
         }
 
         /// <summary>
@@ -292,16 +292,16 @@ namespace Game.Component
                 return;
             }
 
-            LatedUpdateDrag();
-            LatedUpdateModelMoveAnim();
+            LateUpdateDrag();
+            LateUpdateModelMoveAnim();
             LateUpdateMoveAnim();
             LateUpdateZoomAnim();
             LateUpdateDragMoveAnim();
             LateUpdateRotateAnim();
-            LatedUpdateWaterLine();
+            LateUpdateWaterLine();
         }
 
-        protected void LatedUpdateDrag()
+        protected void LateUpdateDrag()
         {
             if (isDrag)
             {
@@ -327,7 +327,7 @@ namespace Game.Component
             }
         }
 
-        protected void LatedUpdateWaterLine()
+        protected void LateUpdateWaterLine()
         {
             if (waterLine != null)
             {
@@ -343,7 +343,7 @@ namespace Game.Component
             }
         }
 
-        protected void LatedUpdateModelMoveAnim()
+        protected void LateUpdateModelMoveAnim()
         {
             // The model offset moves toward its target at 4 units per second on each axis and is
             // clamped so it never overshoots.
@@ -1116,7 +1116,7 @@ namespace Game.Component
             itemCompColls.Clear();
         }
 
-        private void SetCollilderTriggerEnabled(bool val)
+        private void SetColliderTriggerEnabled(bool val)
         {
             if (coll != null)
             {
@@ -1162,7 +1162,7 @@ namespace Game.Component
                 // Trigger collisions are enabled only while dragging. The OnTrigger handlers also
                 // ignore events unless isDrag is set.
                 SetComponentTriggerEnabled(true);
-                SetCollilderTriggerEnabled(true);
+                SetColliderTriggerEnabled(true);
 
                 lastTouchPoint = touchEventData.curPos;
 
@@ -1681,7 +1681,7 @@ namespace Game.Component
                     PlayDragRotateAnim(true);    
                 }
                 SetComponentTriggerEnabled(false);
-                SetCollilderTriggerEnabled(false);
+                SetColliderTriggerEnabled(false);
                 
                 depthSystem.baseNode.SortSelf(true); 
                 StopDragEffect();

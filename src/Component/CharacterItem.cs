@@ -418,11 +418,11 @@ namespace Game.Component
             base.SetComponentTriggerEnabled(val);
             if (leftLeg != null)
             {
-                leftLeg.SetTrigerEnabled(val);
+                leftLeg.SetTriggerEnabled(val);
             }
             if (rightLeg != null)
             {
-                rightLeg.SetTrigerEnabled(val);
+                rightLeg.SetTriggerEnabled(val);
             }
         }
 
@@ -1015,7 +1015,7 @@ namespace Game.Component
 
         /// <summary>
         /// Each meal adds 5 to the eat counter, and reaching 15 makes the character ill. Three
-        /// meals in quick succession trigger it: 5, 10, 15. Slower eating lets LateUpadteIll drain
+        /// meals in quick succession trigger it: 5, 10, 15. Slower eating lets LateUpdateIll drain
         /// the counter in between. While ill, meals extend the illness by 5 seconds each instead of
         /// counting toward a new one.
         /// </summary>
@@ -1065,10 +1065,10 @@ namespace Game.Component
         protected override void LateUpdate()
         {
             base.LateUpdate();
-            LatedUpdateHairAnim();
+            LateUpdateHairAnim();
             LateUpdateBlink();
-            LateUpadteIll();
-            face.LatedUpdate();
+            LateUpdateIll();
+            face.LateUpdate();
             leftHand.LateUpdate();
             rightHand.LateUpdate();
             leftLeg.LateUpdate();
@@ -1079,7 +1079,7 @@ namespace Game.Component
         /// Each frame rescales the hair by ±2% and tilts it by up to ±2 degrees. StopBlowHairAnim
         /// restores the original scale and angle.
         /// </summary>
-        private void LatedUpdateHairAnim()
+        private void LateUpdateHairAnim()
         {
             if (isPlayBlowHairAnim)
             {
@@ -1110,7 +1110,7 @@ namespace Game.Component
         /// ill. The eat counter then drains at one unit per second, so eating faster than roughly
         /// one meal every 5 seconds builds it toward the limit.
         /// </summary>
-        private void LateUpadteIll()
+        private void LateUpdateIll()
         {
             if (isIll)
             {

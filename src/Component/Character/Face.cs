@@ -102,7 +102,7 @@ namespace Game.Component.Character
         /// Blink and Eat finish themselves here; Sleep and Default are left alone until someone
         /// calls ChangeAnimation.
         /// </summary>
-        public void LatedUpdate()
+        public void LateUpdate()
         {
             if (state == State.Default)
             {

@@ -280,7 +280,7 @@ namespace Game.Component.Character
             }
         }
 
-		public void SetTrigerEnabled(bool val)
+		public void SetTriggerEnabled(bool val)
 		{
 			// Does nothing when the leg has no Collider2D.
 			Collider2D collider = transform.GetComponent<Collider2D>();
