@@ -38,21 +38,21 @@ namespace Game.Component
         public override void Init(ItemArchiveData data)
         {
             base.Init(data);
-            Transform transform = this.model.Find("Front/Display");
-            transform.SetLocalZ(-2E-05f);
-            this.leftBtn = transform.Find("LeftBtn");
+            Transform display = this.model.Find("Front/Display");
+            display.SetLocalZ(-2 * ZAxisConst.ITEM_INSIDE_GAP);
+            this.leftBtn = display.Find("LeftBtn");
             // Layer 15 is the only layer the button raycast in TouchDown hits, so every pressable
             // part must be moved onto it.
-            this.leftBtn.gameObject.layer = 15;
-            this.rightBtn = transform.Find("RightBtn");
-            this.rightBtn.gameObject.layer = 15;
-            this.displaySpriteRenderer = transform.GetComponent<SpriteRenderer>();
+            this.leftBtn.gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            this.rightBtn = display.Find("RightBtn");
+            this.rightBtn.gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            this.displaySpriteRenderer = display.GetComponent<SpriteRenderer>();
             this.clothingSelector = this.model.Find("Front/ClothingSelector");
-            this.clothingSelector.SetLocalZ(-2E-05f);
+            this.clothingSelector.SetLocalZ(-2 * ZAxisConst.ITEM_INSIDE_GAP);
             int childCount = this.clothingSelector.childCount;
             for (int i = 0; i < childCount; i++)
             {
-                this.clothingSelector.GetChild(i).gameObject.layer = 15;
+                this.clothingSelector.GetChild(i).gameObject.layer = LayerConst.ITEM_CHECK_AREA;
             }
             this.abManager = Singleton<AssetBundleManager>.Instance;
             this.minIconId = 1;
@@ -60,19 +60,19 @@ namespace Game.Component
             // past either end.
             this.maxIconId = this.abManager.topsIcons.Count;
             this.door = this.frontMask.Find("Door");
-            Transform transform2 = this.frontMask.Find("Mask");
-            transform2.SetLocalZ(-1E-05f);
-            Transform transform3 = transform2.Find("LightLeft");
-            transform3.SetLocalZ(-1E-05f);
-            this.leftLightAnim = transform3.GetComponent<FrameAnimation>();
-            Transform transform4 = transform2.Find("LightRight");
-            transform4.SetLocalZ(-1E-05f);
-            this.rightLightAnim = transform4.GetComponent<FrameAnimation>();
-            Transform transform5 = transform2.Find("Tips");
-            transform5.SetLocalZ(-1E-05f);
-            this.tipsAnim = transform5.GetComponent<FrameAnimation>();
-            Transform transform6 = transform2.Find("TipsMask");
-            transform6.SetLocalZ(-2E-05f);
+            Transform mask = this.frontMask.Find("Mask");
+            mask.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
+            Transform lightLeft = mask.Find("LightLeft");
+            lightLeft.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
+            this.leftLightAnim = lightLeft.GetComponent<FrameAnimation>();
+            Transform lightRight = mask.Find("LightRight");
+            lightRight.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
+            this.rightLightAnim = lightRight.GetComponent<FrameAnimation>();
+            Transform tips = mask.Find("Tips");
+            tips.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
+            this.tipsAnim = tips.GetComponent<FrameAnimation>();
+            Transform tipsMask = mask.Find("TipsMask");
+            tipsMask.SetLocalZ(-2 * ZAxisConst.ITEM_INSIDE_GAP);
             // The saved icon id comes back through state, because PackData writes it under key
             // "33".
             this.iconId = data.state;
@@ -81,7 +81,7 @@ namespace Game.Component
             // ReleaseAttachItem leaves behind.
             if (this.childItems.Count < 1)
             {
-                this.door.SetLocalY(0.58f);
+                this.door.SetLocalY(DOWN_POSITION);
             }
         }
 
