@@ -121,7 +121,7 @@ namespace Game.Component
                         // machine holds only one.
                         for (int i = 0; i < this.childItems.Count; i++)
                         {
-                            if (this.childItems[i].itemData.scriptType == 14)
+                            if (this.childItems[i].itemData.scriptType == ItemScriptTypeConst.CLOTHING)
                             {
                                 GlobalEventSystem.Fire(new BaseEvent("game.remove_item", this.childItems[i].archiveData.index));
                             }
@@ -158,7 +158,7 @@ namespace Game.Component
                         this.anim = Anim.Static;
                         for (int j = 0; j < this.childItems.Count; j++)
                         {
-                            if (this.childItems[j].itemData.scriptType == 14)
+                            if (this.childItems[j].itemData.scriptType == ItemScriptTypeConst.CLOTHING)
                             {
                                 this.childItems[j].SetColliderEnabled(true);
                             }
@@ -179,7 +179,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = this.iconId;
+            obj[AttributeName.STATE] = this.iconId;
         }
 
         public override void ReleaseAttachItem(BaseItem item)
@@ -226,26 +226,26 @@ namespace Game.Component
             {
                 // A zero-length raycast acts as a point test at the touch position, limited to
                 // layer 15.
-                RaycastHit2D hitd = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15f, 1 << 15);
+                RaycastHit2D hit = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15f, 1 << LayerConst.ITEM_CHECK_AREA);
                 // Buttons sit three levels below the model. This check keeps a touch from driving
                 // another machine's buttons that overlap this one.
-                if (((hitd.collider != null) && (hitd.collider.transform.parent.parent.parent != null)) && (hitd.collider.transform.parent.parent.parent == this.model))
+                if (((hit.collider != null) && (hit.collider.transform.parent.parent.parent != null)) && (hit.collider.transform.parent.parent.parent == this.model))
                 {
-                    if (Equals(hitd.collider.transform.name, "LeftBtn"))
+                    if (Equals(hit.collider.transform.name, "LeftBtn"))
                     {
                         this.iconId--;
                         this.SetIcon(this.iconId);
                         this.SetBtnState(this.leftBtn, true);
                         Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                     }
-                    else if (Equals(hitd.collider.transform.name, "RightBtn"))
+                    else if (Equals(hit.collider.transform.name, "RightBtn"))
                     {
                         this.iconId++;
                         this.SetIcon(this.iconId);
                         this.SetBtnState(this.rightBtn, true);
                         Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                     }
-                    else if (hitd.collider.transform.parent == this.clothingSelector)
+                    else if (hit.collider.transform.parent == this.clothingSelector)
                     {
                         // Once createAmount tops have been made, further picks only play the error
                         // sound.
@@ -258,16 +258,16 @@ namespace Game.Component
                             int childCount = this.clothingSelector.childCount;
                             for (int i = 0; i < childCount; i++)
                             {
-                                if (this.clothingSelector.GetChild(i) == hitd.collider.transform)
+                                if (this.clothingSelector.GetChild(i) == hit.collider.transform)
                                 {
                                     this.selectClothingIndex = i;
-                                    this.SetBtnState(hitd.collider.transform, true);
+                                    this.SetBtnState(hit.collider.transform, true);
                                     Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                                     // Tops inside are locked while the cycle runs, so they can't
                                     // be dragged out mid-animation.
                                     for (int j = 0; j < this.childItems.Count; j++)
                                     {
-                                        if (this.childItems[j].itemData.scriptType == 14)
+                                        if (this.childItems[j].itemData.scriptType == ItemScriptTypeConst.CLOTHING)
                                         {
                                             this.childItems[j].SetColliderEnabled(false);
                                         }
