@@ -145,9 +145,9 @@ namespace Game.Component
             this.state = val;
             if (this.state == State.Open)
             {
-                BoxCollider2D component = this.open.GetComponent<BoxCollider2D>();
-                this.coll.offset = component.offset;
-                this.coll.size = component.size;
+                BoxCollider2D openBox = this.open.GetComponent<BoxCollider2D>();
+                this.coll.offset = openBox.offset;
+                this.coll.size = openBox.size;
                 if (this.frameAnim == null)
                 {
                     if (this.frontMask != null)
@@ -165,9 +165,9 @@ namespace Game.Component
             }
             else
             {
-                BoxCollider2D local2 = this.close.GetComponent<BoxCollider2D>();
-                this.coll.offset = local2.offset;
-                this.coll.size = local2.size;
+                BoxCollider2D closeBox = this.close.GetComponent<BoxCollider2D>();
+                this.coll.offset = closeBox.offset;
+                this.coll.size = closeBox.size;
                 if (this.frameAnim == null)
                 {
                     if (this.frontMask != null)

@@ -26,10 +26,10 @@ namespace Game.Component
             Rect textureRect = this.waterSprite.sprite.textureRect;
             // This maps the sprite's atlas rect into 0–1 texture space. For example, height 256
             // with rect y 64–192 gives _StartY 0.25 and _TotalY 0.5.
-            float num2 = textureRect.yMin / height;
-            float num3 = (textureRect.yMax / height) - num2;
-            this.waterSprite.material.SetFloat("_StartY", num2);
-            this.waterSprite.material.SetFloat("_TotalY", num3);
+            float startY = textureRect.yMin / height;
+            float totalY = (textureRect.yMax / height) - startY;
+            this.waterSprite.material.SetFloat("_StartY", startY);
+            this.waterSprite.material.SetFloat("_TotalY", totalY);
             this.waterSprite.color = data.bodyColor;
             // The saved fill level comes back through modelY, because PackData writes it under key
             // "39".

@@ -84,16 +84,16 @@ namespace Game.Component
         public void CheckState()
         {
             CalculateSmokeEnabled();
-            bool _state = false;
+            bool anySmoke = false;
             for (int i = 0; i < smokeEnableds.Count; ++i)
             {
                 if (smokeEnableds[i])
                 {
-                    _state = true;
+                    anySmoke = true;
                     break;
                 }
             }
-            if (_state)
+            if (anySmoke)
             {
                 state = State.Burn;
             }
@@ -229,13 +229,13 @@ namespace Game.Component
                 {
                     for (int i = smokeEfcs.Count; i < efcTrans.Count; i++)
                     {
-                        Transform _efcBg = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + itemData.effect);
-                        if (_efcBg != null)
+                        Transform smokeEfc = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + itemData.effect);
+                        if (smokeEfc != null)
                         {
-                            _efcBg.SetParent(efcTrans[smokeEfcs.Count]);
-                            _efcBg.localPosition = Vector3.zero;
-                            _efcBg.localScale = Vector3.one;
-                            smokeEfcs.Add(_efcBg);
+                            smokeEfc.SetParent(efcTrans[smokeEfcs.Count]);
+                            smokeEfc.localPosition = Vector3.zero;
+                            smokeEfc.localScale = Vector3.one;
+                            smokeEfcs.Add(smokeEfc);
                         }
                     }
                 }

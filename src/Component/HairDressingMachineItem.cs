@@ -61,8 +61,8 @@ namespace Game.Component
             XHTransform.SetLocalZ(display.Find("Head/Face"), -0.00001f);
             Transform color = display.Find("Color");
             XHTransform.SetLocalZ(color, 0.00001f);
-            SpriteRenderer _color = color.GetComponent<SpriteRenderer>();
-            _color.color = itemData.bodyColor;
+            SpriteRenderer colorRenderer = color.GetComponent<SpriteRenderer>();
+            colorRenderer.color = itemData.bodyColor;
             frontHair = display.Find("Head/FrontHair/Sprite").GetComponent<SpriteRenderer>();
             XHTransform.SetLocalZ(display.Find("Head/FrontHair"), -0.00001f);
             backHair = display.Find("Head/BackHair/Sprite").GetComponent<SpriteRenderer>();
