@@ -1,5 +1,6 @@
 namespace Game.Component
 {
+    using Game.Const;
     using Game.Main.Model;
     using Game.XH;
     using SimpleJSON;
@@ -20,8 +21,8 @@ namespace Game.Component
             base.Init(data);
             this.minY = base.transform.Find("MinY").localPosition.y;
             this.maxY = base.transform.Find("MaxY").localPosition.y;
-            Transform transform = base.transform.Find("Mask");
-            transform.SetLocalZ(-1E-05f);
+            Transform mask = base.transform.Find("Mask");
+            mask.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             this.curY = data.modelY;
             // A saved height of 0 is taken to mean no stored value, so the model stays at its
             // prefab position.

@@ -1,5 +1,6 @@
 namespace Game.Component
 {
+    using Game.Const;
     using Game.Core;
     using Game.Main.Model;
     using Game.Manager;
@@ -25,7 +26,7 @@ namespace Game.Component
             base.Init(data);
             this.rope = this.model.Find("Rope");
             this.curtain = this.model.Find("Curtain");
-            this.curtain.SetLocalZ(1E-05f);
+            this.curtain.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP);
         }
 
         protected override void LateUpdate()
@@ -36,17 +37,17 @@ namespace Game.Component
                 if (this.anim == Anim.Down)
                 {
                     // The timer is scaled by 5, so the drop finishes in 0.2 seconds.
-                    this.rope.SetLocalY(Mathf.Lerp(this.UP_POSITION, -0.3f, this.animTimer * 5f));
+                    this.rope.SetLocalY(Mathf.Lerp(this.UP_POSITION, DOWN_POSITION, this.animTimer * 5f));
                     if (this.animTimer >= 0.2f)
                     {
                         this.anim = Anim.Up;
                         this.animTimer = 0f;
                         // The curtain change starts at the bottom of the pull. The scene is
                         // searched again here rather than keeping a reference.
-                        BaseItem itemByScriptType = Singleton<Scene>.Instance.GetItemByScriptType(0x2f);
-                        if (itemByScriptType != null)
+                        BaseItem curtainItem = Singleton<Scene>.Instance.GetItemByScriptType(ItemScriptTypeConst.CURTAIN);
+                        if (curtainItem != null)
                         {
-                            ((CurtainItem) itemByScriptType).ChangeNextCurtain();
+                            ((CurtainItem) curtainItem).ChangeNextCurtain();
                         }
                     }
                 }
@@ -54,7 +55,7 @@ namespace Game.Component
                 {
                     // The timer is scaled by 2, so the rise takes 0.5 seconds and returns to
                     // UP_POSITION, which is 0 unless set.
-                    this.rope.SetLocalY(Mathf.Lerp(-0.3f, this.UP_POSITION, this.animTimer * 2f));
+                    this.rope.SetLocalY(Mathf.Lerp(DOWN_POSITION, this.UP_POSITION, this.animTimer * 2f));
                     if (this.animTimer >= 0.5f)
                     {
                         this.anim = Anim.Static;
@@ -68,10 +69,10 @@ namespace Game.Component
             base.QuicklyTouch(touchEventData);
             if (this.anim == Anim.Static)
             {
-                BaseItem itemByScriptType = Singleton<Scene>.Instance.GetItemByScriptType(0x2f);
+                BaseItem curtainItem = Singleton<Scene>.Instance.GetItemByScriptType(ItemScriptTypeConst.CURTAIN);
                 // The pull starts only if a curtain exists and isn't already animating, so the
                 // rope never moves without a change.
-                if ((itemByScriptType != null) && ((CurtainItem) itemByScriptType).CanChangeCurtain())
+                if ((curtainItem != null) && ((CurtainItem) curtainItem).CanChangeCurtain())
                 {
                     this.anim = Anim.Down;
                     this.animTimer = 0f;
