@@ -1,6 +1,7 @@
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.Const;
 using Game.XH;
 
 namespace Game.Component
@@ -229,57 +230,57 @@ namespace Game.Component
             }
             // A zero direction makes this a point test at the touch position, limited to the
             // button layer.
-            RaycastHit2D data = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << 15);
+            RaycastHit2D hit = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << LayerConst.ITEM_CHECK_AREA);
             // The hit must be a child of this machine's Btns node, so buttons on other machines
             // are ignored.
-            if (data.collider != null && data.collider.transform.parent.parent == model)
+            if (hit.collider != null && hit.collider.transform.parent.parent == model)
             {
-                string name = data.collider.transform.name;
+                string name = hit.collider.transform.name;
                 if (name.Equals("Btn1"))
                 {
                     NextEye();
                     ResetEye();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn2"))
                 {
                     NextNose();
                     ResetNose();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn3"))
                 {
                     NextBrow();
                     ResetBrow();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn4"))
                 {
                     NextMouth();
                     ResetMouth();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn5"))
                 {
                     NextFeature();
                     ResetFeature();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn6"))
                 {
                     NextColor();
                     ResetColor();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("BtnConfirm"))
                 {
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     // Looks for a character (scriptType 1) among the children of the first
                     // attached item. Only the first one found is restyled.
                     if (childItems.Count > 0 && childItems[0].childItems.Count > 0)
@@ -287,7 +288,7 @@ namespace Game.Component
                         for (int i = 0; i < childItems[0].childItems.Count; i++) 
                         {
                             BaseItem bItem = childItems[0].childItems[i];
-                            if (bItem.itemData.scriptType == 1)
+                            if (bItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 selectCharacter = (CharacterItem)bItem;
                                 // The collider is disabled so the character can't be dragged away

@@ -203,11 +203,11 @@ namespace Game.Component
             {
                 return;
             }
-            RaycastHit2D ray = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << 15);
+            RaycastHit2D hit = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << LayerConst.ITEM_CHECK_AREA);
             // Only buttons two levels under this model count, not those of another machine.
-            if (ray.collider != null && ray.collider.transform.parent.parent == model)
+            if (hit.collider != null && hit.collider.transform.parent.parent == model)
             {
-                if (ray.collider.transform.name.Equals("ConfirmBtn"))
+                if (hit.collider.transform.name.Equals("ConfirmBtn"))
                 {
                     int count = childItems.Count;
                     for (int i = 0; i < count && state == State.Static; ++i)
@@ -221,7 +221,7 @@ namespace Game.Component
                                 BaseItem child = jItem.childItems[j];
                                 // scriptType 1 marks a character; the first one found is chosen
                                 // (the outer loop stops once the state has changed).
-                                if (child.itemData.scriptType == 1)
+                                if (child.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                                 {
                                     selectCharacter = (CharacterItem)child;
                                     selectCharacter.SetColliderEnabled(false);
@@ -244,13 +244,13 @@ namespace Game.Component
                     SetBtnConfirmState(true);
                     Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                 }
-                else if (ray.collider.transform.name.Equals("LeftBtn"))
+                else if (hit.collider.transform.name.Equals("LeftBtn"))
                 {
                     SetHair(--hairId);
                     SetBtnLeftState(true);
                     Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                 }
-                else if (ray.collider.transform.name.Equals("RightBtn"))
+                else if (hit.collider.transform.name.Equals("RightBtn"))
                 {
                     SetHair(++hairId);
                     SetBtnRightState(true);

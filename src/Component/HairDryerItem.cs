@@ -30,46 +30,46 @@ namespace Game.Component
             {
                 // The box sits up and to the left of the dryer, where the air comes out, and hits
                 // only layer 12.
-                RaycastHit2D[] ray = Physics2D.BoxCastAll(transform.position + new Vector3(-1.6f, 0.96f), new Vector2(3, 0.5f), 0, Vector2.zero, 15, 1 << 12);
+                RaycastHit2D[] hits = Physics2D.BoxCastAll(transform.position + new Vector3(-1.6f, 0.96f), new Vector2(3, 0.5f), 0, Vector2.zero, 15, 1 << LayerConst.ITEM_COMPONENT);
                 // Bubble sort by z, lowest first, so the frontmost head is checked first.
-                if (ray.Length > 1)
+                if (hits.Length > 1)
                 {
                     int i;
                     int j;
-                    for (i = 0; i < ray.Length - 1; ++i)
+                    for (i = 0; i < hits.Length - 1; ++i)
                     {
-                        for (j = ray.Length - 1; j > i; --j)
+                        for (j = hits.Length - 1; j > i; --j)
                         {
-                            if (ray[j - 1].collider.transform.position.z > ray[j].collider.transform.position.z)
+                            if (hits[j - 1].collider.transform.position.z > hits[j].collider.transform.position.z)
                             {
                                 //进行交换
-                                RaycastHit2D temp = ray[j];
-                                ray[j] = ray[j - 1];
-                                ray[j - 1] = temp;
+                                RaycastHit2D temp = hits[j];
+                                hits[j] = hits[j - 1];
+                                hits[j - 1] = temp;
                             }
                         }
                     }
                 }
                 bool result = false;
-                RaycastHit2D _ray;
-                int jCount = ray.Length;
+                RaycastHit2D hit;
+                int jCount = hits.Length;
                 for (int j = 0; j < jCount; ++j)
                 {
-                    _ray = ray[j];
-                    if (_ray.collider != null && _ray.collider.transform.name.Equals("Head"))
+                    hit = hits[j];
+                    if (hit.collider != null && hit.collider.transform.name.Equals("Head"))
                     {
-                        ItemComponentTrigger trigger = _ray.collider.GetComponent<ItemComponentTrigger>();
-                        if (trigger.type == ItemComponentTrigger.Type.Head && trigger.owner.itemData.scriptType == 1)
+                        ItemComponentTrigger trigger = hit.collider.GetComponent<ItemComponentTrigger>();
+                        if (trigger.type == ItemComponentTrigger.Type.Head && trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                         {
                             // A new head stops the old head's blow animation before starting its
                             // own.
-                            if (targetObject == null || targetObject != _ray.collider)
+                            if (targetObject == null || targetObject != hit.collider)
                             {
                                 if (targetItem != null)
                                 {
                                     ((CharacterItem)targetItem).StopBlowHairAnim();
                                 }
-                                targetObject = _ray.collider;
+                                targetObject = hit.collider;
                                 targetItem = trigger.owner;
                                 ((CharacterItem)targetItem).PlayBlowHairAnim();
                             }

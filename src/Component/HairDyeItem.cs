@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.Const;
 using Game.Main.Model;
 
 namespace Game.Component
@@ -29,41 +30,41 @@ namespace Game.Component
             {
                 // Like the hair dryer, the box scans layer 12 to the upper left and sorts by z so
                 // the frontmost head wins.
-                RaycastHit2D[] ray = Physics2D.BoxCastAll(transform.position + new Vector3(-1.5f, 1.12f), new Vector2(3, 0.86f), 0, Vector2.zero, 15, 1 << 12);
-                if (ray.Length > 1)
+                RaycastHit2D[] hits = Physics2D.BoxCastAll(transform.position + new Vector3(-1.5f, 1.12f), new Vector2(3, 0.86f), 0, Vector2.zero, 15, 1 << LayerConst.ITEM_COMPONENT);
+                if (hits.Length > 1)
                 {
                     int i;
                     int j;
-                    for (i = 0; i < ray.Length - 1; ++i)
+                    for (i = 0; i < hits.Length - 1; ++i)
                     {
-                        for (j = ray.Length - 1; j > i; --j)
+                        for (j = hits.Length - 1; j > i; --j)
                         {
-                            if (ray[j - 1].collider.transform.position.z > ray[j].collider.transform.position.z)
+                            if (hits[j - 1].collider.transform.position.z > hits[j].collider.transform.position.z)
                             {
                                 //进行交换
-                                RaycastHit2D temp = ray[j];
-                                ray[j] = ray[j - 1];
-                                ray[j - 1] = temp;
+                                RaycastHit2D temp = hits[j];
+                                hits[j] = hits[j - 1];
+                                hits[j - 1] = temp;
                             }
                         }
                     }
                 }
                 bool result = false;
-                RaycastHit2D _ray;
-                int jCount = ray.Length;
+                RaycastHit2D hit;
+                int jCount = hits.Length;
                 for (int j = 0; j < jCount; ++j)
                 {
-                    _ray = ray[j];
-                    if (_ray.collider != null && _ray.collider.transform.name.Equals("Head"))
+                    hit = hits[j];
+                    if (hit.collider != null && hit.collider.transform.name.Equals("Head"))
                     {
-                        ItemComponentTrigger trigger = _ray.collider.GetComponent<ItemComponentTrigger>();
-                        if (trigger.type == ItemComponentTrigger.Type.Head && trigger.owner.itemData.scriptType == 1)
+                        ItemComponentTrigger trigger = hit.collider.GetComponent<ItemComponentTrigger>();
+                        if (trigger.type == ItemComponentTrigger.Type.Head && trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                         {
                             // The starting colour is taken only when a new head is hit, so staying
                             // on one head keeps fading from where it was.
-                            if (targetObject == null || targetObject != _ray.collider)
+                            if (targetObject == null || targetObject != hit.collider)
                             {
-                                targetObject = _ray.collider;
+                                targetObject = hit.collider;
                                 targetItem = trigger.owner;
                                 originalColor = ((CharacterItem)targetItem).GetHairColor();
                                 stayTime = 0;
