@@ -50,7 +50,7 @@ namespace Game.Component
                     CheckState();
                 }
 
-                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", transform.position + new Vector3(0, 1.7f, -0.0003f), 2);
+                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", transform.position + new Vector3(0, 1.7f, -ZAxisConst.ITEM_INSIDE_EFC), 2);
                 AudioManager.Instance.PlaySound("sound_atm");
             }
             else

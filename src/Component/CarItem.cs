@@ -60,7 +60,7 @@ namespace Game.Component
 
                 // A tiny negative z keeps Color2 just in front of Color1 without visibly moving
                 // it.
-                XHTransform.SetLocalZ(color2, -0.00001f);
+                XHTransform.SetLocalZ(color2, -ZAxisConst.ITEM_INSIDE_GAP);
             }
             
 
@@ -144,8 +144,8 @@ namespace Game.Component
                 item.DropDown(pos + new Vector3(0, 0.01f, 0), false);
                 // Effects sit 0.5 above the drop point and slightly nearer the camera in z so they
                 // draw over the car.
-                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", pos + new Vector3(0, 0.5f, -0.0003f));
-                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", pos + new Vector3(0, 0.5f, -0.0003f), 3);
+                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", pos + new Vector3(0, 0.5f, -ZAxisConst.ITEM_INSIDE_EFC));
+                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", pos + new Vector3(0, 0.5f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
             }
             if (isLeft)
             {
@@ -314,7 +314,7 @@ namespace Game.Component
         private void InitComponentTrigger(GameObject obj, ItemComponentTrigger.Type type)
         {
             // Layer 12 is the layer CarSprayItem box-casts against.
-            obj.layer = 12;
+            obj.layer = LayerConst.ITEM_COMPONENT;
             ItemComponentTrigger carColor = obj.AddComponent<ItemComponentTrigger>();
             carColor.Init(this, type);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.Core;
 using Game.Main.Model;
 using Game.XH;
@@ -101,12 +102,12 @@ namespace Game.Component
                 {
                     // Tiny z offsets put upper arm, lower arm, icon and back in a fixed depth
                     // order within one sorting layer.
-                    body.Find("LeftHand/UpperArm").localPosition = new Vector3(0, 0, 0.00002f);
-                    XHTransform.SetLocalZ(body.Find("LeftHand/UpperArm/LowerArm"), -0.00001f);
-                    body.Find("RightHand/UpperArm").localPosition = new Vector3(0, 0, 0.00002f);
-                    XHTransform.SetLocalZ(body.Find("RightHand/UpperArm/LowerArm"), -0.00001f);
-                    XHTransform.SetLocalZ(body.Find("Tops/Icon"), -0.00001f);
-                    XHTransform.SetLocalZ(body.Find("Tops/Back"), 0.00001f);
+                    body.Find("LeftHand/UpperArm").localPosition = new Vector3(0, 0, 2 * ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("LeftHand/UpperArm/LowerArm"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    body.Find("RightHand/UpperArm").localPosition = new Vector3(0, 0, 2 * ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("RightHand/UpperArm/LowerArm"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("Tops/Icon"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("Tops/Back"), ZAxisConst.ITEM_INSIDE_GAP);
 
                     SetIcon(topsIconId);
                     // Sprites come from the shared character model by matching paths; a missing
@@ -122,10 +123,10 @@ namespace Game.Component
                 }
                 else if (itemData.type == 5)
                 {
-                    body.Find("LeftLeg/UpperLeg").localPosition = new Vector3(0, 0, 0.00001f);
-                    XHTransform.SetLocalZ(body.Find("LeftLeg/UpperLeg/LowerLeg"), 0.00001f);
-                    body.Find("RightLeg/UpperLeg").localPosition = new Vector3(0, 0, 0.00001f);
-                    XHTransform.SetLocalZ(body.Find("RightLeg/UpperLeg/LowerLeg"), 0.00001f);
+                    body.Find("LeftLeg/UpperLeg").localPosition = new Vector3(0, 0, ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("LeftLeg/UpperLeg/LowerLeg"), ZAxisConst.ITEM_INSIDE_GAP);
+                    body.Find("RightLeg/UpperLeg").localPosition = new Vector3(0, 0, ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("RightLeg/UpperLeg/LowerLeg"), ZAxisConst.ITEM_INSIDE_GAP);
 
                     ChangeSprite(body.Find("Pants/Sprite"), sd.Find("Model/Body/Pants/" + itemData.pantsId));
 
@@ -246,7 +247,7 @@ namespace Game.Component
         {
             // While dragging unfolded clothing, hand triggers are ignored so only body or leg
             // contact can dress a character.
-            if (isDrag && state == State.Unfold && collision.gameObject.layer == 12)
+            if (isDrag && state == State.Unfold && collision.gameObject.layer == LayerConst.ITEM_COMPONENT)
             {
                 ItemComponentTrigger t = collision.gameObject.GetComponent<ItemComponentTrigger>();
                 if (t != null)

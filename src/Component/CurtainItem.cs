@@ -1,5 +1,6 @@
 namespace Game.Component
 {
+    using Game.Const;
     using Game.Main.Model;
     using Game.XH;
     using SimpleJSON;
@@ -27,7 +28,7 @@ namespace Game.Component
             base.Init(data);
             this.curtain = this.model.Find("Curtain");
             this.curtainAmount = this.curtain.childCount;
-            this.curtain.SetLocalZ(-1E-05f);
+            this.curtain.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             // The saved index comes back through state. PackData writes it under key "33" only
             // when it is not 0.
             this.SetCurtain(data.state);

@@ -76,7 +76,7 @@ namespace Game.Component
             // overlapping sprites keep a fixed draw order; a more negative Z puts a part nearer
             // the front.
             Transform btns = model.Find("Btns");
-            btns.SetLocalZ(-0.00001f);
+            btns.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             this.btns = new List<Transform>();
             int nCount = btns.childCount;
             for (int i = 0; i < nCount; i++)
@@ -84,34 +84,34 @@ namespace Game.Component
                 Transform trans = btns.GetChild(i);
                 // Layer 15 must match the 1 << 15 mask in the TouchDown raycast, or the buttons
                 // can't be hit.
-                trans.gameObject.layer = 15;
+                trans.gameObject.layer = LayerConst.ITEM_CHECK_AREA;
                 // Only buttons after the third get an extra Z offset on top of their parent's.
                 if (i > 2) 
                 {
-                    trans.SetLocalZ(-0.00001f);
+                    trans.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
                 }
                 this.btns.Add(trans);
             }
 
             head = model.Find("Head");
-            head.SetLocalZ(-0.00002f); 
+            head.SetLocalZ(-2 * ZAxisConst.ITEM_INSIDE_GAP); 
             face = head.Find("Face");
-            face.SetLocalZ(-0.00003f);
+            face.SetLocalZ(-3 * ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_feature = face.Find("Feature");
-            trans_feature.SetLocalZ(0.00001f); 
+            trans_feature.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP); 
 
             Transform trans_body = model.Find("Body");
-            trans_body.SetLocalZ(-0.00001f);
+            trans_body.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
 
             Transform trans_hair = model.Find("Hair");
-            trans_hair.SetLocalZ(-0.00005f);
+            trans_hair.SetLocalZ(-5 * ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_hairBack = model.Find("HairBack");
-            trans_hairBack.SetLocalZ(-0.00001f);
+            trans_hairBack.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_displayer = model.Find("Displayer");
-            trans_displayer.SetLocalZ(-0.00005f);
+            trans_displayer.SetLocalZ(-5 * ZAxisConst.ITEM_INSIDE_GAP);
             
             mask = model.Find("Mask");
-            mask.SetLocalZ(0.00002f);
+            mask.SetLocalZ(2 * ZAxisConst.ITEM_INSIDE_GAP);
 
             // Face ids come from the save. Cycling only ever yields 1..MAX, but a saved id is used
             // unchecked, and a missing resource clears that sprite.

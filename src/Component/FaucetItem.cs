@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.XH;
 
 namespace Game.Component
@@ -45,9 +46,9 @@ namespace Game.Component
         {
             base.Init(data);
             faucet = model.Find("Faucet");
-            faucet.SetLocalZ(-0.00001f); 
+            faucet.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP); 
             Transform water = model.Find("Water");
-            water.SetLocalZ(0.00001f);
+            water.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP);
 
             // The outlet starts hidden; SetState below shows it only when the saved state is Open.
             waterOutlet.gameObject.SetActive(false);

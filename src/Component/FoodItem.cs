@@ -1,6 +1,7 @@
 using Game.Main.Model;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -107,7 +108,7 @@ namespace Game.Component
                                         Vector3 expEffPos = newItem1.transform.position;
                                         // The effect sits 0.2 above the top item and just in front
                                         // of the lower item's Z, so it draws over both.
-                                        expEffPos = new Vector3(expEffPos.x, newItem1.transform.position.y + 0.2f, newItem2.transform.position.z - 0.001f - 0.0003f);
+                                        expEffPos = new Vector3(expEffPos.x, newItem1.transform.position.y + 0.2f, newItem2.transform.position.z - ZAxisConst.ITEM_GAP - ZAxisConst.ITEM_INSIDE_EFC);
                                         Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", expEffPos, 1);
                                         Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", expEffPos, 3);
                                     }
@@ -160,7 +161,7 @@ namespace Game.Component
                 newItem.DropDown(newItem.transform.position);
                 Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_explode");
                 Vector3 expEffPos = newItem.transform.position;
-                expEffPos = new Vector3(expEffPos.x, newItem.transform.position.y + 0.2f, newItem.transform.position.z - 0.001f - 0.0003f);
+                expEffPos = new Vector3(expEffPos.x, newItem.transform.position.y + 0.2f, newItem.transform.position.z - ZAxisConst.ITEM_GAP - ZAxisConst.ITEM_INSIDE_EFC);
                 Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", expEffPos, 1);
                 Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", expEffPos, 3);
             }

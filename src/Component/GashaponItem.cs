@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.XH;
 
 namespace Game.Component
@@ -18,7 +19,7 @@ namespace Game.Component
         {
             base.Init(data);
             Transform icon = model.Find("Icon");
-            icon.SetLocalZ(0.00001f);
+            icon.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP);
         }
 
         public override void QuicklyTouch(Game.Main.Model.TouchEventData touchEventData)
@@ -36,8 +37,8 @@ namespace Game.Component
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_explode");
                     // The effects are pulled 0.0003 toward the camera so they draw over the new
                     // item.
-                    Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", newItem.transform.position + new Vector3(0, 0, -0.0003f), 1);
-                    Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", newItem.transform.position + new Vector3(0, 0, -0.0003f), 3);
+                    Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", newItem.transform.position + new Vector3(0, 0, -ZAxisConst.ITEM_INSIDE_EFC), 1);
+                    Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", newItem.transform.position + new Vector3(0, 0, -ZAxisConst.ITEM_INSIDE_EFC), 3);
                 }
             }
             else

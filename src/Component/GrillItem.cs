@@ -215,7 +215,7 @@ namespace Game.Component
                         }
                         else
                         {
-                            XHTransform.SetLocalZ(jEffect, -0.00001f);
+                            XHTransform.SetLocalZ(jEffect, -ZAxisConst.ITEM_INSIDE_GAP);
                         }
                         if (jEffect.name.StartsWith("Efc"))
                         {

@@ -49,24 +49,24 @@ namespace Game.Component
             base.Init(data);
             headCover = model.Find("HeadCover");
             // Buttons go on layer 15 so the raycast in TouchDown, which masks 1 << 15, finds them.
-            headCover.Find("ConfirmBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(headCover.Find("ConfirmBtn"), -0.00001f);
-            headCover.localPosition = new Vector3(headCover.localPosition.x, headCover.localPosition.y, 0.00002f);
+            headCover.Find("ConfirmBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(headCover.Find("ConfirmBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            headCover.localPosition = new Vector3(headCover.localPosition.x, headCover.localPosition.y, 2 * ZAxisConst.ITEM_INSIDE_GAP);
             display = model.Find("Display");
-            display.Find("LeftBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(display.Find("LeftBtn"), -0.00001f);
-            display.Find("RightBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(display.Find("RightBtn"), -0.00001f);
-            XHTransform.SetLocalZ(display.Find("Head"), -0.00001f);
-            XHTransform.SetLocalZ(display.Find("Head/Face"), -0.00001f);
+            display.Find("LeftBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(display.Find("LeftBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            display.Find("RightBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(display.Find("RightBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            XHTransform.SetLocalZ(display.Find("Head"), -ZAxisConst.ITEM_INSIDE_GAP);
+            XHTransform.SetLocalZ(display.Find("Head/Face"), -ZAxisConst.ITEM_INSIDE_GAP);
             Transform color = display.Find("Color");
-            XHTransform.SetLocalZ(color, 0.00001f);
+            XHTransform.SetLocalZ(color, ZAxisConst.ITEM_INSIDE_GAP);
             SpriteRenderer colorRenderer = color.GetComponent<SpriteRenderer>();
             colorRenderer.color = itemData.bodyColor;
             frontHair = display.Find("Head/FrontHair/Sprite").GetComponent<SpriteRenderer>();
-            XHTransform.SetLocalZ(display.Find("Head/FrontHair"), -0.00001f);
+            XHTransform.SetLocalZ(display.Find("Head/FrontHair"), -ZAxisConst.ITEM_INSIDE_GAP);
             backHair = display.Find("Head/BackHair/Sprite").GetComponent<SpriteRenderer>();
-            XHTransform.SetLocalZ(display.Find("Head/BackHair"), 0.00001f);
+            XHTransform.SetLocalZ(display.Find("Head/BackHair"), ZAxisConst.ITEM_INSIDE_GAP);
 
             // Saved state holds the chosen hair id; 0 means none saved, so the range start is
             // used.
