@@ -134,12 +134,12 @@ namespace Game.Component
                     // Drop target sits at the wheel's x but the car's own height plus 0.01, so the
                     // spawned tyre lands at the car's base.
                     pos = new Vector3(leftTyre.position.x, transform.position.y + 0.01f, transform.position.z);
-                    item = (BaseItem)Scene.Instance.CreateItem(itemData.id, leftTyre.position, 0);
+                    item = Scene.Instance.CreateItem(itemData.id, leftTyre.position, 0);
                 }
                 else
                 {
                     pos = new Vector3(rightTyre.position.x, transform.position.y + 0.01f, transform.position.z);
-                    item = (BaseItem)Scene.Instance.CreateItem(itemData.id, rightTyre.position, 0);
+                    item = Scene.Instance.CreateItem(itemData.id, rightTyre.position, 0);
                 }
                 item.DropDown(pos + new Vector3(0, 0.01f, 0), false);
                 // Effects sit 0.5 above the drop point and slightly nearer the camera in z so they

@@ -94,7 +94,7 @@ namespace Game.Component
                 waterOutlet.gameObject.SetActive(false);
                 Game.XH.XHTransform.SetObjectActive(model.Find("Water"), false);
                 //旋转关
-                faucet.eulerAngles = new Vector3(0, 0, 0);
+                faucet.eulerAngles = new Vector3(0, 0, CLOSE_ANGLE);
                 RemoveAudioPlayer();
             }
         }
@@ -112,7 +112,7 @@ namespace Game.Component
             if (state == State.Close)
             {
                 anim = Anim.Open;
-                curVal = 0;
+                curVal = CLOSE_ANGLE;
                 targetVal = OPEN_ANGLE;
                 SetState(State.Open);
             }
@@ -120,7 +120,7 @@ namespace Game.Component
             {
                 anim = Anim.Close;
                 curVal = OPEN_ANGLE;
-                targetVal = 0;
+                targetVal = CLOSE_ANGLE;
                 SetState(State.Close);
             }
         }
