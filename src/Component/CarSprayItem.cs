@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Game.Const;
 using Game.Main.Model;
 using UnityEngine;
 namespace Game.Component
@@ -34,7 +35,7 @@ namespace Game.Component
             {
                 // Box sits up and to the left of the can, where the nozzle spray lands; only layer
                 // 12 triggers are hit.
-                RaycastHit2D[] hits = Physics2D.BoxCastAll(transform.position + new Vector3(-1.5f, 1.17f), new Vector2(3f, 0.8f), 0, Vector2.zero, 15f, 1 << 12);
+                RaycastHit2D[] hits = Physics2D.BoxCastAll(transform.position + new Vector3(-1.5f, 1.17f), new Vector2(3f, 0.8f), 0, Vector2.zero, 15f, 1 << LayerConst.ITEM_COMPONENT);
                 // Bubble sort by ascending z so the nearest part to the camera is tested first.
                 if (hits.Length > 1)
                 {
@@ -61,7 +62,7 @@ namespace Game.Component
                         // Needs every layer 12 collider to carry an ItemComponentTrigger;
                         // scriptType 24 identifies a car, making the CarItem casts below valid.
                         if (trigger.type == ItemComponentTrigger.Type.CarColor
-                            && trigger.owner.itemData.scriptType == 24)
+                            && trigger.owner.itemData.scriptType == ItemScriptTypeConst.CAR)
                         {
                             // Blending restarts only when the target part changes, so holding over
                             // one part keeps progressing.

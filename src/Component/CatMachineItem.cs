@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.Const;
 using Game.Manager;
 using Game.XH;
 using Game.Main.Model;
@@ -78,7 +79,7 @@ namespace Game.Component
                 AudioManager.Instance.PlaySound("sound_cat_door_move_open");
                 // Finds the box by script type 81; the cast assumes that type is always a
                 // CatMachineBoxItem.
-                CatMachineBoxItem catMachineBox = (CatMachineBoxItem)Scene.Instance.GetItemByScriptType(81);
+                CatMachineBoxItem catMachineBox = (CatMachineBoxItem)Scene.Instance.GetItemByScriptType(ItemScriptTypeConst.CAT_MACHINE_BOX);
                 if (catMachineBox != null)
                 {
                     catMachineBox.SetState(CatMachineBoxItem.State.Open);
@@ -89,7 +90,7 @@ namespace Game.Component
                 anim = Anim.Close;
                 state = State.Close;
                 AudioManager.Instance.PlaySound("sound_cat_door_move_close");
-                CatMachineBoxItem catMachineBox = (CatMachineBoxItem)Scene.Instance.GetItemByScriptType(81);
+                CatMachineBoxItem catMachineBox = (CatMachineBoxItem)Scene.Instance.GetItemByScriptType(ItemScriptTypeConst.CAT_MACHINE_BOX);
                 if (catMachineBox != null)
                 {
                     catMachineBox.SetState(CatMachineBoxItem.State.Close);

@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.Core;
 using Game.Main.Model;
 using Game.XH;
@@ -123,7 +124,7 @@ namespace Game.Component
                 {
                     anim = Anim.Open;
                     frameAnim.Play();
-                    if (itemData.type == 16)//窗帘
+                    if (itemData.type == ItemTypeConst.HOME_CURTAIN)//窗帘
                         Singleton<AudioManager>.Instance.PlaySound("sound_curtain_open");
                 }
                 else
@@ -137,7 +138,7 @@ namespace Game.Component
                 {
                     anim = Anim.Close;
                     frameAnim.PlayReversed();
-                    if (itemData.type == 16)//窗帘
+                    if (itemData.type == ItemTypeConst.HOME_CURTAIN)//窗帘
                         Singleton<AudioManager>.Instance.PlaySound("sound_curtain_close");
                 }
                 else

@@ -40,7 +40,7 @@ namespace Game.Component
             icon = model.Find("Icon");
             spriteAssets = transform.GetComponent<SpriteAssets>();
             // Every type other than 4 uses the pants id for its folded sprite.
-            if (itemData.type == 4)
+            if (itemData.type == ItemTypeConst.TOPS)
                 SetFoldSprite(itemData.topsId);
             else
                 SetFoldSprite(itemData.pantsId);
@@ -56,7 +56,7 @@ namespace Game.Component
             {
                 icon.gameObject.SetActive(true);
                 body.gameObject.SetActive(false);
-                if (itemData.type == 4)//上装
+                if (itemData.type == ItemTypeConst.TOPS)//上装
                 {
                     coll.offset = new Vector2(0, 0.21f);
                     coll.size = new Vector2(0.57f, 0.426f);
@@ -77,7 +77,7 @@ namespace Game.Component
                 // copied when needed.
                 InitBody();
                 body.gameObject.SetActive(true);
-                if (itemData.type == 4)//上装
+                if (itemData.type == ItemTypeConst.TOPS)//上装
                 {
                     coll.offset = new Vector2(0, 0.38f);
                     coll.size = new Vector2(0.5f, 0.6f);
@@ -98,7 +98,7 @@ namespace Game.Component
                 isInitBody = true;
 
                 Transform sd = Singleton<AssetBundleManager>.Instance.characterResource.transform;
-                if (itemData.type == 4)
+                if (itemData.type == ItemTypeConst.TOPS)
                 {
                     // Tiny z offsets put upper arm, lower arm, icon and back in a fixed depth
                     // order within one sorting layer.
@@ -121,7 +121,7 @@ namespace Game.Component
                     ChangeSprite(body.Find("RightHand/UpperArm/Clothing/Sprite"), sd.Find("Model/Body/RightHand/UpperArm/Clothing/" + itemData.topsId));
                     ChangeSprite(body.Find("RightHand/UpperArm/LowerArm/Clothing/Sprite"), sd.Find("Model/Body/RightHand/UpperArm/LowerArm/Clothing/" + itemData.topsId));
                 }
-                else if (itemData.type == 5)
+                else if (itemData.type == ItemTypeConst.PANTS)
                 {
                     body.Find("LeftLeg/UpperLeg").localPosition = new Vector3(0, 0, ZAxisConst.ITEM_INSIDE_GAP);
                     XHTransform.SetLocalZ(body.Find("LeftLeg/UpperLeg/LowerLeg"), ZAxisConst.ITEM_INSIDE_GAP);
@@ -273,13 +273,13 @@ namespace Game.Component
                 for (int i = 0; i < itemCompColls.Count; i++)
                 {
                     ItemComponentTrigger.Type type = itemCompColls[i].trigger.type;
-                    if (itemData.type == 4)
+                    if (itemData.type == ItemTypeConst.TOPS)
                     {
                         if (type == ItemComponentTrigger.Type.Body)
                         {
                             // scriptType 1 is assumed to be a CharacterItem; the cast throws
                             // otherwise.
-                            if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+                            if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 if (((CharacterItem)itemCompColls[i].trigger.owner).ChangeTops(this))
                                 {
@@ -294,7 +294,7 @@ namespace Game.Component
                         if (type == ItemComponentTrigger.Type.LeftLeg ||
                             type == ItemComponentTrigger.Type.RightLeg)
                         {
-                            if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+                            if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 if (((CharacterItem)itemCompColls[i].trigger.owner).ChangePants(itemData.pantsId))
                                 {

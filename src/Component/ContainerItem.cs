@@ -1,6 +1,7 @@
 namespace Game.Component
 {
     using BasicScript.Component;
+    using Game.Const;
     using Game.Core;
     using Game.Main.Model;
     using Game.Manager;
@@ -69,23 +70,23 @@ namespace Game.Component
             {
                 if (this.state == State.Close)
                 {
-                    if (this.itemData.type == 10)
+                    if (this.itemData.type == ItemTypeConst.HOME_REGRIGERATOR)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_refrigerator_open", 0);
                     }
-                    else if (this.itemData.type == 11)
+                    else if (this.itemData.type == ItemTypeConst.HAIR_CABINET)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cabinet_open", 0);
                     }
-                    else if (this.itemData.type == 12)
+                    else if (this.itemData.type == ItemTypeConst.HOME_CLOTH_CURTAIN)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cloth_curtain_open", 0);
                     }
-                    else if (this.itemData.type == 13)
+                    else if (this.itemData.type == ItemTypeConst.HOME_SAFE_BOX)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_safe_box_open", 0);
                     }
-                    else if ((this.itemData.type == 14) || (this.itemData.type == 15))
+                    else if ((this.itemData.type == ItemTypeConst.HOME_OVEN) || (this.itemData.type == ItemTypeConst.HOME_DISH_WASHER))
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_oven_open", 0);
                     }
@@ -103,23 +104,23 @@ namespace Game.Component
                 }
                 else
                 {
-                    if (this.itemData.type == 10)
+                    if (this.itemData.type == ItemTypeConst.HOME_REGRIGERATOR)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_refrigerator_close", 0);
                     }
-                    else if (this.itemData.type == 11)
+                    else if (this.itemData.type == ItemTypeConst.HAIR_CABINET)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cabinet_open", 0);
                     }
-                    else if (this.itemData.type == 12)
+                    else if (this.itemData.type == ItemTypeConst.HOME_CLOTH_CURTAIN)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cloth_curtain_open", 0);
                     }
-                    else if (this.itemData.type == 13)
+                    else if (this.itemData.type == ItemTypeConst.HOME_SAFE_BOX)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_safe_box_close", 0);
                     }
-                    else if ((this.itemData.type == 14) || (this.itemData.type == 15))
+                    else if ((this.itemData.type == ItemTypeConst.HOME_OVEN) || (this.itemData.type == ItemTypeConst.HOME_DISH_WASHER))
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_oven_close", 0);
                     }

@@ -1,5 +1,6 @@
 namespace Game.Component
 {
+    using Game.Const;
     using Game.Core;
     using Game.Main.Model;
     using Game.Manager;
@@ -99,12 +100,12 @@ namespace Game.Component
                     this.state = State.AddFill;
                     // The cup leaves its previous dispenser before joining the new one, so that
                     // dispenser no longer counts it.
-                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                     {
                         ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                     }
                     this.targetItem = collData.trigger;
-                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                     {
                         ((WaterDispenserItem) this.targetItem.owner).AddTargetItem(this);
                     }
@@ -114,14 +115,14 @@ namespace Game.Component
             else if ((collData.trigger.type == ItemComponentTrigger.Type.Mouth) && (this.fillAmount > 0f))
             {
                 this.state = State.MinusFill;
-                if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                 {
                     ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                 }
                 this.targetItem = collData.trigger;
                 // Script type 1 is a character. Its mouth opens while it drinks, and the cup tilts
                 // 30 degrees.
-                if (this.targetItem.owner.itemData.scriptType == 1)
+                if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     ((CharacterItem) this.targetItem.owner).SetMouthState(Character.Face.MouthState.Open);
                 }
@@ -150,11 +151,11 @@ namespace Game.Component
             this.state = State.Static;
             if (this.targetItem != null)
             {
-                if (this.targetItem.owner.itemData.scriptType == 0x25)
+                if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER)
                 {
                     ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                 }
-                else if (this.targetItem.owner.itemData.scriptType == 1)
+                else if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     ((CharacterItem) this.targetItem.owner).SetMouthState(Character.Face.MouthState.Normal);
                     base.RotateToAngle(0f);

@@ -35,16 +35,16 @@ namespace Game.Component
         {
             // Only type 8 food stacks, and only onto another type-8 FoodItem (scriptType 30) that
             // is not already its child.
-            if (itemData.type == 8)
+            if (itemData.type == ItemTypeConst.STACK_FOOD)
             {
                 for (int i = 0; i < itemColls.Count; i++)
                 {
                     BaseItem item = itemColls[i].item;
                     if (!ContainsChild(item))
                     {
-                        if (item.itemData.scriptType == 30)
+                        if (item.itemData.scriptType == ItemScriptTypeConst.FOOD)
                         {
-                            if (item.itemData.type == 8)
+                            if (item.itemData.type == ItemTypeConst.STACK_FOOD)
                             {
                                 FoodItem food = (FoodItem)item;
                                 if (food.CanStackUp())
@@ -72,7 +72,7 @@ namespace Game.Component
                                         // If the other item is held in a character's hand, the
                                         // replacement is put back in the same hand with the same
                                         // depth; otherwise it drops where the old item was.
-                                        if (item.parentItem != null && item.parentItem.itemData.scriptType == 1)
+                                        if (item.parentItem != null && item.parentItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                                         {
                                             if (item.attachType == AttachType.LeftHandTake || item.attachType == AttachType.RightHandTake)
                                             {
@@ -196,12 +196,12 @@ namespace Game.Component
             {
                 return true;
             }
-            else if (parentItem.itemData.scriptType == 30)
+            else if (parentItem.itemData.scriptType == ItemScriptTypeConst.FOOD)
             {
                 FoodItem food = (FoodItem)parentItem;
                 return food.InGroundOrHand();
             }
-            else if (parentItem.itemData.scriptType == 1)
+            else if (parentItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
                 return true;
             }
