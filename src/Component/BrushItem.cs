@@ -4,6 +4,7 @@ using Game.Main.View;
 using Game.XH;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -59,9 +60,9 @@ namespace Game.Component
 		{
 			base.PackData(obj);
 			// UnpackData reads a brush's colour back from keys 30-32, as for the paint board.
-			obj["30"] = (int)paintColor.r;
-			obj["31"] = (int)paintColor.g;
-			obj["32"] = (int)paintColor.b;
+			obj[AttributeName.PAINT_COLOR_R] = (int)paintColor.r;
+			obj[AttributeName.PAINT_COLOR_G] = (int)paintColor.g;
+			obj[AttributeName.PAINT_COLOR_B] = (int)paintColor.b;
 		}
 	}
 }

@@ -298,16 +298,16 @@ namespace Game.Component
         public override void PackData(SimpleJSON.JSONObject obj)
         {
             base.PackData(obj);
-            obj["40"] = leftTyreId;
-            obj["41"] = rightTyreId;
-            obj["42"] = (int)((Color32)color1s[0].color).r;
-            obj["43"] = (int)((Color32)color1s[0].color).g;
-            obj["44"] = (int)((Color32)color1s[0].color).b;
+            obj[AttributeName.LEFT_TYRE_ID] = leftTyreId;
+            obj[AttributeName.RIGHT_TYRE_ID] = rightTyreId;
+            obj[AttributeName.COLOR_1_R] = (int)((Color32)color1s[0].color).r;
+            obj[AttributeName.COLOR_1_G] = (int)((Color32)color1s[0].color).g;
+            obj[AttributeName.COLOR_1_B] = (int)((Color32)color1s[0].color).b;
             if (color2s != null)
             {
-                obj["45"] = (int)((Color32)color2s[0].color).r;
-                obj["46"] = (int)((Color32)color2s[0].color).g;
-                obj["47"] = (int)((Color32)color2s[0].color).b;
+                obj[AttributeName.COLOR_2_R] = (int)((Color32)color2s[0].color).r;
+                obj[AttributeName.COLOR_2_G] = (int)((Color32)color2s[0].color).g;
+                obj[AttributeName.COLOR_2_B] = (int)((Color32)color2s[0].color).b;
             }
         }
 

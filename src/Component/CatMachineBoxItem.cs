@@ -1,5 +1,6 @@
 using Game.Main.Model;
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -54,7 +55,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Same key as CatMachineItem's saved state.
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
 
         public enum State

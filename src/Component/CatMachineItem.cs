@@ -104,7 +104,7 @@ namespace Game.Component
         public override void PackData(SimpleJSON.JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
 
         public enum Anim

@@ -2,6 +2,7 @@ using SimpleJSON;
 using UnityEngine;
 using Game.Main.Model;
 using BasicScript.Component;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -64,7 +65,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // State is written even when A, unlike the other toggles, so a saved 0 is explicit.
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
     }
 }

@@ -153,7 +153,7 @@ namespace Game.Component
             base.PackData(obj);
             // Close is the default, so it is left out of the save and Init reads it back as 0.
             if (state != State.Close)
-                obj["33"] = (int)state;
+                obj[AttributeName.STATE] = (int)state;
         }
     }
 }

@@ -2,6 +2,7 @@ using SimpleJSON;
 using UnityEngine;
 using Game.Main.Model;
 using Game.XH;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -56,7 +57,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
     }
 }

@@ -4,6 +4,7 @@ using Game.XH;
 using Game.Manager;
 using Game.Main.Model;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -129,7 +130,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
     }
 }

@@ -360,7 +360,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Only the icon id is saved here; fold state is rebuilt by CheckState.
-            obj["17"] = topsIconId;
+            obj[AttributeName.TOPS_ICON_ID] = topsIconId;
         }
     }
 }

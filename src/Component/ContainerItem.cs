@@ -59,7 +59,7 @@ namespace Game.Component
             base.PackData(obj);
             if (this.state != State.Close)
             {
-                obj["33"] = (int) this.state;
+                obj[AttributeName.STATE] = (int) this.state;
             }
         }
 

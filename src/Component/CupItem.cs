@@ -70,9 +70,9 @@ namespace Game.Component
             base.PackData(obj);
             obj["39"] = this.fillAmount;
             // Color is stored as 0–255 channels under keys 27–29. Alpha is not saved.
-            obj["27"] = (int) ((Color32) this.waterSprite.color).r;
-            obj["28"] = (int) ((Color32) this.waterSprite.color).g;
-            obj["29"] = (int) ((Color32) this.waterSprite.color).b;
+            obj[AttributeName.BODY_COLOR_R] = (int) ((Color32) this.waterSprite.color).r;
+            obj[AttributeName.BODY_COLOR_G] = (int) ((Color32) this.waterSprite.color).g;
+            obj[AttributeName.BODY_COLOR_B] = (int) ((Color32) this.waterSprite.color).b;
         }
 
         private void SetFillAmount(float val)

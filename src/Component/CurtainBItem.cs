@@ -36,7 +36,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Saved as a string with three decimals, and read back as modelY.
-            obj["39"] = this.curY.ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
+            obj[AttributeName.MODEL_Y] = this.curY.ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override void TouchDown(TouchEventData touchEventData)

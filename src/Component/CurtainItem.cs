@@ -75,7 +75,7 @@ namespace Game.Component
             base.PackData(obj);
             if (this.curIndex != 0)
             {
-                obj["33"] = this.curIndex;
+                obj[AttributeName.STATE] = this.curIndex;
             }
         }
 

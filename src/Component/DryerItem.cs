@@ -63,7 +63,7 @@ namespace Game.Component
 			// Close is written by omission, so a missing key loads as closed.
 			if (state != State.Close)
 			{
-				obj["33"] = (int)state;
+				obj[AttributeName.STATE] = (int)state;
 			}
 		}
 	}

@@ -474,12 +474,12 @@ namespace Game.Component
             base.PackData(obj);
             // These keys hold the face ids and the colour index that Init reads back as eyeId,
             // noseId, browId, mouthId, featureId and state.
-            obj["21"] = eyeId;//眼睛
-            obj["20"] = browId;//眉毛
-            obj["23"] = mouthId;//嘴巴
-            obj["22"] = noseId;
-            obj["55"] = featureId;//脸型
-            obj["33"] = colorIndex;//肤色
+            obj[AttributeName.EYE_ID] = eyeId;//眼睛
+            obj[AttributeName.BROW_ID] = browId;//眉毛
+            obj[AttributeName.MOUTH_ID] = mouthId;//嘴巴
+            obj[AttributeName.NOSE_ID] = noseId;
+            obj[AttributeName.FEATURE_ID] = featureId;//脸型
+            obj[AttributeName.STATE] = colorIndex;//肤色
         }
     }
 }

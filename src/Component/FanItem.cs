@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -120,10 +121,10 @@ namespace Game.Component
             // Static is written only by omission, so a missing key must load as 0.
             if (state != State.Static)
             {
-                obj["33"] = (int)state;//状态
+                obj[AttributeName.STATE] = (int)state;//状态
             }
             // The angle is truncated to whole degrees when saved.
-            obj["38"] = (int)fan.eulerAngles.z;//风扇角度
+            obj[AttributeName.ANGLE] = (int)fan.eulerAngles.z;//风扇角度
         }
     }
 }

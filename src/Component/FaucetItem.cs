@@ -131,7 +131,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = (int)state;//状态
+            obj[AttributeName.STATE] = (int)state;//状态
         }
     }
 }

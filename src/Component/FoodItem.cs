@@ -285,9 +285,9 @@ namespace Game.Component
             // White is the default and isn't saved.
             if (bodyColor.r != 255 || bodyColor.g != 255 || bodyColor.b != 255) 
             {
-                obj["27"] = bodyColor.r;//模型颜色R
-                obj["28"] = bodyColor.g;//模型颜色G
-                obj["29"] = bodyColor.b;//模型颜色B
+                obj[AttributeName.BODY_COLOR_R] = bodyColor.r;//模型颜色R
+                obj[AttributeName.BODY_COLOR_G] = bodyColor.g;//模型颜色G
+                obj[AttributeName.BODY_COLOR_B] = bodyColor.b;//模型颜色B
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Game.Main.Model;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -163,7 +164,7 @@ namespace Game.Component
 
             if (usedIds.Count > 0)
             {
-                obj["48"] = PackIntList(usedIds);
+                obj[AttributeName.INT_LIST] = PackIntList(usedIds);
             }
         }
     }

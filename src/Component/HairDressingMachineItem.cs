@@ -288,7 +288,7 @@ namespace Game.Component
         public override void PackData(SimpleJSON.JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = hairId;
+            obj[AttributeName.STATE] = hairId;
         }
     }
 }
