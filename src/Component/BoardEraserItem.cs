@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Core;
 using Game.Main.View;
 using UnityEngine;
@@ -26,7 +27,7 @@ namespace Game.Component
 		private void Rub()
 		{
 			Bounds bounds = coll.bounds;
-			RaycastHit2D[] hits = Physics2D.BoxCastAll(bounds.center, bounds.size, 0f, Vector2.zero, 0f, 1 << 9);
+			RaycastHit2D[] hits = Physics2D.BoxCastAll(bounds.center, bounds.size, 0f, Vector2.zero, 0f, 1 << LayerConst.ITEM);
 			for (int i = 0; i < hits.Length; i++)
 			{
 				PaintBoardItem board = hits[i].collider.transform.parent.GetComponent<PaintBoardItem>();

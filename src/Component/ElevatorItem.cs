@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Main.Model;
 using SimpleJSON;
 
@@ -17,7 +18,7 @@ namespace Game.Component
 			base.PackData(obj);
 			for (int i = 0; i < childItems.Count; i++)
 			{
-				if (childItems[i].itemData.scriptType == 1)
+				if (childItems[i].itemData.scriptType == ItemScriptTypeConst.CHARACTER)
 				{
 					SceneModel.Instance.isElevatorTransfer = true;
 				}
