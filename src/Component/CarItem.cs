@@ -60,7 +60,7 @@ namespace Game.Component
 
                 // A tiny negative z keeps Color2 just in front of Color1 without visibly moving
                 // it.
-                XHTransform.SetLocalZ(color2, -0.00001f);
+                XHTransform.SetLocalZ(color2, -ZAxisConst.ITEM_INSIDE_GAP);
             }
             
 
@@ -134,18 +134,18 @@ namespace Game.Component
                     // Drop target sits at the wheel's x but the car's own height plus 0.01, so the
                     // spawned tyre lands at the car's base.
                     pos = new Vector3(leftTyre.position.x, transform.position.y + 0.01f, transform.position.z);
-                    item = (BaseItem)Scene.Instance.CreateItem(itemData.id, leftTyre.position, 0);
+                    item = Scene.Instance.CreateItem(itemData.id, leftTyre.position, 0);
                 }
                 else
                 {
                     pos = new Vector3(rightTyre.position.x, transform.position.y + 0.01f, transform.position.z);
-                    item = (BaseItem)Scene.Instance.CreateItem(itemData.id, rightTyre.position, 0);
+                    item = Scene.Instance.CreateItem(itemData.id, rightTyre.position, 0);
                 }
                 item.DropDown(pos + new Vector3(0, 0.01f, 0), false);
                 // Effects sit 0.5 above the drop point and slightly nearer the camera in z so they
                 // draw over the car.
-                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", pos + new Vector3(0, 0.5f, -0.0003f));
-                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", pos + new Vector3(0, 0.5f, -0.0003f), 3);
+                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", pos + new Vector3(0, 0.5f, -ZAxisConst.ITEM_INSIDE_EFC));
+                EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", pos + new Vector3(0, 0.5f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
             }
             if (isLeft)
             {
@@ -298,23 +298,23 @@ namespace Game.Component
         public override void PackData(SimpleJSON.JSONObject obj)
         {
             base.PackData(obj);
-            obj["40"] = leftTyreId;
-            obj["41"] = rightTyreId;
-            obj["42"] = (int)((Color32)color1s[0].color).r;
-            obj["43"] = (int)((Color32)color1s[0].color).g;
-            obj["44"] = (int)((Color32)color1s[0].color).b;
+            obj[AttributeName.LEFT_TYRE_ID] = leftTyreId;
+            obj[AttributeName.RIGHT_TYRE_ID] = rightTyreId;
+            obj[AttributeName.COLOR_1_R] = (int)((Color32)color1s[0].color).r;
+            obj[AttributeName.COLOR_1_G] = (int)((Color32)color1s[0].color).g;
+            obj[AttributeName.COLOR_1_B] = (int)((Color32)color1s[0].color).b;
             if (color2s != null)
             {
-                obj["45"] = (int)((Color32)color2s[0].color).r;
-                obj["46"] = (int)((Color32)color2s[0].color).g;
-                obj["47"] = (int)((Color32)color2s[0].color).b;
+                obj[AttributeName.COLOR_2_R] = (int)((Color32)color2s[0].color).r;
+                obj[AttributeName.COLOR_2_G] = (int)((Color32)color2s[0].color).g;
+                obj[AttributeName.COLOR_2_B] = (int)((Color32)color2s[0].color).b;
             }
         }
 
         private void InitComponentTrigger(GameObject obj, ItemComponentTrigger.Type type)
         {
             // Layer 12 is the layer CarSprayItem box-casts against.
-            obj.layer = 12;
+            obj.layer = LayerConst.ITEM_COMPONENT;
             ItemComponentTrigger carColor = obj.AddComponent<ItemComponentTrigger>();
             carColor.Init(this, type);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.Core;
 using Game.Main.Model;
 using Game.XH;
@@ -39,7 +40,7 @@ namespace Game.Component
             icon = model.Find("Icon");
             spriteAssets = transform.GetComponent<SpriteAssets>();
             // Every type other than 4 uses the pants id for its folded sprite.
-            if (itemData.type == 4)
+            if (itemData.type == ItemTypeConst.TOPS)
                 SetFoldSprite(itemData.topsId);
             else
                 SetFoldSprite(itemData.pantsId);
@@ -55,7 +56,7 @@ namespace Game.Component
             {
                 icon.gameObject.SetActive(true);
                 body.gameObject.SetActive(false);
-                if (itemData.type == 4)//上装
+                if (itemData.type == ItemTypeConst.TOPS)//上装
                 {
                     coll.offset = new Vector2(0, 0.21f);
                     coll.size = new Vector2(0.57f, 0.426f);
@@ -76,7 +77,7 @@ namespace Game.Component
                 // copied when needed.
                 InitBody();
                 body.gameObject.SetActive(true);
-                if (itemData.type == 4)//上装
+                if (itemData.type == ItemTypeConst.TOPS)//上装
                 {
                     coll.offset = new Vector2(0, 0.38f);
                     coll.size = new Vector2(0.5f, 0.6f);
@@ -97,16 +98,16 @@ namespace Game.Component
                 isInitBody = true;
 
                 Transform sd = Singleton<AssetBundleManager>.Instance.characterResource.transform;
-                if (itemData.type == 4)
+                if (itemData.type == ItemTypeConst.TOPS)
                 {
                     // Tiny z offsets put upper arm, lower arm, icon and back in a fixed depth
                     // order within one sorting layer.
-                    body.Find("LeftHand/UpperArm").localPosition = new Vector3(0, 0, 0.00002f);
-                    XHTransform.SetLocalZ(body.Find("LeftHand/UpperArm/LowerArm"), -0.00001f);
-                    body.Find("RightHand/UpperArm").localPosition = new Vector3(0, 0, 0.00002f);
-                    XHTransform.SetLocalZ(body.Find("RightHand/UpperArm/LowerArm"), -0.00001f);
-                    XHTransform.SetLocalZ(body.Find("Tops/Icon"), -0.00001f);
-                    XHTransform.SetLocalZ(body.Find("Tops/Back"), 0.00001f);
+                    body.Find("LeftHand/UpperArm").localPosition = new Vector3(0, 0, 2 * ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("LeftHand/UpperArm/LowerArm"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    body.Find("RightHand/UpperArm").localPosition = new Vector3(0, 0, 2 * ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("RightHand/UpperArm/LowerArm"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("Tops/Icon"), -ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("Tops/Back"), ZAxisConst.ITEM_INSIDE_GAP);
 
                     SetIcon(topsIconId);
                     // Sprites come from the shared character model by matching paths; a missing
@@ -120,12 +121,12 @@ namespace Game.Component
                     ChangeSprite(body.Find("RightHand/UpperArm/Clothing/Sprite"), sd.Find("Model/Body/RightHand/UpperArm/Clothing/" + itemData.topsId));
                     ChangeSprite(body.Find("RightHand/UpperArm/LowerArm/Clothing/Sprite"), sd.Find("Model/Body/RightHand/UpperArm/LowerArm/Clothing/" + itemData.topsId));
                 }
-                else if (itemData.type == 5)
+                else if (itemData.type == ItemTypeConst.PANTS)
                 {
-                    body.Find("LeftLeg/UpperLeg").localPosition = new Vector3(0, 0, 0.00001f);
-                    XHTransform.SetLocalZ(body.Find("LeftLeg/UpperLeg/LowerLeg"), 0.00001f);
-                    body.Find("RightLeg/UpperLeg").localPosition = new Vector3(0, 0, 0.00001f);
-                    XHTransform.SetLocalZ(body.Find("RightLeg/UpperLeg/LowerLeg"), 0.00001f);
+                    body.Find("LeftLeg/UpperLeg").localPosition = new Vector3(0, 0, ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("LeftLeg/UpperLeg/LowerLeg"), ZAxisConst.ITEM_INSIDE_GAP);
+                    body.Find("RightLeg/UpperLeg").localPosition = new Vector3(0, 0, ZAxisConst.ITEM_INSIDE_GAP);
+                    XHTransform.SetLocalZ(body.Find("RightLeg/UpperLeg/LowerLeg"), ZAxisConst.ITEM_INSIDE_GAP);
 
                     ChangeSprite(body.Find("Pants/Sprite"), sd.Find("Model/Body/Pants/" + itemData.pantsId));
 
@@ -246,7 +247,7 @@ namespace Game.Component
         {
             // While dragging unfolded clothing, hand triggers are ignored so only body or leg
             // contact can dress a character.
-            if (isDrag && state == State.Unfold && collision.gameObject.layer == 12)
+            if (isDrag && state == State.Unfold && collision.gameObject.layer == LayerConst.ITEM_COMPONENT)
             {
                 ItemComponentTrigger t = collision.gameObject.GetComponent<ItemComponentTrigger>();
                 if (t != null)
@@ -272,13 +273,13 @@ namespace Game.Component
                 for (int i = 0; i < itemCompColls.Count; i++)
                 {
                     ItemComponentTrigger.Type type = itemCompColls[i].trigger.type;
-                    if (itemData.type == 4)
+                    if (itemData.type == ItemTypeConst.TOPS)
                     {
                         if (type == ItemComponentTrigger.Type.Body)
                         {
                             // scriptType 1 is assumed to be a CharacterItem; the cast throws
                             // otherwise.
-                            if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+                            if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 if (((CharacterItem)itemCompColls[i].trigger.owner).ChangeTops(this))
                                 {
@@ -293,7 +294,7 @@ namespace Game.Component
                         if (type == ItemComponentTrigger.Type.LeftLeg ||
                             type == ItemComponentTrigger.Type.RightLeg)
                         {
-                            if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+                            if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 if (((CharacterItem)itemCompColls[i].trigger.owner).ChangePants(itemData.pantsId))
                                 {
@@ -359,7 +360,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Only the icon id is saved here; fold state is rebuilt by CheckState.
-            obj["17"] = topsIconId;
+            obj[AttributeName.TOPS_ICON_ID] = topsIconId;
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace Game.Component
 {
     using BasicScript.Component;
+    using Game.Const;
     using Game.Core;
     using Game.Main.Model;
     using Game.Manager;
@@ -58,7 +59,7 @@ namespace Game.Component
             base.PackData(obj);
             if (this.state != State.Close)
             {
-                obj["33"] = (int) this.state;
+                obj[AttributeName.STATE] = (int) this.state;
             }
         }
 
@@ -69,23 +70,23 @@ namespace Game.Component
             {
                 if (this.state == State.Close)
                 {
-                    if (this.itemData.type == 10)
+                    if (this.itemData.type == ItemTypeConst.HOME_REGRIGERATOR)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_refrigerator_open", 0);
                     }
-                    else if (this.itemData.type == 11)
+                    else if (this.itemData.type == ItemTypeConst.HAIR_CABINET)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cabinet_open", 0);
                     }
-                    else if (this.itemData.type == 12)
+                    else if (this.itemData.type == ItemTypeConst.HOME_CLOTH_CURTAIN)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cloth_curtain_open", 0);
                     }
-                    else if (this.itemData.type == 13)
+                    else if (this.itemData.type == ItemTypeConst.HOME_SAFE_BOX)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_safe_box_open", 0);
                     }
-                    else if ((this.itemData.type == 14) || (this.itemData.type == 15))
+                    else if ((this.itemData.type == ItemTypeConst.HOME_OVEN) || (this.itemData.type == ItemTypeConst.HOME_DISH_WASHER))
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_oven_open", 0);
                     }
@@ -103,23 +104,23 @@ namespace Game.Component
                 }
                 else
                 {
-                    if (this.itemData.type == 10)
+                    if (this.itemData.type == ItemTypeConst.HOME_REGRIGERATOR)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_refrigerator_close", 0);
                     }
-                    else if (this.itemData.type == 11)
+                    else if (this.itemData.type == ItemTypeConst.HAIR_CABINET)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cabinet_open", 0);
                     }
-                    else if (this.itemData.type == 12)
+                    else if (this.itemData.type == ItemTypeConst.HOME_CLOTH_CURTAIN)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_cloth_curtain_open", 0);
                     }
-                    else if (this.itemData.type == 13)
+                    else if (this.itemData.type == ItemTypeConst.HOME_SAFE_BOX)
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_safe_box_close", 0);
                     }
-                    else if ((this.itemData.type == 14) || (this.itemData.type == 15))
+                    else if ((this.itemData.type == ItemTypeConst.HOME_OVEN) || (this.itemData.type == ItemTypeConst.HOME_DISH_WASHER))
                     {
                         Singleton<AudioManager>.Instance.PlaySound("sound_oven_close", 0);
                     }
@@ -145,9 +146,9 @@ namespace Game.Component
             this.state = val;
             if (this.state == State.Open)
             {
-                BoxCollider2D component = this.open.GetComponent<BoxCollider2D>();
-                this.coll.offset = component.offset;
-                this.coll.size = component.size;
+                BoxCollider2D openBox = this.open.GetComponent<BoxCollider2D>();
+                this.coll.offset = openBox.offset;
+                this.coll.size = openBox.size;
                 if (this.frameAnim == null)
                 {
                     if (this.frontMask != null)
@@ -165,9 +166,9 @@ namespace Game.Component
             }
             else
             {
-                BoxCollider2D local2 = this.close.GetComponent<BoxCollider2D>();
-                this.coll.offset = local2.offset;
-                this.coll.size = local2.size;
+                BoxCollider2D closeBox = this.close.GetComponent<BoxCollider2D>();
+                this.coll.offset = closeBox.offset;
+                this.coll.size = closeBox.size;
                 if (this.frameAnim == null)
                 {
                     if (this.frontMask != null)

@@ -1,5 +1,6 @@
 namespace Game.Component
 {
+    using Game.Const;
     using Game.Core;
     using Game.Main.Model;
     using Game.Manager;
@@ -26,10 +27,10 @@ namespace Game.Component
             Rect textureRect = this.waterSprite.sprite.textureRect;
             // This maps the sprite's atlas rect into 0–1 texture space. For example, height 256
             // with rect y 64–192 gives _StartY 0.25 and _TotalY 0.5.
-            float num2 = textureRect.yMin / height;
-            float num3 = (textureRect.yMax / height) - num2;
-            this.waterSprite.material.SetFloat("_StartY", num2);
-            this.waterSprite.material.SetFloat("_TotalY", num3);
+            float startY = textureRect.yMin / height;
+            float totalY = (textureRect.yMax / height) - startY;
+            this.waterSprite.material.SetFloat("_StartY", startY);
+            this.waterSprite.material.SetFloat("_TotalY", totalY);
             this.waterSprite.color = data.bodyColor;
             // The saved fill level comes back through modelY, because PackData writes it under key
             // "39".
@@ -69,9 +70,9 @@ namespace Game.Component
             base.PackData(obj);
             obj["39"] = this.fillAmount;
             // Color is stored as 0–255 channels under keys 27–29. Alpha is not saved.
-            obj["27"] = (int) ((Color32) this.waterSprite.color).r;
-            obj["28"] = (int) ((Color32) this.waterSprite.color).g;
-            obj["29"] = (int) ((Color32) this.waterSprite.color).b;
+            obj[AttributeName.BODY_COLOR_R] = (int) ((Color32) this.waterSprite.color).r;
+            obj[AttributeName.BODY_COLOR_G] = (int) ((Color32) this.waterSprite.color).g;
+            obj[AttributeName.BODY_COLOR_B] = (int) ((Color32) this.waterSprite.color).b;
         }
 
         private void SetFillAmount(float val)
@@ -99,12 +100,12 @@ namespace Game.Component
                     this.state = State.AddFill;
                     // The cup leaves its previous dispenser before joining the new one, so that
                     // dispenser no longer counts it.
-                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                     {
                         ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                     }
                     this.targetItem = collData.trigger;
-                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                    if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                     {
                         ((WaterDispenserItem) this.targetItem.owner).AddTargetItem(this);
                     }
@@ -114,14 +115,14 @@ namespace Game.Component
             else if ((collData.trigger.type == ItemComponentTrigger.Type.Mouth) && (this.fillAmount > 0f))
             {
                 this.state = State.MinusFill;
-                if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == 0x25))
+                if ((this.targetItem != null) && (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER))
                 {
                     ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                 }
                 this.targetItem = collData.trigger;
                 // Script type 1 is a character. Its mouth opens while it drinks, and the cup tilts
                 // 30 degrees.
-                if (this.targetItem.owner.itemData.scriptType == 1)
+                if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     ((CharacterItem) this.targetItem.owner).SetMouthState(Character.Face.MouthState.Open);
                 }
@@ -150,11 +151,11 @@ namespace Game.Component
             this.state = State.Static;
             if (this.targetItem != null)
             {
-                if (this.targetItem.owner.itemData.scriptType == 0x25)
+                if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.WATER_DISPENSER)
                 {
                     ((WaterDispenserItem) this.targetItem.owner).RemoveTargetItem(this);
                 }
-                else if (this.targetItem.owner.itemData.scriptType == 1)
+                else if (this.targetItem.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     ((CharacterItem) this.targetItem.owner).SetMouthState(Character.Face.MouthState.Normal);
                     base.RotateToAngle(0f);

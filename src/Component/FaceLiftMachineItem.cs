@@ -1,6 +1,7 @@
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
+using Game.Const;
 using Game.XH;
 
 namespace Game.Component
@@ -75,7 +76,7 @@ namespace Game.Component
             // overlapping sprites keep a fixed draw order; a more negative Z puts a part nearer
             // the front.
             Transform btns = model.Find("Btns");
-            btns.SetLocalZ(-0.00001f);
+            btns.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             this.btns = new List<Transform>();
             int nCount = btns.childCount;
             for (int i = 0; i < nCount; i++)
@@ -83,34 +84,34 @@ namespace Game.Component
                 Transform trans = btns.GetChild(i);
                 // Layer 15 must match the 1 << 15 mask in the TouchDown raycast, or the buttons
                 // can't be hit.
-                trans.gameObject.layer = 15;
+                trans.gameObject.layer = LayerConst.ITEM_CHECK_AREA;
                 // Only buttons after the third get an extra Z offset on top of their parent's.
                 if (i > 2) 
                 {
-                    trans.SetLocalZ(-0.00001f);
+                    trans.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
                 }
                 this.btns.Add(trans);
             }
 
             head = model.Find("Head");
-            head.SetLocalZ(-0.00002f); 
+            head.SetLocalZ(-2 * ZAxisConst.ITEM_INSIDE_GAP); 
             face = head.Find("Face");
-            face.SetLocalZ(-0.00003f);
+            face.SetLocalZ(-3 * ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_feature = face.Find("Feature");
-            trans_feature.SetLocalZ(0.00001f); 
+            trans_feature.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP); 
 
             Transform trans_body = model.Find("Body");
-            trans_body.SetLocalZ(-0.00001f);
+            trans_body.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
 
             Transform trans_hair = model.Find("Hair");
-            trans_hair.SetLocalZ(-0.00005f);
+            trans_hair.SetLocalZ(-5 * ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_hairBack = model.Find("HairBack");
-            trans_hairBack.SetLocalZ(-0.00001f);
+            trans_hairBack.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP);
             Transform trans_displayer = model.Find("Displayer");
-            trans_displayer.SetLocalZ(-0.00005f);
+            trans_displayer.SetLocalZ(-5 * ZAxisConst.ITEM_INSIDE_GAP);
             
             mask = model.Find("Mask");
-            mask.SetLocalZ(0.00002f);
+            mask.SetLocalZ(2 * ZAxisConst.ITEM_INSIDE_GAP);
 
             // Face ids come from the save. Cycling only ever yields 1..MAX, but a saved id is used
             // unchecked, and a missing resource clears that sprite.
@@ -229,57 +230,57 @@ namespace Game.Component
             }
             // A zero direction makes this a point test at the touch position, limited to the
             // button layer.
-            RaycastHit2D data = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << 15);
+            RaycastHit2D hit = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << LayerConst.ITEM_CHECK_AREA);
             // The hit must be a child of this machine's Btns node, so buttons on other machines
             // are ignored.
-            if (data.collider != null && data.collider.transform.parent.parent == model)
+            if (hit.collider != null && hit.collider.transform.parent.parent == model)
             {
-                string name = data.collider.transform.name;
+                string name = hit.collider.transform.name;
                 if (name.Equals("Btn1"))
                 {
                     NextEye();
                     ResetEye();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn2"))
                 {
                     NextNose();
                     ResetNose();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn3"))
                 {
                     NextBrow();
                     ResetBrow();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn4"))
                 {
                     NextMouth();
                     ResetMouth();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn5"))
                 {
                     NextFeature();
                     ResetFeature();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("Btn6"))
                 {
                     NextColor();
                     ResetColor();
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_btn_start");
                 }
                 else if (name.Equals("BtnConfirm"))
                 {
-                    SetBtnState(data.collider.transform, true);
+                    SetBtnState(hit.collider.transform, true);
                     // Looks for a character (scriptType 1) among the children of the first
                     // attached item. Only the first one found is restyled.
                     if (childItems.Count > 0 && childItems[0].childItems.Count > 0)
@@ -287,7 +288,7 @@ namespace Game.Component
                         for (int i = 0; i < childItems[0].childItems.Count; i++) 
                         {
                             BaseItem bItem = childItems[0].childItems[i];
-                            if (bItem.itemData.scriptType == 1)
+                            if (bItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                             {
                                 selectCharacter = (CharacterItem)bItem;
                                 // The collider is disabled so the character can't be dragged away
@@ -473,12 +474,12 @@ namespace Game.Component
             base.PackData(obj);
             // These keys hold the face ids and the colour index that Init reads back as eyeId,
             // noseId, browId, mouthId, featureId and state.
-            obj["21"] = eyeId;//眼睛
-            obj["20"] = browId;//眉毛
-            obj["23"] = mouthId;//嘴巴
-            obj["22"] = noseId;
-            obj["55"] = featureId;//脸型
-            obj["33"] = colorIndex;//肤色
+            obj[AttributeName.EYE_ID] = eyeId;//眼睛
+            obj[AttributeName.BROW_ID] = browId;//眉毛
+            obj[AttributeName.MOUTH_ID] = mouthId;//嘴巴
+            obj[AttributeName.NOSE_ID] = noseId;
+            obj[AttributeName.FEATURE_ID] = featureId;//脸型
+            obj[AttributeName.STATE] = colorIndex;//肤色
         }
     }
 }

@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.XH;
 
 namespace Game.Component
@@ -45,9 +46,9 @@ namespace Game.Component
         {
             base.Init(data);
             faucet = model.Find("Faucet");
-            faucet.SetLocalZ(-0.00001f); 
+            faucet.SetLocalZ(-ZAxisConst.ITEM_INSIDE_GAP); 
             Transform water = model.Find("Water");
-            water.SetLocalZ(0.00001f);
+            water.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP);
 
             // The outlet starts hidden; SetState below shows it only when the saved state is Open.
             waterOutlet.gameObject.SetActive(false);
@@ -93,7 +94,7 @@ namespace Game.Component
                 waterOutlet.gameObject.SetActive(false);
                 Game.XH.XHTransform.SetObjectActive(model.Find("Water"), false);
                 //旋转关
-                faucet.eulerAngles = new Vector3(0, 0, 0);
+                faucet.eulerAngles = new Vector3(0, 0, CLOSE_ANGLE);
                 RemoveAudioPlayer();
             }
         }
@@ -111,7 +112,7 @@ namespace Game.Component
             if (state == State.Close)
             {
                 anim = Anim.Open;
-                curVal = 0;
+                curVal = CLOSE_ANGLE;
                 targetVal = OPEN_ANGLE;
                 SetState(State.Open);
             }
@@ -119,7 +120,7 @@ namespace Game.Component
             {
                 anim = Anim.Close;
                 curVal = OPEN_ANGLE;
-                targetVal = 0;
+                targetVal = CLOSE_ANGLE;
                 SetState(State.Close);
             }
         }
@@ -130,7 +131,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = (int)state;//状态
+            obj[AttributeName.STATE] = (int)state;//状态
         }
     }
 }

@@ -1,6 +1,7 @@
 using Game.Main.Model;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -34,16 +35,16 @@ namespace Game.Component
         {
             // Only type 8 food stacks, and only onto another type-8 FoodItem (scriptType 30) that
             // is not already its child.
-            if (itemData.type == 8)
+            if (itemData.type == ItemTypeConst.STACK_FOOD)
             {
                 for (int i = 0; i < itemColls.Count; i++)
                 {
                     BaseItem item = itemColls[i].item;
                     if (!ContainsChild(item))
                     {
-                        if (item.itemData.scriptType == 30)
+                        if (item.itemData.scriptType == ItemScriptTypeConst.FOOD)
                         {
-                            if (item.itemData.type == 8)
+                            if (item.itemData.type == ItemTypeConst.STACK_FOOD)
                             {
                                 FoodItem food = (FoodItem)item;
                                 if (food.CanStackUp())
@@ -71,7 +72,7 @@ namespace Game.Component
                                         // If the other item is held in a character's hand, the
                                         // replacement is put back in the same hand with the same
                                         // depth; otherwise it drops where the old item was.
-                                        if (item.parentItem != null && item.parentItem.itemData.scriptType == 1)
+                                        if (item.parentItem != null && item.parentItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                                         {
                                             if (item.attachType == AttachType.LeftHandTake || item.attachType == AttachType.RightHandTake)
                                             {
@@ -107,7 +108,7 @@ namespace Game.Component
                                         Vector3 expEffPos = newItem1.transform.position;
                                         // The effect sits 0.2 above the top item and just in front
                                         // of the lower item's Z, so it draws over both.
-                                        expEffPos = new Vector3(expEffPos.x, newItem1.transform.position.y + 0.2f, newItem2.transform.position.z - 0.001f - 0.0003f);
+                                        expEffPos = new Vector3(expEffPos.x, newItem1.transform.position.y + 0.2f, newItem2.transform.position.z - ZAxisConst.ITEM_GAP - ZAxisConst.ITEM_INSIDE_EFC);
                                         Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", expEffPos, 1);
                                         Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", expEffPos, 3);
                                     }
@@ -160,7 +161,7 @@ namespace Game.Component
                 newItem.DropDown(newItem.transform.position);
                 Game.Core.Singleton<Game.Manager.AudioManager>.Instance.PlaySound("sound_explode");
                 Vector3 expEffPos = newItem.transform.position;
-                expEffPos = new Vector3(expEffPos.x, newItem.transform.position.y + 0.2f, newItem.transform.position.z - 0.001f - 0.0003f);
+                expEffPos = new Vector3(expEffPos.x, newItem.transform.position.y + 0.2f, newItem.transform.position.z - ZAxisConst.ITEM_GAP - ZAxisConst.ITEM_INSIDE_EFC);
                 Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_explode_1", expEffPos, 1);
                 Game.Core.Singleton<Game.Manager.EffectManager>.Instance.ShowEffect(Game.Const.PathConst.EFFECT + "efc_blink_1", expEffPos, 3);
             }
@@ -195,12 +196,12 @@ namespace Game.Component
             {
                 return true;
             }
-            else if (parentItem.itemData.scriptType == 30)
+            else if (parentItem.itemData.scriptType == ItemScriptTypeConst.FOOD)
             {
                 FoodItem food = (FoodItem)parentItem;
                 return food.InGroundOrHand();
             }
-            else if (parentItem.itemData.scriptType == 1)
+            else if (parentItem.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
                 return true;
             }
@@ -284,9 +285,9 @@ namespace Game.Component
             // White is the default and isn't saved.
             if (bodyColor.r != 255 || bodyColor.g != 255 || bodyColor.b != 255) 
             {
-                obj["27"] = bodyColor.r;//模型颜色R
-                obj["28"] = bodyColor.g;//模型颜色G
-                obj["29"] = bodyColor.b;//模型颜色B
+                obj[AttributeName.BODY_COLOR_R] = bodyColor.r;//模型颜色R
+                obj[AttributeName.BODY_COLOR_G] = bodyColor.g;//模型颜色G
+                obj[AttributeName.BODY_COLOR_B] = bodyColor.b;//模型颜色B
             }
         }
 

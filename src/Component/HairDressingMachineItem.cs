@@ -49,24 +49,24 @@ namespace Game.Component
             base.Init(data);
             headCover = model.Find("HeadCover");
             // Buttons go on layer 15 so the raycast in TouchDown, which masks 1 << 15, finds them.
-            headCover.Find("ConfirmBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(headCover.Find("ConfirmBtn"), -0.00001f);
-            headCover.localPosition = new Vector3(headCover.localPosition.x, headCover.localPosition.y, 0.00002f);
+            headCover.Find("ConfirmBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(headCover.Find("ConfirmBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            headCover.localPosition = new Vector3(headCover.localPosition.x, headCover.localPosition.y, 2 * ZAxisConst.ITEM_INSIDE_GAP);
             display = model.Find("Display");
-            display.Find("LeftBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(display.Find("LeftBtn"), -0.00001f);
-            display.Find("RightBtn").gameObject.layer = 15;
-            XHTransform.SetLocalZ(display.Find("RightBtn"), -0.00001f);
-            XHTransform.SetLocalZ(display.Find("Head"), -0.00001f);
-            XHTransform.SetLocalZ(display.Find("Head/Face"), -0.00001f);
+            display.Find("LeftBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(display.Find("LeftBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            display.Find("RightBtn").gameObject.layer = LayerConst.ITEM_CHECK_AREA;
+            XHTransform.SetLocalZ(display.Find("RightBtn"), -ZAxisConst.ITEM_INSIDE_GAP);
+            XHTransform.SetLocalZ(display.Find("Head"), -ZAxisConst.ITEM_INSIDE_GAP);
+            XHTransform.SetLocalZ(display.Find("Head/Face"), -ZAxisConst.ITEM_INSIDE_GAP);
             Transform color = display.Find("Color");
-            XHTransform.SetLocalZ(color, 0.00001f);
-            SpriteRenderer _color = color.GetComponent<SpriteRenderer>();
-            _color.color = itemData.bodyColor;
+            XHTransform.SetLocalZ(color, ZAxisConst.ITEM_INSIDE_GAP);
+            SpriteRenderer colorRenderer = color.GetComponent<SpriteRenderer>();
+            colorRenderer.color = itemData.bodyColor;
             frontHair = display.Find("Head/FrontHair/Sprite").GetComponent<SpriteRenderer>();
-            XHTransform.SetLocalZ(display.Find("Head/FrontHair"), -0.00001f);
+            XHTransform.SetLocalZ(display.Find("Head/FrontHair"), -ZAxisConst.ITEM_INSIDE_GAP);
             backHair = display.Find("Head/BackHair/Sprite").GetComponent<SpriteRenderer>();
-            XHTransform.SetLocalZ(display.Find("Head/BackHair"), 0.00001f);
+            XHTransform.SetLocalZ(display.Find("Head/BackHair"), ZAxisConst.ITEM_INSIDE_GAP);
 
             // Saved state holds the chosen hair id; 0 means none saved, so the range start is
             // used.
@@ -203,11 +203,11 @@ namespace Game.Component
             {
                 return;
             }
-            RaycastHit2D ray = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << 15);
+            RaycastHit2D hit = Physics2D.Raycast(touchEventData.curPos, Vector2.zero, 15, 1 << LayerConst.ITEM_CHECK_AREA);
             // Only buttons two levels under this model count, not those of another machine.
-            if (ray.collider != null && ray.collider.transform.parent.parent == model)
+            if (hit.collider != null && hit.collider.transform.parent.parent == model)
             {
-                if (ray.collider.transform.name.Equals("ConfirmBtn"))
+                if (hit.collider.transform.name.Equals("ConfirmBtn"))
                 {
                     int count = childItems.Count;
                     for (int i = 0; i < count && state == State.Static; ++i)
@@ -221,7 +221,7 @@ namespace Game.Component
                                 BaseItem child = jItem.childItems[j];
                                 // scriptType 1 marks a character; the first one found is chosen
                                 // (the outer loop stops once the state has changed).
-                                if (child.itemData.scriptType == 1)
+                                if (child.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                                 {
                                     selectCharacter = (CharacterItem)child;
                                     selectCharacter.SetColliderEnabled(false);
@@ -244,13 +244,13 @@ namespace Game.Component
                     SetBtnConfirmState(true);
                     Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                 }
-                else if (ray.collider.transform.name.Equals("LeftBtn"))
+                else if (hit.collider.transform.name.Equals("LeftBtn"))
                 {
                     SetHair(--hairId);
                     SetBtnLeftState(true);
                     Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                 }
-                else if (ray.collider.transform.name.Equals("RightBtn"))
+                else if (hit.collider.transform.name.Equals("RightBtn"))
                 {
                     SetHair(++hairId);
                     SetBtnRightState(true);
@@ -288,7 +288,7 @@ namespace Game.Component
         public override void PackData(SimpleJSON.JSONObject obj)
         {
             base.PackData(obj);
-            obj["33"] = hairId;
+            obj[AttributeName.STATE] = hairId;
         }
     }
 }
