@@ -7,6 +7,7 @@ using static Game.Component.BaseItem;
 using System;
 using Game.Core;
 using DG.Tweening;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -46,7 +47,7 @@ namespace Game.Component
             ItemComponentTrigger.EnterCollision onEnter, ItemComponentTrigger.ExitCollision onExit, ItemComponentTrigger.AttachItem onAttachItem)
         {
             // Moves the part onto layer 12 so it is picked up as an attach target.
-            obj.layer = 12;
+            obj.layer = LayerConst.ITEM_COMPONENT;
 
             ItemComponentTrigger trigger = obj.AddComponent<ItemComponentTrigger>();
             trigger.Init(this, type, onEnter, onExit, onAttachItem);
@@ -91,9 +92,7 @@ namespace Game.Component
 
             // Parenting and local position are set before the base attach runs, so base sees the
             // item already under head.
-            bool flag = base.AttachItem(item, depthType, attachType, updatePosition);
-
-            return flag;
+            return base.AttachItem(item, depthType, attachType, updatePosition);
         }
 
         private void AttachItemToHead(BaseItem item, bool updatePosition)
