@@ -114,12 +114,12 @@ namespace Game.Component
 
         public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)
         {
-            bool flag = base.AttachItem(item, depthType, attachType, updatePosition);
-            if (flag)
+            bool attached = base.AttachItem(item, depthType, attachType, updatePosition);
+            if (attached)
             {
                 ResetState();
             }
-            return flag;
+            return attached;
         }
 
         public override void ReleaseAttachItem(BaseItem item)
