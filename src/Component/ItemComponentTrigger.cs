@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Core;
 using UnityEngine;
 using static Game.Component.ItemComponentTrigger;
@@ -25,7 +26,7 @@ namespace Game.Component
         {
             // Only layer 9 colliders on leg parts raise enter and exit; other part types rely
             // solely on OnAttachItem.
-            if (collision.gameObject.layer == 9
+            if (collision.gameObject.layer == LayerConst.ITEM
                 && (type == Type.LeftLeg
                 || type == Type.RightLeg))
             {
@@ -42,7 +43,7 @@ namespace Game.Component
 
         private void OnTriggerExit2D(Collider2D collision)
         {
-            if (collision.gameObject.layer == 9
+            if (collision.gameObject.layer == LayerConst.ITEM
                 && (type == Type.LeftLeg
                 || type == Type.RightLeg))
             {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -28,7 +29,7 @@ namespace Game.Component
 		private void InitComponentTrigger(GameObject obj, ItemComponentTrigger.Type type, ItemComponentTrigger.EnterCollision onEnter, ItemComponentTrigger.ExitCollision onExit)
 		{
 			// Layer 12 lets the outlet collide with characters.
-			obj.layer = 12;//便于和角色碰撞
+			obj.layer = LayerConst.ITEM_COMPONENT;//便于和角色碰撞
 			ItemComponentTrigger trigger = obj.AddComponent<ItemComponentTrigger>();
 			trigger.Init (this, type, null, null);
 		}
