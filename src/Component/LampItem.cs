@@ -7,6 +7,7 @@ using static Game.Component.LampItem;
 using Game.XH;
 using Game.Main.Controller;
 using static Game.Component.BaseItem;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -38,11 +39,11 @@ namespace Game.Component
             if (lightTrans == null)
             {
                 lightTrans = model.Find("LightBack");
-                XHTransform.SetLocalZ(lightTrans, 0.00001f);
+                XHTransform.SetLocalZ(lightTrans, ZAxisConst.ITEM_INSIDE_GAP);
             }
             else
             {
-                XHTransform.SetLocalZ(lightTrans, -0.00001f);
+                XHTransform.SetLocalZ(lightTrans, -ZAxisConst.ITEM_INSIDE_GAP);
             }
 
             SetState((State)data.state);

@@ -8,6 +8,7 @@ using Game.Core;
 using DG.Tweening;
 using Game.XH;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -64,7 +65,7 @@ namespace Game.Component
             lift = model.Find("Lift");
             // Small local z offsets keep the lift and springs in a fixed draw order relative to
             // the model.
-            lift.SetLocalZ(0.00001f);
+            lift.SetLocalZ(ZAxisConst.ITEM_INSIDE_GAP);
             spring1 = model.Find("Spring1");
             spring1.SetLocalZ(0.00002f);
             spring2 = model.Find("Spring2");

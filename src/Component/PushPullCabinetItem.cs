@@ -64,7 +64,7 @@ namespace Game.Component
 			rightDoor.gameObject.layer = (int)SortingLayerUtil.ID.COLL;
 			// Pushes the right door slightly in front so the overlapping doors sort and raycast in
 			// a fixed order.
-			XHTransform.SetLocalZ(rightDoor, -0.00001f);
+			XHTransform.SetLocalZ(rightDoor, -ZAxisConst.ITEM_INSIDE_GAP);
 			// The rail ends are taken from where the doors sit in the model, so the left door must
 			// start left and the right door right.
 			leftX = leftDoor.localPosition.x;

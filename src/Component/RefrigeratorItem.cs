@@ -44,7 +44,7 @@ namespace Game.Component
 			// The door animations sit under the front mask and are nudged forward in z to draw
 			// over the closed doors.
 			animTrans = frontMask.Find("Anim");
-			XHTransform.SetLocalZ(animTrans, -0.00001f);
+			XHTransform.SetLocalZ(animTrans, -ZAxisConst.ITEM_INSIDE_GAP);
 			leftAnim = animTrans.Find("LeftAnim").GetComponent<FrameAnimation>();
 			rightAnim = animTrans.Find("RightAnim").GetComponent<FrameAnimation>();
 			// Close is 0 and the default, so a saved 0 needs no setup.

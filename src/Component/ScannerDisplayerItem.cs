@@ -27,7 +27,7 @@ namespace Game.Component
 		{
 			base.Init(data);
 			displayer = model.Find("Displayer");
-			XHTransform.SetLocalZ(displayer, 0.00001f);
+			XHTransform.SetLocalZ(displayer, ZAxisConst.ITEM_INSIDE_GAP);
 			originalPos = displayer.localPosition;
 			curX = data.modelX;
 			curY = data.modelY;

@@ -2,6 +2,7 @@ using UnityEngine;
 using Game.XH;
 using BasicScript.Component;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -25,7 +26,7 @@ namespace Game.Component
 			// The cat head sits just in front of the mask in local z, so it draws over it.
 			catHead.SetLocalZ (-0.00002f);
 			Transform mask = frontMask.Find ("Mask");
-			mask.SetLocalZ (-0.00001f);
+			mask.SetLocalZ (-ZAxisConst.ITEM_INSIDE_GAP);
 
 			SetState ((State)data.state);
 

@@ -4,6 +4,7 @@ using Game.XH;
 using Game.Core;
 using Game.Manager;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -24,7 +25,7 @@ namespace Game.Component
 			base.Init (data);
 
 			Transform light = model.Find ("Light");
-			light.SetLocalZ (0.00001f);
+			light.SetLocalZ (ZAxisConst.ITEM_INSIDE_GAP);
 			frameAnim = light.GetComponent<FrameAnimation> ();
 
 			SetState (data.state);

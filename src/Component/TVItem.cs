@@ -4,6 +4,7 @@ using Game.XH;
 using Game.Manager;
 using Game.Core;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -21,7 +22,7 @@ namespace Game.Component
 			base.Init (data);
 
 			display = model.Find ("Light");
-			display.SetLocalZ (0.00001f);
+			display.SetLocalZ (ZAxisConst.ITEM_INSIDE_GAP);
 
 			// Out-of-range saved indices wrap around in SetDisplay.
 			SetDisplay (data.state);
