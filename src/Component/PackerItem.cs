@@ -59,9 +59,9 @@ namespace Game.Component
 
                             Singleton<AudioManager>.Instance.PlaySound("sound_explode", 0);
                             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1",
-                                box.transform.position + new Vector3(0, 0.1f, -0.0003f), 1);
+                                box.transform.position + new Vector3(0, 0.1f, -ZAxisConst.ITEM_INSIDE_EFC), 1);
                             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1",
-                                box.transform.position + new Vector3(0, 0.1f, -0.0003f), 3);
+                                box.transform.position + new Vector3(0, 0.1f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
                             continue;
                         }
                     }

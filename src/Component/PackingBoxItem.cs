@@ -39,9 +39,9 @@ namespace Game.Component
 
             Singleton<AudioManager>.Instance.PlaySound("sound_explode", 0);
             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + itemData.effect,
-                transform.position + new Vector3(0, 0, -0.0003f), 1);
+                transform.position + new Vector3(0, 0, -ZAxisConst.ITEM_INSIDE_EFC), 1);
             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1",
-                transform.position + new Vector3(0, 0, -0.0003f), 3);
+                transform.position + new Vector3(0, 0, -ZAxisConst.ITEM_INSIDE_EFC), 3);
         }
 
         public override bool AttachItem(BaseItem item, DepthType depthType, AttachType attachType, bool updatePosition)

@@ -42,7 +42,7 @@ namespace Game.Component
 				{
 					((CharacterItem)targetItem).SetHair(0);
 					Singleton<AudioManager>.Instance.PlaySound("sound_blink");
-					Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", targetItem.transform.position + new Vector3(0, 2.8f, -0.0003f), 3);
+					Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", targetItem.transform.position + new Vector3(0, 2.8f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
 					// Clearing the target after one shave means the razor must leave and re-enter
 					// to shave again.
 					targetObject = null;

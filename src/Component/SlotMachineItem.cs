@@ -63,7 +63,7 @@ namespace Game.Component
 					AddCreateItem(item);
 					item.DropDown(transform.position, false);
 				}
-				EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", transform.position + new Vector3(0, 1.7f, -0.0003f), 2);
+				EffectManager.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1", transform.position + new Vector3(0, 1.7f, -ZAxisConst.ITEM_INSIDE_EFC), 2);
 				AudioManager.Instance.PlaySound(AudioConst.SLOT_MACHINE_SUCCESS);
 			}
 			else
