@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Main.Model;
 
 namespace Game.Component
@@ -36,7 +37,7 @@ namespace Game.Component
         {            
             base.OnItemTriggerEnter(collData);
             // Item type 6 fills an empty tub when nothing is attached to it.
-            if (state == State.Empty && collData.item.itemData.type == 6 && childItems.Count < 1)
+            if (state == State.Empty && collData.item.itemData.type == ItemTypeConst.ICE_CREAM_MACHINE && childItems.Count < 1)
             {
                 SetState(State.Full);
             }

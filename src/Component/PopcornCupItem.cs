@@ -49,7 +49,7 @@ namespace Game.Component
 			base.OnItemTriggerEnter(collData);
 			// Only fills when nothing is attached yet; the entering item is removed and stands for
 			// the popcorn shown.
-			if (state == State.Empty && collData.item.itemData.type == 9 && childItems.Count < 1)
+			if (state == State.Empty && collData.item.itemData.type == ItemTypeConst.POPCORN && childItems.Count < 1)
 			{
 				GlobalEventSystem.Fire(new BaseEvent("game.remove_item", collData.item.archiveData.index));
 				SetState(State.Full);
