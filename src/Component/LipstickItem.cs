@@ -64,7 +64,7 @@ namespace Game.Component
             {
                 // The owner is cast to CharacterItem only when scriptType is 1. Other owners would
                 // fail the cast, so this check must stay before it.
-                if (collData.trigger.owner.itemData.scriptType == 1)
+                if (collData.trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     targetTrigger = collData.trigger;
                     targetItem = (CharacterItem)collData.trigger.owner;

@@ -74,7 +74,7 @@ namespace Game.Component
         {
             // scriptType 32 items are never queued. The duplicate check keeps re-attaching from
             // adding a second timer.
-            if (item.itemData.scriptType != 32 && !IsContainsItem(item))
+            if (item.itemData.scriptType != ItemScriptTypeConst.PACKING_BOX && !IsContainsItem(item))
             {
                 waitPackItems.Add(new WaitPackItem(item, 0));
             }

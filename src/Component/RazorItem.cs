@@ -63,7 +63,7 @@ namespace Game.Component
 			// Keeps the first character's head only; other heads are ignored until the current one
 			// is left.
 			if (targetObject == null && collData.trigger.type == ItemComponentTrigger.Type.Head
-				&& collData.trigger.owner.itemData.scriptType == 1)
+				&& collData.trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
 			{
 				targetObject = collData.coll.gameObject;
 				targetItem = collData.trigger.owner;

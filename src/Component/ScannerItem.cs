@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Main.Model;
 using Game.Main.View;
 using SimpleJSON;
@@ -43,7 +44,7 @@ namespace Game.Component
 			model.localPosition = new Vector3(Mathf.Clamp(model.localPosition.x + move.x, originalPos.x - 0.05f / 0.3f, originalPos.x + 0.05f / 0.3f), Mathf.Clamp(model.localPosition.y + move.y, originalPos.y - 0.1f / 0.91f, originalPos.y + 0.1f / 0.91f), model.localPosition.z);
 			lastTouchPoint = touchEventData.curPos;
 
-			ScannerDisplayerItem displayer = Scene.Instance.GetItemByScriptType(72) as ScannerDisplayerItem;
+			ScannerDisplayerItem displayer = Scene.Instance.GetItemByScriptType(ItemScriptTypeConst.SCANNER_DISPLAYER) as ScannerDisplayerItem;
 			if (displayer != null)
 			{
 				displayer.SetRelativePosition(model.localPosition.x - originalPos.x, model.localPosition.y - originalPos.y);

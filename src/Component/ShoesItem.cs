@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Core;
 
 namespace Game.Component
@@ -19,7 +20,7 @@ namespace Game.Component
 					if (type == ItemComponentTrigger.Type.LeftLeg ||
 						type == ItemComponentTrigger.Type.RightLeg)
 					{
-						if (itemCompColls[i].trigger.owner.itemData.scriptType == 1)
+						if (itemCompColls[i].trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
 						{
 							if (((CharacterItem)itemCompColls[i].trigger.owner).ChangeShoes(itemData.shoesId))
 							{

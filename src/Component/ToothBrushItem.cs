@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -34,7 +35,7 @@ namespace Game.Component
 
 			// Responds only to mouth triggers on owners with scriptType 1, which are cast to
 			// CharacterItem.
-			if (collData.trigger.type == ItemComponentTrigger.Type.Mouth && collData.trigger.owner.itemData.scriptType == 1) {
+			if (collData.trigger.type == ItemComponentTrigger.Type.Mouth && collData.trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER) {
 				targetTrigger = collData.trigger;
 				targetItem = (CharacterItem)collData.trigger.owner;
 				targetItem.SetMouthState (Character.Face.MouthState.Open);

@@ -1,3 +1,4 @@
+using Game.Const;
 using Game.Core;
 using UnityEngine;
 
@@ -38,7 +39,7 @@ namespace Game.Component
                 {
                     BaseItem item = compon.owner;
                     // Owners with scriptType 24 are cast to CarItem.
-                    if (item.itemData.scriptType== 24)
+                    if (item.itemData.scriptType== ItemScriptTypeConst.CAR)
                     {
 						((CarItem)item).ChangeTyre(comptype == ItemComponentTrigger.Type.LeftTyre, itemData.tyreId);
 						// Returns at once because this item is being removed.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -23,7 +24,7 @@ namespace Game.Component
 		{
 			// Creates only while under the limit, with create ids set, and with a parent of
 			// scriptType 65, which is cast to VendingMachineItem.
-			if (archiveData.createIndexs.Count < itemData.createAmount && itemData.createIds != null && parentItem != null && parentItem.itemData.scriptType == 65)
+			if (archiveData.createIndexs.Count < itemData.createAmount && itemData.createIds != null && parentItem != null && parentItem.itemData.scriptType == ItemScriptTypeConst.VENDING_MACHINE)
 			{
 				Vector3 createPos = ((VendingMachineItem)parentItem).GetCreatePosition();
 				

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Game.Manager;
 using Game.Core;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -46,12 +47,12 @@ namespace Game.Component
 
 		public override bool AttachItem(BaseItem item, DepthType depthType, BaseItem.AttachType attachType, bool updatePosition)
 		{
-			if(item.itemData.scriptType == 1)
+			if(item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
 			{
 				character = (CharacterItem)item;
 
 				// 显示环视显示器
-				ScannerDisplayerItem scannerDisplayerItem = (ScannerDisplayerItem)Core.Singleton<Main.View.Scene>.Instance.GetItemByScriptType(72);
+				ScannerDisplayerItem scannerDisplayerItem = (ScannerDisplayerItem)Core.Singleton<Main.View.Scene>.Instance.GetItemByScriptType(ItemScriptTypeConst.SCANNER_DISPLAYER);
 				// The vibrator sound starts only when a scanner display, scriptType 72, exists in
 				// the scene; release stops it under the same condition.
 				if(scannerDisplayerItem != null)
@@ -68,7 +69,7 @@ namespace Game.Component
 			if(item == character)
 			{
 				character = null;
-				ScannerDisplayerItem scannerDisplayerItem = (ScannerDisplayerItem)Core.Singleton<Main.View.Scene>.Instance.GetItemByScriptType(72);
+				ScannerDisplayerItem scannerDisplayerItem = (ScannerDisplayerItem)Core.Singleton<Main.View.Scene>.Instance.GetItemByScriptType(ItemScriptTypeConst.SCANNER_DISPLAYER);
 				if(scannerDisplayerItem != null)
 				{
 					scannerDisplayerItem.IsShowDisplayer(false);
