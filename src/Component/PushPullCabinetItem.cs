@@ -167,8 +167,8 @@ namespace Game.Component
 				return;
 			}
 			
-			bool closeColl = true;
-			bool family = true;
+			bool leftCovered = true;
+			bool rightCovered = true;
 			// A door on the left covers the left compartment, disabling its platforms; a door on
 			// the right covers the right compartment.
 			if (leftDoorState == State.Left || rightDoorState == State.Left)
@@ -180,7 +180,7 @@ namespace Game.Component
 			}
 			else
 			{
-				closeColl = false;
+				leftCovered = false;
 				for (int i = 0; i < platforms.Count - 1; i++)
 				{
 					platforms[i].GetComponent<Collider2D>().enabled = true;
@@ -193,24 +193,24 @@ namespace Game.Component
 			}
 			else
 			{
-				family = false;
+				rightCovered = false;
 				platforms[platforms.Count - 1].GetComponent<Collider2D>().enabled = true;
 			}
 			
 			// The body collider shrinks to the open side's shape; when both sides are uncovered it
 			// is left as it was.
-			if (closeColl && family)
+			if (leftCovered && rightCovered)
 			{
 				coll.offset = closeCollOffset;
 				coll.size = closeCollSize;
 			}
-			else if (closeColl)
+			else if (leftCovered)
 			{
 				BoxCollider2D collider = model.Find("LeftColl").GetComponent<BoxCollider2D>();
 				coll.offset = collider.offset;
 				coll.size = collider.size;
 			}
-			else if (family)
+			else if (rightCovered)
 			{
 				BoxCollider2D collider = model.Find("RightColl").GetComponent<BoxCollider2D>();
 				coll.offset = collider.offset;
