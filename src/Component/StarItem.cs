@@ -117,10 +117,10 @@ namespace Game.Component
 				{
 					end = width;
 				}
-				int num = Random.Range(0, 3);//创建第一个星星总个数
+				int count = Random.Range(0, 3);//创建第一个星星总个数
 				float x = 0;
 				Transform nTransform;
-				for(int i = 0; i < num; i ++)
+				for(int i = 0; i < count; i ++)
 				{
 					x = Random.Range(start, start + EACH_WIDTH);
 					// A position past the clipped end of the last strip is dropped rather than
@@ -144,8 +144,8 @@ namespace Game.Component
 					}
 				}
 				
-				num = Random.Range(2, 6);//创建第二个星星总个数
-				for(int i = 0; i < num; i ++)
+				count = Random.Range(2, 6);//创建第二个星星总个数
+				for(int i = 0; i < count; i ++)
 				{
 					x = Random.Range(start, start + EACH_WIDTH);
 					if(x <= end)

@@ -47,15 +47,15 @@ namespace Game.Component
 
 		private int GetCreateItemAmount(int itemId)
 		{
-			int num = 0;
+			int amount = 0;
 			for (int i = 0; i < archiveData.createIndexs.Count; i ++)
 			{
 				if (archiveData.createIndexs[i] == itemId)
 				{
-					num ++;
+					amount ++;
 				}
 			}
-			return num;
+			return amount;
 		}
 		
 		public override void AddCreateItem (BaseItem item)
