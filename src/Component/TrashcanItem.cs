@@ -18,7 +18,7 @@ namespace Game.Component
 		protected Anim anim;
 		protected float animTimer;
 
-		private Transform destoryPoint;
+		private Transform destroyPoint;
 
 		public TrashcanItem ()
 		{
@@ -28,7 +28,7 @@ namespace Game.Component
 		{
 			base.Init (data);
 
-			destoryPoint = model.Find ("DestroyPoint");
+			destroyPoint = model.Find ("DestroyPoint");
 		}
 
 		protected override void LateUpdate ()
@@ -71,7 +71,7 @@ namespace Game.Component
 			Vector3 itemPos = item.transform.position;
 
 			// Only items at or above the DestroyPoint height can be destroyed.
-			if (itemPos.y >= destoryPoint.position.y)
+			if (itemPos.y >= destroyPoint.position.y)
 			{
 				return true;
 			}
