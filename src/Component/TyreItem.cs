@@ -31,13 +31,13 @@ namespace Game.Component
 		{
             for (int i = 0; i < itemCompColls.Count; i++)
             {
-                var compon = itemCompColls[i].trigger;
-                var comptype = compon.type;
+                var trigger = itemCompColls[i].trigger;
+                var comptype = trigger.type;
                 // A tyre dropped on a car's tyre slot swaps the car's tyre and removes this item
                 // instead of doing the normal collision handling.
                 if (comptype == ItemComponentTrigger.Type.LeftTyre || comptype == ItemComponentTrigger.Type.RightTyre)
                 {
-                    BaseItem item = compon.owner;
+                    BaseItem item = trigger.owner;
                     // Owners with scriptType 24 are cast to CarItem.
                     if (item.itemData.scriptType== ItemScriptTypeConst.CAR)
                     {
