@@ -59,9 +59,9 @@ namespace Game.Component
 
                             Singleton<AudioManager>.Instance.PlaySound("sound_explode", 0);
                             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_1",
-                                box.transform.position + new Vector3(0, 0.1f, -0.0003f), 1);
+                                box.transform.position + new Vector3(0, 0.1f, -ZAxisConst.ITEM_INSIDE_EFC), 1);
                             Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1",
-                                box.transform.position + new Vector3(0, 0.1f, -0.0003f), 3);
+                                box.transform.position + new Vector3(0, 0.1f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
                             continue;
                         }
                     }
@@ -74,7 +74,7 @@ namespace Game.Component
         {
             // scriptType 32 items are never queued. The duplicate check keeps re-attaching from
             // adding a second timer.
-            if (item.itemData.scriptType != 32 && !IsContainsItem(item))
+            if (item.itemData.scriptType != ItemScriptTypeConst.PACKING_BOX && !IsContainsItem(item))
             {
                 waitPackItems.Add(new WaitPackItem(item, 0));
             }

@@ -42,7 +42,7 @@ namespace Game.Component
 				{
 					((CharacterItem)targetItem).SetHair(0);
 					Singleton<AudioManager>.Instance.PlaySound("sound_blink");
-					Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", targetItem.transform.position + new Vector3(0, 2.8f, -0.0003f), 3);
+					Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_blink_1", targetItem.transform.position + new Vector3(0, 2.8f, -ZAxisConst.ITEM_INSIDE_EFC), 3);
 					// Clearing the target after one shave means the razor must leave and re-enter
 					// to shave again.
 					targetObject = null;
@@ -63,7 +63,7 @@ namespace Game.Component
 			// Keeps the first character's head only; other heads are ignored until the current one
 			// is left.
 			if (targetObject == null && collData.trigger.type == ItemComponentTrigger.Type.Head
-				&& collData.trigger.owner.itemData.scriptType == 1)
+				&& collData.trigger.owner.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
 			{
 				targetObject = collData.coll.gameObject;
 				targetItem = collData.trigger.owner;
