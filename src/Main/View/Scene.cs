@@ -229,8 +229,8 @@ namespace Game.Main.View
             else
             {
                 //否则加载父物件
-                AddItemModelLoader(map.sceneLayerItem, 0);
-                AddItemModelLoader(map.distLayerItem, 1);
+                AddItemModelLoader(map.sceneLayerItem, GameConst.LAYER_SCENE);
+                AddItemModelLoader(map.distLayerItem, GameConst.LAYER_DIST);
             }
 
             //收纳盒有存档
@@ -246,7 +246,7 @@ namespace Game.Main.View
             {
                 // Drawer children are authored with names of the form "id,mapId,x,y", so layer 9
                 // is parsed differently below.
-                AddItemModelLoader(storageBox.itemTrans, 9);
+                AddItemModelLoader(storageBox.itemTrans, GameConst.LAYER_STORAGE_BOX);
             }
 
             //把其他地图收纳盒的存档移动到当前地图
@@ -257,13 +257,13 @@ namespace Game.Main.View
                 {
                     // The move happens after the loaders above were queued, so it changes only
                     // where the item is placed on init, not which models are loaded.
-                    itemData.layer = 0;
+                    itemData.layer = GameConst.LAYER_SCENE;
                     model.sbItemArchiveData.RemoveAt(i);
                     model.itemArchiveData.Add(itemData);
                 }
                 else
                 {
-                    itemData.layer = 9;
+                    itemData.layer = GameConst.LAYER_STORAGE_BOX;
                 }
             }
 
@@ -293,7 +293,7 @@ namespace Game.Main.View
                 int mapId = 0;
 
                 //为收纳盒时
-                if (layer == 9)
+                if (layer == GameConst.LAYER_STORAGE_BOX)
                 {
                     //物件id,mapid,x,y
                     string[] strs = child.name.Split(',');
@@ -380,7 +380,7 @@ namespace Game.Main.View
                     {
                         childItemData.index = GenerateItemIndex();
                         //如果为收纳盒，那也要加入收纳盒
-                        if (layer == 9)
+                        if (layer == GameConst.LAYER_STORAGE_BOX)
                         {
                             model.sbItemArchiveData.Add(childItemData);
                         }
@@ -782,7 +782,7 @@ namespace Game.Main.View
         }
 
         //创建物件
-        public BaseItem CreateItem(int id, Vector2 pos, int layer = 0)
+        public BaseItem CreateItem(int id, Vector2 pos, int layer = GameConst.LAYER_SCENE)
         {
             ItemData itemData = model.GetItemData(id);
             if (itemData != null)
@@ -1157,7 +1157,7 @@ namespace Game.Main.View
         {
             // Layer 9 is the storage drawer. Drawer items carry map id 0 because they are shared
             // across maps. Other layers are tagged with the current map.
-            if (layer == 9)
+            if (layer == GameConst.LAYER_STORAGE_BOX)
             {
                 item.SetLayer(layer, 0);
                 //设置游戏对象的层级父类
@@ -1177,7 +1177,7 @@ namespace Game.Main.View
             // Layer 1 is the distant parallax layer, where the sun (type 5) goes in front and
             // other items go ahead. Layer 9 goes to the drawer. Everything else is the scene
             // layer, behind.
-            if (item.archiveData.layer == 1)
+            if (item.archiveData.layer == GameConst.LAYER_DIST)
             {
                 item.transform.SetParent(map.distLayerItem);
                 if (item.itemData.scriptType == 5)
@@ -1189,7 +1189,7 @@ namespace Game.Main.View
                     depthManager.AddToDistLayer(item.depthSystem, DepthType.Ahead);
                 }
             }
-            else if (item.archiveData.layer == 9)
+            else if (item.archiveData.layer == GameConst.LAYER_STORAGE_BOX)
             {
                 item.transform.SetParent(storageBox.itemTrans);
                 depthManager.AddToStorageBoxLayer(item.depthSystem, DepthType.Front);
@@ -1587,7 +1587,7 @@ namespace Game.Main.View
         {
             // Physics layer 14 holds the drawer buttons, matched by object name. A button press
             // consumes the touch.
-            hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << 14);
+            hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << LayerConst.STORAGE_BOX_BTN);
             if (hit.collider != null)
             {
                 if (hit.collider.gameObject.name.Equals("Close"))
@@ -1638,7 +1638,7 @@ namespace Game.Main.View
 
             // Physics layer 13 marks the drawer area. Being inside it changes what the touch may
             // select and moves it from camera panning to drawer scrolling.
-            hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << 13);
+            hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << LayerConst.STORAGE_BOX);
             if (hit.collider != null)
             {
                 touchEvtData.inSBArea = true;
@@ -1651,7 +1651,7 @@ namespace Game.Main.View
         private void TouchDownItemCheck(Touch touch, TouchEventData touchEvtData)
         {
             // Physics layer 9 holds item colliders. The item script sits on the collider's parent.
-            hits = Physics2D.RaycastAll(touchEvtData.curPos, Vector2.zero, 15f, 1 << 9);
+            hits = Physics2D.RaycastAll(touchEvtData.curPos, Vector2.zero, 15f, 1 << LayerConst.ITEM);
             BaseItem selectItem = null;
             for (int i = 0; i < hits.Length; i++)
             {
@@ -1663,7 +1663,7 @@ namespace Game.Main.View
                     if (selectItem.itemData.canDrag || selectItem.itemData.scriptType == 7 || selectItem.itemData.scriptType == 8 || selectItem.itemData.scriptType == 20 || selectItem.itemData.scriptType == 18 || selectItem.itemData.scriptType == 33 || selectItem.itemData.scriptType == 35 || selectItem.itemData.scriptType == 41 || selectItem.itemData.scriptType == 71 || selectItem.itemData.scriptType == 44 || selectItem.itemData.scriptType == 77 || selectItem.itemData.scriptType == 58 || selectItem.itemData.scriptType == 76 || selectItem.itemData.scriptType == 60 || selectItem.itemData.scriptType == 56)
                     {
                         //在收纳盒
-                        if (selectItem.archiveData.layer == 9 && selectItem.itemData.scriptType != 1)
+                        if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != 1)
                         {
                             selectItem = null;
                         }
@@ -1692,8 +1692,8 @@ namespace Game.Main.View
             if (selectItem != null)
             {
                 //在背包的类型为0的物件，不能选中
-                if (selectItem.archiveData.layer == 9 && selectItem.itemData.scriptType != 1
-                    || (touchEvtData.inSBArea && selectItem.archiveData.layer != 9))
+                if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != 1
+                    || (touchEvtData.inSBArea && selectItem.archiveData.layer != GameConst.LAYER_STORAGE_BOX))
                 {
                     selectItem = null;
                 }
@@ -1801,11 +1801,11 @@ namespace Game.Main.View
                 if (touchEvtData.inSBArea)
                 {
                     //如果从收纳盒的层，但是收纳盒已经被程序删除
-                    hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << 13);
+                    hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << LayerConst.STORAGE_BOX);
                     if (hit.collider == null || hit.collider.transform.name.Equals("Floor"))
                     {
                         touchEvtData.inSBArea = false;
-                        AttachItemToLayer(touchEvtData.selectItem, 0);
+                        AttachItemToLayer(touchEvtData.selectItem, GameConst.LAYER_SCENE);
                         storageBox.RemoveItem(touchEvtData.selectItem, true);
                         ReleaseClrStorageBoxTouch(touch.fingerId);
                     }
@@ -1964,7 +1964,7 @@ namespace Game.Main.View
                 if (!touchEvtData.selectItem.itemData.canDrag)
                 {
                     //当物体为形变物体时（松手时再次判定一次是否能点击）
-                    hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << 9);
+                    hit = Physics2D.Raycast(touchEvtData.curPos, Vector2.zero, 15f, 1 << LayerConst.ITEM);
                     if (hit.collider != null)
                     {
                         BaseItem item = hit.collider.transform.parent.GetComponent<BaseItem>();
@@ -1978,7 +1978,7 @@ namespace Game.Main.View
                 touchEvtData.selectItem.TouchUp(touchEvtData);
                 // An item released inside the drawer area that is not already a drawer item is
                 // handed to the drawer.
-                if (touchEvtData.inSBArea && touchEvtData.selectItem.archiveData.layer != 9)
+                if (touchEvtData.inSBArea && touchEvtData.selectItem.archiveData.layer != GameConst.LAYER_STORAGE_BOX)
                 {
                     storageBox.RemoveItem(touchEvtData.selectItem, true);
                 }
