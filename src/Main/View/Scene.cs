@@ -589,7 +589,7 @@ namespace Game.Main.View
                 //设置摄像机位置
                 cameraManager.SetPositionX(model.cameraX);
                 //判断一些存档等数据关卡
-                BaseItem elevator = GetItemByScriptType(73);
+                BaseItem elevator = GetItemByScriptType(ItemScriptTypeConst.ELEVATOR);
                 if (elevator != null)
                 {
                     for (int i = 0; i < items.Count; i++)
@@ -697,11 +697,11 @@ namespace Game.Main.View
                 {
                     // Type 5 is the sun and type 6 the star layer. Both are sized to the distant
                     // layer's width.
-                    case 5:
+                    case ItemScriptTypeConst.SUN:
                         sun = item as SunItem;
                         sun.InitWidth(map.distLayerWidth);
                         break;
-                    case 6:
+                    case ItemScriptTypeConst.STAR:
                         star = item as StarItem;
                         //根据地图宽度初始化位置属性
                         star.InitWidth(map.distLayerWidth);
@@ -1180,7 +1180,7 @@ namespace Game.Main.View
             if (item.archiveData.layer == GameConst.LAYER_DIST)
             {
                 item.transform.SetParent(map.distLayerItem);
-                if (item.itemData.scriptType == 5)
+                if (item.itemData.scriptType == ItemScriptTypeConst.SUN)
                 {
                     depthManager.AddToDistLayer(item.depthSystem, DepthType.Front);
                 }
@@ -1660,10 +1660,10 @@ namespace Game.Main.View
                 {
                     selectItem = hit.collider.transform.parent.GetComponent<BaseItem>();
                     //检测到底是可以拖动物件以及切换物件
-                    if (selectItem.itemData.canDrag || selectItem.itemData.scriptType == 7 || selectItem.itemData.scriptType == 8 || selectItem.itemData.scriptType == 20 || selectItem.itemData.scriptType == 18 || selectItem.itemData.scriptType == 33 || selectItem.itemData.scriptType == 35 || selectItem.itemData.scriptType == 41 || selectItem.itemData.scriptType == 71 || selectItem.itemData.scriptType == 44 || selectItem.itemData.scriptType == 77 || selectItem.itemData.scriptType == 58 || selectItem.itemData.scriptType == 76 || selectItem.itemData.scriptType == 60 || selectItem.itemData.scriptType == 56)
+                    if (selectItem.itemData.canDrag || selectItem.itemData.scriptType == ItemScriptTypeConst.CONTAINER || selectItem.itemData.scriptType == ItemScriptTypeConst.SLIDING_DOOR || selectItem.itemData.scriptType == ItemScriptTypeConst.PUSH_PULL_CABINET || selectItem.itemData.scriptType == ItemScriptTypeConst.CAR_BRUSH || selectItem.itemData.scriptType == ItemScriptTypeConst.GASHAPON_MACHINE || selectItem.itemData.scriptType == ItemScriptTypeConst.POPPER || selectItem.itemData.scriptType == ItemScriptTypeConst.REFRIGERATOR || selectItem.itemData.scriptType == ItemScriptTypeConst.SCANNER || selectItem.itemData.scriptType == ItemScriptTypeConst.STATUE || selectItem.itemData.scriptType == ItemScriptTypeConst.CLICK_CHANGER || selectItem.itemData.scriptType == ItemScriptTypeConst.FAUCET || selectItem.itemData.scriptType == ItemScriptTypeConst.LAMP || selectItem.itemData.scriptType == ItemScriptTypeConst.CAT_MACHINE || selectItem.itemData.scriptType == ItemScriptTypeConst.OVEN)
                     {
                         //在收纳盒
-                        if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != 1)
+                        if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != ItemScriptTypeConst.CHARACTER)
                         {
                             selectItem = null;
                         }
@@ -1692,7 +1692,7 @@ namespace Game.Main.View
             if (selectItem != null)
             {
                 //在背包的类型为0的物件，不能选中
-                if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != 1
+                if (selectItem.archiveData.layer == GameConst.LAYER_STORAGE_BOX && selectItem.itemData.scriptType != ItemScriptTypeConst.CHARACTER
                     || (touchEvtData.inSBArea && selectItem.archiveData.layer != GameConst.LAYER_STORAGE_BOX))
                 {
                     selectItem = null;
@@ -1877,8 +1877,8 @@ namespace Game.Main.View
                     int scriptType = touchEventData.selectItem.itemData.scriptType;
                     // These non-draggable types handle their own drags (for example sliding
                     // parts), so touching them must not pan the camera.
-                    if (!touchEventData.selectItem.itemData.canDrag && scriptType != 2 && scriptType != 8 && scriptType != 22 && scriptType != 10 && scriptType != 17
-                        && scriptType != 67 && scriptType != 71 && scriptType != 74)
+                    if (!touchEventData.selectItem.itemData.canDrag && scriptType != ItemScriptTypeConst.PAINT_BOARD && scriptType != ItemScriptTypeConst.SLIDING_DOOR && scriptType != ItemScriptTypeConst.WATER_PIPE && scriptType != ItemScriptTypeConst.HAIR_DRESSING_MACHINE && scriptType != ItemScriptTypeConst.CLOTHING_MACHINE
+                        && scriptType != ItemScriptTypeConst.FACE_LIFT_MACHINE && scriptType != ItemScriptTypeConst.SCANNER && scriptType != ItemScriptTypeConst.CURTAIN_B)
                     {
                         return true;
                     }
@@ -1990,7 +1990,7 @@ namespace Game.Main.View
         //改变画笔颜色
         public void ChangeBrush(int id)
         {
-            List<BaseItem> brushes = GetItemsByScriptType(3);
+            List<BaseItem> brushes = GetItemsByScriptType(ItemScriptTypeConst.BRUSH);
             Color32 paintColor = new Color32();
             for (int i = 0; i < brushes.Count; i++)
             {
@@ -2008,7 +2008,7 @@ namespace Game.Main.View
                 }
             }
 
-            BaseItem paintBoard = GetItemByScriptType(2);
+            BaseItem paintBoard = GetItemByScriptType(ItemScriptTypeConst.PAINT_BOARD);
             if (paintBoard != null)
             {
                 (paintBoard as PaintBoardItem).paintColor = paintColor;
