@@ -252,18 +252,18 @@ namespace Game.Main.View
             //把其他地图收纳盒的存档移动到当前地图
             for (int i = model.sbItemArchiveData.Count - 1; i >= 0; i--)
             {
-                ItemArchiveData itemData = model.sbItemArchiveData[i];
-                if (itemData.mapId == mapData.id)
+                ItemArchiveData arcData = model.sbItemArchiveData[i];
+                if (arcData.mapId == mapData.id)
                 {
                     // The move happens after the loaders above were queued, so it changes only
                     // where the item is placed on init, not which models are loaded.
-                    itemData.layer = GameConst.LAYER_SCENE;
+                    arcData.layer = GameConst.LAYER_SCENE;
                     model.sbItemArchiveData.RemoveAt(i);
-                    model.itemArchiveData.Add(itemData);
+                    model.itemArchiveData.Add(arcData);
                 }
                 else
                 {
-                    itemData.layer = GameConst.LAYER_STORAGE_BOX;
+                    arcData.layer = GameConst.LAYER_STORAGE_BOX;
                 }
             }
 
@@ -1918,9 +1918,9 @@ namespace Game.Main.View
         }
 
         //释放拖动收纳盒的触点
-        private void ReleaseClrStorageBoxTouch(int figureId)
+        private void ReleaseClrStorageBoxTouch(int fingerId)
         {
-            if (clrStorageBoxTouchId == figureId)
+            if (clrStorageBoxTouchId == fingerId)
             {
                 clrStorageBoxTouchId = -1;
                 //缓动，让像素点更准确
