@@ -11,6 +11,7 @@ using BasicScript.Component;
 using Game.Utils;
 using Game.Main.Controller;
 using Game.XH;
+using Game.Const;
 
 namespace Game.Main.View
 {
@@ -104,7 +105,7 @@ namespace Game.Main.View
             ResourceLoader loader = evt.sender as ResourceLoader;
             this.storageBox = GameObject.Instantiate(loader.resource as GameObject).transform;
             this.storageBox.name = "StorageBox";
-            this.storageBox.position = new Vector3(0, 0, -1);
+            this.storageBox.position = new Vector3(0, 0, ZAxisConst.STORAGE_BOX_Z);
 
             this.floor = this.storageBox.Find("Floor");
             this.box = this.floor.Find("Anchor/Box");
@@ -159,7 +160,7 @@ namespace Game.Main.View
                 BaseItem item = tempTrans.GetComponent<BaseItem>();
                 // Only items with script type 1 are characters; others under the item node are
                 // ignored and add no height.
-                if (item != null && item.itemData.scriptType == 1)
+                if (item != null && item.itemData.scriptType == ItemScriptTypeConst.CHARACTER)
                 {
                     this.items.Add(item as CharacterItem);
                     // Each character takes its own height plus one gap; boxHeight must stay equal
@@ -255,7 +256,7 @@ namespace Game.Main.View
 
         public void AddItem(BaseItem item)
         {
-            if (item.itemData.scriptType != 1)
+            if (item.itemData.scriptType != ItemScriptTypeConst.CHARACTER)
             {
                 return;
             }
@@ -298,7 +299,7 @@ namespace Game.Main.View
 
         public void RemoveItem(BaseItem item, bool needUpdateBox = true)
         {
-            if (item.itemData.scriptType != 1)
+            if (item.itemData.scriptType != ItemScriptTypeConst.CHARACTER)
             {
                 return;
             }
