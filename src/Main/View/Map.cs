@@ -3,6 +3,7 @@ using Game.Core;
 using Game.Core.Loader;
 using Game.Main.Controller;
 using Game.Main.Event;
+using Game.Const;
 
 namespace Game.Main.View
 {
@@ -39,9 +40,9 @@ namespace Game.Main.View
         public override void Init()
         {
             // mapId must be set before Init, since it chooses both the folder and the prefab name.
-            ResourceLoader nrLoader = new ResourceLoader("prefabs/map/map" + mapId, "Map" + mapId + ".prefab", false);
-            nrLoader.Bind(LoadEvent.LOAD_COMPLETE, OnResourceLoadComplete);
-            nrLoader.Load();
+            ResourceLoader loader = new ResourceLoader("prefabs/map/map" + mapId, "Map" + mapId + ".prefab", false);
+            loader.Bind(LoadEvent.LOAD_COMPLETE, OnResourceLoadComplete);
+            loader.Load();
         }
 
         void OnResourceLoadComplete(BaseEvent evt)
@@ -58,10 +59,10 @@ namespace Game.Main.View
             sceneLayerBorder = sceneLayer.Find("Border").position.x;
             sceneLayerAudio = sceneLayer.Find("Audio");
             
-            sceneLayer.position = new Vector3(0f, 0f, 0f);
+            sceneLayer.position = new Vector3(0f, 0f, ZAxisConst.SCENE_LAYER_Z);
             // Scene texture sits at z 5 and the distant layer at z 6, so the distant layer renders
             // behind; the Front part is pulled forward to z 0.
-            sceneLayer.Find("Texture").position = new Vector3(0f, 0f, 5f);
+            sceneLayer.Find("Texture").position = new Vector3(0f, 0f, ZAxisConst.SCENE_LAYER_TEXTURE_Z);
            
             sceneLyaerFront = sceneLayer.Find("Texture/Front");
             if(sceneLyaerFront != null)
@@ -74,7 +75,7 @@ namespace Game.Main.View
             // 8 give 12.
             distLayerBorder = sceneLayerBorder - distLayerWidth;
             distLayerSprites = distLayer.Find("Texture").GetComponentsInChildren<SpriteRenderer>();
-            distLayer.position = new Vector3(0f, 0f, 6f);
+            distLayer.position = new Vector3(0f, 0f, ZAxisConst.DIST_LAYER_Z);
 
             groundTrans = map.Find("Ground");
 
