@@ -3,6 +3,7 @@ using System.IO;
 using Game.Component;
 using SimpleJSON;
 using UnityEngine;
+using Game.Const;
 using Game.Core;
 using Game.Manager;
 using Game.Utils;
@@ -232,7 +233,7 @@ namespace Game.Main.Model
 			{
 				ItemData itemData = itemConfig[i];
 				// Only items with scriptType 25 are matched by tyre id.
-				if (itemData.scriptType == 25)
+				if (itemData.scriptType == ItemScriptTypeConst.TYRE)
 				{
 					if(itemData.tyreId == id)
 						return itemData;
@@ -249,7 +250,7 @@ namespace Game.Main.Model
 			for (int i = 0; i < itemConfig.Length; i++)
 			{
 				ItemData itemData = itemConfig[i];
-				if (itemData.scriptType == 14)
+				if (itemData.scriptType == ItemScriptTypeConst.CLOTHING)
 				{
 					if(itemData.topsId == id)
 						return itemData;
@@ -265,7 +266,7 @@ namespace Game.Main.Model
 			for (int i = 0; i < itemConfig.Length; i++)
 			{
 				ItemData itemData = itemConfig[i];
-				if (itemData.scriptType == 14)
+				if (itemData.scriptType == ItemScriptTypeConst.CLOTHING)
 				{
 					if(itemData.pantsId == id)
 						return itemData;
@@ -283,7 +284,7 @@ namespace Game.Main.Model
 			for (int i = 0; i < itemConfig.Length; i++)
 			{
 				ItemData itemData = itemConfig[i];
-				if (itemData.scriptType == 15)
+				if (itemData.scriptType == ItemScriptTypeConst.SHOES)
 				{
 					if(itemData.shoesId == id)
 						return itemData;
@@ -326,7 +327,7 @@ namespace Game.Main.Model
 				item.PackData(json);
 				// Layer 9, scriptType 1 and items parented to a character go to the storage box
 				// archive, which is shared across maps rather than keyed by mapId.
-				if(item.archiveData.layer == 9 || item.itemData.scriptType == 1 || item.ParentIsCharacter())
+				if(item.archiveData.layer == GameConst.LAYER_STORAGE_BOX || item.itemData.scriptType == ItemScriptTypeConst.CHARACTER || item.ParentIsCharacter())
 					sbJsonArr.Add(json);
 				else
 					jsonArr.Add(json);
@@ -346,18 +347,18 @@ namespace Game.Main.Model
             else
                 SaveManager.Instance.SetStorageBoxArchive(sbJsonArr.ToString());
 
-			JSONArray jsonArr2 = new JSONArray();
+			JSONArray redundantArr = new JSONArray();
 			for (int i = 0; i < redundantData.Count; i++)
 			{
-				JSONObject json2 = new JSONObject();
+				JSONObject redundantJson = new JSONObject();
 				RedundantData data = redundantData[i];
-				json2["index"] = data.index;
-				json2["type"] = (int)data.type;
-				json2["relateIndex"] = data.relateIndex;
-				jsonArr2.Add(json2);
+				redundantJson["index"] = data.index;
+				redundantJson["type"] = (int)data.type;
+				redundantJson["relateIndex"] = data.relateIndex;
+				redundantArr.Add(redundantJson);
 			}
 			// Redundant data is written whole without a map id, so it is shared by every map.
-			SaveManager.Instance.SetRedundantData(jsonArr2.ToString());
+			SaveManager.Instance.SetRedundantData(redundantArr.ToString());
 
             JSONObject jsonBasic = new JSONObject();
 			jsonBasic["cameraX"] = cameraX;
@@ -504,9 +505,9 @@ namespace Game.Main.Model
 		{
 			for (int i = 0; i < itemArchiveData.Count; i++)
 			{
-				ItemArchiveData itemData = itemArchiveData[i];
-				if (itemData.itemData.id == id)
-					return itemData;
+				ItemArchiveData archiveData = itemArchiveData[i];
+				if (archiveData.itemData.id == id)
+					return archiveData;
 			}
 			return null;
 		}
