@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Game.Core;
+using Game.Const;
 using Game.Core.Loader;
 using Game.Main;
 using Game.Main.Event;
@@ -21,7 +22,7 @@ namespace Game.Main.View
         public Transform transform;
         public Transform parent;
         public Image image;
-        int layer = 5;
+        int layer = LayerConst.UI;
         Color color = Color.white;
         SpriteLoader loader;
         public Action completeAction;
@@ -35,7 +36,7 @@ namespace Game.Main.View
             if (image != null)
                 image.enabled = false;
         }
-        public ImageContainer(string path, string resourceName, Transform transform = null, string spriteName = "", int layer = 5)
+        public ImageContainer(string path, string resourceName, Transform transform = null, string spriteName = "", int layer = LayerConst.UI)
         {
             this.path = path;
             this.resourceName = resourceName;
@@ -81,7 +82,7 @@ namespace Game.Main.View
                 image.material = mat;
         }
 
-        public void SetImage(string path, string resourceName, string spriteName = "", int layer = 5)
+        public void SetImage(string path, string resourceName, string spriteName = "", int layer = LayerConst.UI)
         {
             // Same image requested again: no reload, but completeAction still fires so callers
             // always get a callback.
