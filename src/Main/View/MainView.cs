@@ -45,10 +45,10 @@ namespace Game.Main.View
         const float BTN_START_TARGET_VAL = 1.3f;
 
         bool isBtnRecommendShow;
-        float btnRecomendAnimTimer;
+        float btnRecommendAnimTimer;
         bool isBtnRecommendAppear;
         Transform btnRecommend;
-        Image recomendImage;
+        Image recommendImage;
         string recommendUrl;
 
         public MainView(SceneController clr) : base("prefabs/ui/scene/mainview", Singleton<UIManager>.Instance.uiLayer)
@@ -113,18 +113,18 @@ namespace Game.Main.View
                 {
                     // Recommend button pulses between 1.0 and 1.1 taking about 0.67 seconds per
                     // half cycle.
-                    btnRecomendAnimTimer += Time.deltaTime * 1.5f;
+                    btnRecommendAnimTimer += Time.deltaTime * 1.5f;
                     if(isBtnRecommendAppear)
                     {
-                        SetGameObjectScale(btnRecommend.gameObject, Mathf.Lerp(1f, BTN_START_MAX_VAL, btnRecomendAnimTimer));
+                        SetGameObjectScale(btnRecommend.gameObject, Mathf.Lerp(1f, BTN_START_MAX_VAL, btnRecommendAnimTimer));
                     }
                     else
                     {
-                        SetGameObjectScale(btnRecommend.gameObject, Mathf.Lerp(BTN_START_MAX_VAL, 1f, btnRecomendAnimTimer));
+                        SetGameObjectScale(btnRecommend.gameObject, Mathf.Lerp(BTN_START_MAX_VAL, 1f, btnRecommendAnimTimer));
                     }
-                    if(btnRecomendAnimTimer >= 1f)
+                    if(btnRecommendAnimTimer >= 1f)
                     {
-                        btnRecomendAnimTimer = 0f;
+                        btnRecommendAnimTimer = 0f;
                         isBtnRecommendAppear = !isBtnRecommendAppear;
                     }
                 }
