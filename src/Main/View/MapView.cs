@@ -23,7 +23,7 @@ namespace Game.Main.View
         private ScrollRect scrollRect;
 
         // 地图左右边界值
-        private float leftBorad;
+        private float leftBoard;
         private float rightBoard;
 
         // 按钮数组
@@ -209,7 +209,7 @@ namespace Game.Main.View
 
             // 计算地图左右边界值
             float screenScale = (float)Screen.width / (float)Screen.height / 1.33f;
-            leftBorad = -0.065f * screenScale;
+            leftBoard = -0.065f * screenScale;
             rightBoard = 1f + 0.095f * screenScale;
 
             // 播放背景音乐
@@ -251,9 +251,9 @@ namespace Game.Main.View
             // The scroll rect may move slightly past 0..1 but is clamped to the limits computed in
             // OnLoaded. Setting the position inside this handler raises the event again, but the
             // value is then within bounds.
-            if (val.x < leftBorad)
+            if (val.x < leftBoard)
             {
-                scrollRect.horizontalNormalizedPosition = leftBorad;
+                scrollRect.horizontalNormalizedPosition = leftBoard;
             }
             else if (val.x > rightBoard)
             {
