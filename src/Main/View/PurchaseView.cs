@@ -29,25 +29,25 @@ namespace Game.Main.View
         protected override void OnLoaded()
         {
             //btn close
-            var item = GetChild("BtnClose").gameObject;
+            var btnClose = GetChild("BtnClose").gameObject;
             // The close button zooms in on press and back out on release or when the pointer
             // leaves, so a drag off the button does not stay enlarged.
-            var btnCloseScript = item.AddComponent<ButtonObject>();
+            var btnCloseScript = btnClose.AddComponent<ButtonObject>();
             btnCloseScript.InitParams(1.25f, 1.25f, 1f, 1f);
-            UIEventSystem.Get(item).AddEventListener(EventTriggerType.PointerDown, evt =>
+            UIEventSystem.Get(btnClose).AddEventListener(EventTriggerType.PointerDown, evt =>
             {
                 Singleton<AudioManager>.Instance.PlaySound("sound_btn_start", 0);
                 btnCloseScript.ZoomIn();
             });
-            UIEventSystem.Get(item).AddEventListener(EventTriggerType.PointerExit, evt =>
+            UIEventSystem.Get(btnClose).AddEventListener(EventTriggerType.PointerExit, evt =>
             {
                 btnCloseScript.ZoomOut();
             });
-            UIEventSystem.Get(item).AddEventListener(EventTriggerType.PointerUp, evt =>
+            UIEventSystem.Get(btnClose).AddEventListener(EventTriggerType.PointerUp, evt =>
             {
                 btnCloseScript.ZoomOut();
             });
-            UIEventSystem.Get(item).AddEventListener(EventTriggerType.PointerClick, evt =>
+            UIEventSystem.Get(btnClose).AddEventListener(EventTriggerType.PointerClick, evt =>
             {
                 clr.OCPurchaseView(false, false);
             });
