@@ -66,10 +66,10 @@ namespace Game.Manager
 
 		public Vector2 SceneToUIPoint (Vector3 point) 
 		{
-			Vector2 val = Vector2.one;
+			Vector2 localPoint = Vector2.one;
 			// The canvas must have a RectTransform, otherwise the cast yields null.
-			RectTransformUtility.ScreenPointToLocalPointInRectangle (canvas as RectTransform, point, uiCamera, out val);
-			return val;
+			RectTransformUtility.ScreenPointToLocalPointInRectangle (canvas as RectTransform, point, uiCamera, out localPoint);
+			return localPoint;
 		}
 
 		public bool IsPointerOverUI (Vector3 pos)
