@@ -3146,93 +3146,93 @@ namespace Game.Component
         /// </summary>
         protected void PackBasicData(JSONObject obj)
         {
-            obj["0"] = archiveData.index;
-            obj["54"] = archiveData.mapId;
-            obj["1"] = archiveData.itemData.id;
-            obj["2"] = transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
-            obj["3"] = transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+            obj[AttributeName.INDEX] = archiveData.index;
+            obj[AttributeName.MAP_ID] = archiveData.mapId;
+            obj[AttributeName.ID] = archiveData.itemData.id;
+            obj[AttributeName.X] = transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+            obj[AttributeName.Y] = transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
 
             if (attachType == AttachType.Place)
             {
-                obj["61"] = 1;
-                obj["62"] = transform.localPosition.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
-                obj["63"] = transform.localPosition.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.RESET_PLACE] = 1;
+                obj[AttributeName.PLACE_X] = transform.localPosition.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.PLACE_Y] = transform.localPosition.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
             }
 
-            obj["4"] = archiveData.layer;
-            obj["5"] = archiveData.dirX;
+            obj[AttributeName.LAYER] = archiveData.layer;
+            obj[AttributeName.DIR_X] = archiveData.dirX;
 
 
             if (floatValue != 0)
             {
                 // Only the phase modulo 2 pi is stored, with 2 decimals, so the bob resumes at the
                 // same point after loading without an ever-growing number.
-                obj["49"] = (floatValue % (2 * 3.1415926f)).ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.FLOAT_VALUE] = (floatValue % (2 * 3.1415926f)).ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (floatY != 0)
             {
-                obj["50"] = floatY.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.FLOAT_Y] = floatY.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (floatRange != 0)
             {
-                obj["51"] = floatRange.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.FLOAT_RANGE] = floatRange.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (waterHeight != 0)
             {
-                obj["52"] = waterHeight.ToString("F4", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.WATER_HEIGHT] = waterHeight.ToString("F4", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (waterY != 0)
             {
-                obj["53"] = waterY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                obj[AttributeName.WATER_Y] = waterY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             if (archiveData.createParentIndex > 0)
             {
-                obj["6"] = archiveData.createParentIndex;
+                obj[AttributeName.CREATE_PARENT_INDEX] = archiveData.createParentIndex;
             }
 
             if (archiveData.createIndexs.Count > 0)
             {
-                obj["7"] = PackIntList(archiveData.createIndexs);
+                obj[AttributeName.CREATE_INDEXS] = PackIntList(archiveData.createIndexs);
             }
 
             if (forceStand)
             {
-                obj["8"] = forceStand;
+                obj[AttributeName.FORCE_STAND] = forceStand;
             }
 
             if (depthSystem != null)
             {
                 if (depthSystem.frontNodes.Count > 0)
                 {
-                    obj["9"] = PackNodeData(depthSystem.frontNodes);
+                    obj[AttributeName.FRONT_NODES] = PackNodeData(depthSystem.frontNodes);
                 }
 
                 if (depthSystem.aheadNodes.Count > 0)
                 {
-                    obj["10"] = PackNodeData(depthSystem.aheadNodes);
+                    obj[AttributeName.AHEAD_NODES] = PackNodeData(depthSystem.aheadNodes);
                 }
                 
                 if (depthSystem.behindNodes.Count > 0)
                 {
-                    obj["11"] = PackNodeData(depthSystem.behindNodes);
+                    obj[AttributeName.BEHIND_NODES] = PackNodeData(depthSystem.behindNodes);
                 }
                 
                 if (depthSystem.backNodes.Count > 0)
                 {
-                    obj["12"] = PackNodeData(depthSystem.backNodes);
+                    obj[AttributeName.BACK_NODES] = PackNodeData(depthSystem.backNodes);
                 }
             }
 
             if (parentItem != null && parentItem.itemData.scriptType == ItemScriptTypeConst.ELEVATOR)
             {
-                obj["56"] = 1;
-                obj["57"] = transform.localPosition.x;
-                obj["58"] = transform.localPosition.y;
+                obj[AttributeName.IN_ELEVATOR] = 1;
+                obj[AttributeName.ELEVATOR_X] = transform.localPosition.x;
+                obj[AttributeName.ELEVATOR_Y] = transform.localPosition.y;
             }
         }
 
@@ -3282,20 +3282,20 @@ namespace Game.Component
         {
             ItemArchiveData itemArchiveData = new ItemArchiveData();
             itemArchiveData.itemData = itemData;
-            itemArchiveData.index = obj["0"];
-            itemArchiveData.mapId = obj["54"];
-            itemArchiveData.x = obj["2"];
-            itemArchiveData.y = obj["3"];
-            itemArchiveData.layer = (byte) (int) obj["4"];
-            itemArchiveData.dirX = obj["5"];
-            itemArchiveData.createParentIndex = obj["6"];
-            itemArchiveData.floatValue = obj["49"];
-            itemArchiveData.floatY = obj["50"];
-            itemArchiveData.floatRange = obj["51"];
-            itemArchiveData.waterY = obj["53"];
-            itemArchiveData.waterHeight = obj["52"];
-            itemArchiveData.state = obj["33"];
-            string childIndexs = obj["7"];
+            itemArchiveData.index = obj[AttributeName.INDEX];
+            itemArchiveData.mapId = obj[AttributeName.MAP_ID];
+            itemArchiveData.x = obj[AttributeName.X];
+            itemArchiveData.y = obj[AttributeName.Y];
+            itemArchiveData.layer = (byte) (int) obj[AttributeName.LAYER];
+            itemArchiveData.dirX = obj[AttributeName.DIR_X];
+            itemArchiveData.createParentIndex = obj[AttributeName.CREATE_PARENT_INDEX];
+            itemArchiveData.floatValue = obj[AttributeName.FLOAT_VALUE];
+            itemArchiveData.floatY = obj[AttributeName.FLOAT_Y];
+            itemArchiveData.floatRange = obj[AttributeName.FLOAT_RANGE];
+            itemArchiveData.waterY = obj[AttributeName.WATER_Y];
+            itemArchiveData.waterHeight = obj[AttributeName.WATER_HEIGHT];
+            itemArchiveData.state = obj[AttributeName.STATE];
+            string childIndexs = obj[AttributeName.CREATE_INDEXS];
             if (!string.IsNullOrEmpty(childIndexs))
             {
                 string[] indexs = childIndexs.Split(',');
@@ -3305,104 +3305,104 @@ namespace Game.Component
                 }
             }
 
-            itemArchiveData.forceStand = obj["8"];
-            itemArchiveData.frontNodes = UnpackNodeData(obj["9"]);
-            itemArchiveData.aheadNodes = UnpackNodeData(obj["10"]);
-            itemArchiveData.behindNodes = UnpackNodeData(obj["11"]);
-            itemArchiveData.backNodes = UnpackNodeData(obj["12"]);
-            itemArchiveData.inElevator = (byte) (int) obj["56"];
-            itemArchiveData.elevatorX = obj["57"];
-            itemArchiveData.elevatorY = obj["58"];
-            itemArchiveData.resetPlace = obj["61"] == 1;
-            itemArchiveData.placeX = obj["62"];
-            itemArchiveData.placeY = obj["63"];
+            itemArchiveData.forceStand = obj[AttributeName.FORCE_STAND];
+            itemArchiveData.frontNodes = UnpackNodeData(obj[AttributeName.FRONT_NODES]);
+            itemArchiveData.aheadNodes = UnpackNodeData(obj[AttributeName.AHEAD_NODES]);
+            itemArchiveData.behindNodes = UnpackNodeData(obj[AttributeName.BEHIND_NODES]);
+            itemArchiveData.backNodes = UnpackNodeData(obj[AttributeName.BACK_NODES]);
+            itemArchiveData.inElevator = (byte) (int) obj[AttributeName.IN_ELEVATOR];
+            itemArchiveData.elevatorX = obj[AttributeName.ELEVATOR_X];
+            itemArchiveData.elevatorY = obj[AttributeName.ELEVATOR_Y];
+            itemArchiveData.resetPlace = obj[AttributeName.RESET_PLACE] == 1;
+            itemArchiveData.placeX = obj[AttributeName.PLACE_X];
+            itemArchiveData.placeY = obj[AttributeName.PLACE_Y];
             if (itemData.scriptType == ItemScriptTypeConst.CHARACTER)
             {
-                itemArchiveData.headId = obj["13"];
-                itemArchiveData.hairId = obj["14"];
-                itemArchiveData.bodyId = obj["15"];
-                itemArchiveData.topsId = obj["16"];
-                itemArchiveData.topsIconId = obj["17"];
-                itemArchiveData.pantsId = obj["18"];
-                itemArchiveData.shoesId = obj["19"];
-                itemArchiveData.browId = obj["20"];
-                itemArchiveData.eyeId = obj["21"];
-                itemArchiveData.noseId = obj["22"];
-                itemArchiveData.mouthId = obj["23"];
-                itemArchiveData.featureId = obj["55"];
-                itemArchiveData.hairColor = new Color32((byte) (int) obj["24"],
-                    (byte) (int) obj["25"], (byte) (int) obj["26"], 255);
-                itemArchiveData.bodyColor = new Color32((byte) (int) obj["27"],
-                    (byte) (int) obj["28"], (byte) (int) obj["29"], 255);
-                itemArchiveData.mapX = obj["59"];
-                itemArchiveData.mapY = obj["60"];
+                itemArchiveData.headId = obj[AttributeName.HEAD_ID];
+                itemArchiveData.hairId = obj[AttributeName.HAIR_ID];
+                itemArchiveData.bodyId = obj[AttributeName.BODY_ID];
+                itemArchiveData.topsId = obj[AttributeName.TOPS_ID];
+                itemArchiveData.topsIconId = obj[AttributeName.TOPS_ICON_ID];
+                itemArchiveData.pantsId = obj[AttributeName.PANTS_ID];
+                itemArchiveData.shoesId = obj[AttributeName.SHOES_ID];
+                itemArchiveData.browId = obj[AttributeName.BROW_ID];
+                itemArchiveData.eyeId = obj[AttributeName.EYE_ID];
+                itemArchiveData.noseId = obj[AttributeName.NOSE_ID];
+                itemArchiveData.mouthId = obj[AttributeName.MOUTH_ID];
+                itemArchiveData.featureId = obj[AttributeName.FEATURE_ID];
+                itemArchiveData.hairColor = new Color32((byte) (int) obj[AttributeName.HAIR_COLOR_R],
+                    (byte) (int) obj[AttributeName.HAIR_COLOR_G], (byte) (int) obj[AttributeName.HAIR_COLOR_B], 255);
+                itemArchiveData.bodyColor = new Color32((byte) (int) obj[AttributeName.BODY_COLOR_R],
+                    (byte) (int) obj[AttributeName.BODY_COLOR_G], (byte) (int) obj[AttributeName.BODY_COLOR_B], 255);
+                itemArchiveData.mapX = obj[AttributeName.MAP_X];
+                itemArchiveData.mapY = obj[AttributeName.MAP_Y];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.PAINT_BOARD)
             {
                 itemArchiveData.pixels = Compressor.UncompressToBytes(SaveManager.Instance.paintBoard);
-                itemArchiveData.paintColor = new Color32((byte) (int) obj["30"],
-                    (byte) (int) obj["31"], (byte) (int) obj["32"], 255);
+                itemArchiveData.paintColor = new Color32((byte) (int) obj[AttributeName.PAINT_COLOR_R],
+                    (byte) (int) obj[AttributeName.PAINT_COLOR_G], (byte) (int) obj[AttributeName.PAINT_COLOR_B], 255);
             }
             else if (itemData.scriptType == ItemScriptTypeConst.BRUSH)
             {
-                itemArchiveData.paintColor = new Color32((byte) (int) obj["30"],
-                    (byte) (int) obj["31"], (byte) (int) obj["32"], 255);
+                itemArchiveData.paintColor = new Color32((byte) (int) obj[AttributeName.PAINT_COLOR_R],
+                    (byte) (int) obj[AttributeName.PAINT_COLOR_G], (byte) (int) obj[AttributeName.PAINT_COLOR_B], 255);
             }
             else if (itemData.scriptType == ItemScriptTypeConst.SLIDING_DOOR)
             {
-                itemArchiveData.modelX = obj["34"];
+                itemArchiveData.modelX = obj[AttributeName.MODEL_X];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.CLOTHING_MACHINE)
             {
-                itemArchiveData.intParam1 = obj["35"];
+                itemArchiveData.intParam1 = obj[AttributeName.SELECT_CLOTHING_INDEX];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.CLOTHING)
             {
-                itemArchiveData.topsIconId = obj["17"];
+                itemArchiveData.topsIconId = obj[AttributeName.TOPS_ICON_ID];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.PUSH_PULL_CABINET)
             {
-                itemArchiveData.intParam1 = obj["36"];
-                itemArchiveData.intParam2 = obj["37"];
+                itemArchiveData.intParam1 = obj[AttributeName.LEFT_STATE];
+                itemArchiveData.intParam2 = obj[AttributeName.RIGHT_STATE];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.FAN)
             {
-                itemArchiveData.intParam1 = obj["38"];
+                itemArchiveData.intParam1 = obj[AttributeName.ANGLE];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.WATER_PIPE || itemData.scriptType == ItemScriptTypeConst.SCANNER ||
                      itemData.scriptType == ItemScriptTypeConst.SCANNER_DISPLAYER || itemData.scriptType == ItemScriptTypeConst.CURTAIN_B)
             {
-                itemArchiveData.modelX = obj["34"];
-                itemArchiveData.modelY = obj["39"];
+                itemArchiveData.modelX = obj[AttributeName.MODEL_X];
+                itemArchiveData.modelY = obj[AttributeName.MODEL_Y];
             }
             else if (itemData.scriptType == ItemScriptTypeConst.CAR)
             {
-                itemArchiveData.intParam1 = obj["40"];
-                itemArchiveData.intParam2 = obj["41"];
-                itemArchiveData.bodyColor = new Color32((byte) (int) obj["42"],
-                    (byte) (int) obj["43"], (byte) (int) obj["44"], 255);
-                itemArchiveData.paintColor = new Color32((byte) (int) obj["45"],
-                    (byte) (int) obj["46"], (byte) (int) obj["47"], 255);
+                itemArchiveData.intParam1 = obj[AttributeName.LEFT_TYRE_ID];
+                itemArchiveData.intParam2 = obj[AttributeName.RIGHT_TYRE_ID];
+                itemArchiveData.bodyColor = new Color32((byte) (int) obj[AttributeName.COLOR_1_R],
+                    (byte) (int) obj[AttributeName.COLOR_1_G], (byte) (int) obj[AttributeName.COLOR_1_B], 255);
+                itemArchiveData.paintColor = new Color32((byte) (int) obj[AttributeName.COLOR_2_R],
+                    (byte) (int) obj[AttributeName.COLOR_2_G], (byte) (int) obj[AttributeName.COLOR_2_B], 255);
             }
             else if (itemData.scriptType == ItemScriptTypeConst.FOOD)
             {
-                itemArchiveData.bodyColor = new Color32((byte) (int) obj["27"],
-                    (byte) (int) obj["28"], (byte) (int) obj["29"], 255);
+                itemArchiveData.bodyColor = new Color32((byte) (int) obj[AttributeName.BODY_COLOR_R],
+                    (byte) (int) obj[AttributeName.BODY_COLOR_G], (byte) (int) obj[AttributeName.BODY_COLOR_B], 255);
             }else if (itemData.scriptType == ItemScriptTypeConst.GASHAPON_MACHINE)
             {
-                itemArchiveData.intList = UnpackIntList(obj["48"]);
+                itemArchiveData.intList = UnpackIntList(obj[AttributeName.INT_LIST]);
             }else if (itemData.scriptType == ItemScriptTypeConst.FACE_LIFT_MACHINE)
             {
-                itemArchiveData.browId = obj["20"];
-                itemArchiveData.eyeId = obj["21"];
-                itemArchiveData.noseId = obj["22"];
-                itemArchiveData.mouthId = obj["23"];
-                itemArchiveData.featureId = obj["55"];
+                itemArchiveData.browId = obj[AttributeName.BROW_ID];
+                itemArchiveData.eyeId = obj[AttributeName.EYE_ID];
+                itemArchiveData.noseId = obj[AttributeName.NOSE_ID];
+                itemArchiveData.mouthId = obj[AttributeName.MOUTH_ID];
+                itemArchiveData.featureId = obj[AttributeName.FEATURE_ID];
             }else if (itemData.scriptType == ItemScriptTypeConst.CUP)
             {
-                itemArchiveData.modelY = obj["39"];
-                itemArchiveData.bodyColor = new Color32((byte) (int) obj["27"],
-                    (byte) (int) obj["28"], (byte) (int) obj["29"], 255);
+                itemArchiveData.modelY = obj[AttributeName.MODEL_Y];
+                itemArchiveData.bodyColor = new Color32((byte) (int) obj[AttributeName.BODY_COLOR_R],
+                    (byte) (int) obj[AttributeName.BODY_COLOR_G], (byte) (int) obj[AttributeName.BODY_COLOR_B], 255);
             }
             return itemArchiveData;
         }

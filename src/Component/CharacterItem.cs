@@ -1178,24 +1178,24 @@ namespace Game.Component
         {
             base.PackData(obj);
 
-            obj["13"] = head.headId;
-            obj["14"] = frontHair.hairId;
-            obj["15"] = body.bodyId;
-            obj["16"] = body.topsId;
-            obj["17"] = body.topsIconId;
-            obj["18"] = body.pantsId;
-            obj["19"] = leftLeg.shoesId;
-            obj["20"] = face.browId;
-            obj["21"] = face.eyeId;
-            obj["22"] = face.noseId;
-            obj["23"] = face.mouthId;
-            obj["55"] = face.featureId;
-            obj["24"] = frontHair.color.r;
-            obj["25"] = frontHair.color.g;
-            obj["26"] = frontHair.color.b;
-            obj["27"] = body.bodyColor.r;
-            obj["28"] = body.bodyColor.g;
-            obj["29"] = body.bodyColor.b;
+            obj[AttributeName.HEAD_ID] = head.headId;
+            obj[AttributeName.HAIR_ID] = frontHair.hairId;
+            obj[AttributeName.BODY_ID] = body.bodyId;
+            obj[AttributeName.TOPS_ID] = body.topsId;
+            obj[AttributeName.TOPS_ICON_ID] = body.topsIconId;
+            obj[AttributeName.PANTS_ID] = body.pantsId;
+            obj[AttributeName.SHOES_ID] = leftLeg.shoesId;
+            obj[AttributeName.BROW_ID] = face.browId;
+            obj[AttributeName.EYE_ID] = face.eyeId;
+            obj[AttributeName.NOSE_ID] = face.noseId;
+            obj[AttributeName.MOUTH_ID] = face.mouthId;
+            obj[AttributeName.FEATURE_ID] = face.featureId;
+            obj[AttributeName.HAIR_COLOR_R] = frontHair.color.r;
+            obj[AttributeName.HAIR_COLOR_G] = frontHair.color.g;
+            obj[AttributeName.HAIR_COLOR_B] = frontHair.color.b;
+            obj[AttributeName.BODY_COLOR_R] = body.bodyColor.r;
+            obj[AttributeName.BODY_COLOR_G] = body.bodyColor.g;
+            obj[AttributeName.BODY_COLOR_B] = body.bodyColor.b;
 
             // Map id 0 writes no position. Off the current map, the stored coordinates are kept
             // because the transform is not on that map.
@@ -1204,13 +1204,13 @@ namespace Game.Component
                 if (archiveData.mapId == Scene.Instance.GetMapId())
                 {
                     // F5 strings keep five decimals, so the position is saved to about 0.00001.
-                    obj["59"] = this.transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
-                    obj["60"] = this.transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj[AttributeName.MAP_X] = this.transform.position.x.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj[AttributeName.MAP_Y] = this.transform.position.y.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    obj["59"] = archiveData.mapX.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
-                    obj["60"] = archiveData.mapY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj[AttributeName.MAP_X] = archiveData.mapX.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
+                    obj[AttributeName.MAP_Y] = archiveData.mapY.ToString("F5", System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace Game.Component
         public override void PackData(JSONObject obj)
         {
             base.PackData(obj);
-            obj["39"] = this.fillAmount;
+            obj[AttributeName.MODEL_Y] = this.fillAmount;
             // Color is stored as 0–255 channels under keys 27–29. Alpha is not saved.
             obj[AttributeName.BODY_COLOR_R] = (int) ((Color32) this.waterSprite.color).r;
             obj[AttributeName.BODY_COLOR_G] = (int) ((Color32) this.waterSprite.color).g;

@@ -68,7 +68,7 @@ namespace Game.Component
             // Empty is not saved, so a missing key has to load back as state 0, which is Empty.
             if (state != State.Empty)
             {
-                obj["33"] = (int)state;
+                obj[AttributeName.STATE] = (int)state;
             }
         }
     }

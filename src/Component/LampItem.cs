@@ -88,7 +88,7 @@ namespace Game.Component
         {
             base.PackData(obj);
             // Saved state is read back as data.state in Init.
-            obj["33"] = (int)state;
+            obj[AttributeName.STATE] = (int)state;
         }
     }
 }

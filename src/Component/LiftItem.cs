@@ -192,7 +192,7 @@ namespace Game.Component
             // Height0 is not written, so restored data defaults to it.
             if (state != State.Height0)
             {
-                obj["33"] = (int)state;
+                obj[AttributeName.STATE] = (int)state;
             }
         }
     }

@@ -353,9 +353,9 @@ namespace Game.Component
 				// item's JSON; only the colour is stored per item.
 				Singleton<SaveManager>.Instance.paintBoard = Compressor.CompressToString(pixels);
 			}
-			obj["30"] = (int)paintColor.r;
-			obj["31"] = (int)paintColor.g;
-			obj["32"] = (int)paintColor.b;
+			obj[AttributeName.PAINT_COLOR_R] = (int)paintColor.r;
+			obj[AttributeName.PAINT_COLOR_G] = (int)paintColor.g;
+			obj[AttributeName.PAINT_COLOR_B] = (int)paintColor.b;
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace Game.Component
 		public override void PackData(JSONObject obj)
 		{
 			base.PackData(obj);
-			obj["33"] = photoId;
+			obj[AttributeName.STATE] = photoId;
 		}
 	}
 }

@@ -81,7 +81,7 @@ namespace Game.Component
 			// Empty is 0, so it is left out of the save and restored as the default.
 			if (state != State.Empty)
 			{
-				obj["33"] = (int)state;
+				obj[AttributeName.STATE] = (int)state;
 			}
 		}
 

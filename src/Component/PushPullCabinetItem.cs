@@ -274,8 +274,8 @@ namespace Game.Component
 		public override void PackData(JSONObject obj)
 		{
 			base.PackData(obj);
-			obj["36"] = (int)leftDoorState;
-			obj["37"] = (int)rightDoorState;
+			obj[AttributeName.LEFT_STATE] = (int)leftDoorState;
+			obj[AttributeName.RIGHT_STATE] = (int)rightDoorState;
 		}
 	}
 }

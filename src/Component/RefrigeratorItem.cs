@@ -189,7 +189,7 @@ namespace Game.Component
 			// Close is left out of the save and restored as the default.
 			if (state != State.Close)
 			{
-				obj["33"] = (int)state;
+				obj[AttributeName.STATE] = (int)state;
 			}
 		}
 	}

@@ -64,8 +64,8 @@ namespace Game.Component
 			base.PackData(obj);
 			// Offsets are saved as text with three decimals, so the restored position can differ
 			// by up to 0.0005.
-			obj["34"] = (curX).ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
-			obj["39"] = (curY).ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
+			obj[AttributeName.MODEL_X] = (curX).ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
+			obj[AttributeName.MODEL_Y] = (curY).ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }

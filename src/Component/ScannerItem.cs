@@ -54,8 +54,8 @@ namespace Game.Component
 		public override void PackData(JSONObject obj)
 		{
 			base.PackData(obj);
-			obj["34"] = model.localPosition.x;
-			obj["39"] = model.localPosition.y;
+			obj[AttributeName.MODEL_X] = model.localPosition.x;
+			obj[AttributeName.MODEL_Y] = model.localPosition.y;
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace Game.Component
 			base.PackData (obj);
 
 			// The state is saved under key "33", which Init reads back as data.state.
-			obj ["33"] = (int)state;
+			obj [AttributeName.STATE] = (int)state;
 		}
 
 		public enum State

@@ -1,5 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -82,7 +83,7 @@ namespace Game.Component
 		{
 			base.PackData (obj);
 
-			obj ["33"] = (int)state;
+			obj [AttributeName.STATE] = (int)state;
 		}
 
 		public enum State

@@ -3,6 +3,7 @@ using BasicScript.Component;
 using Game.Manager;
 using Game.Core;
 using SimpleJSON;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -156,7 +157,7 @@ namespace Game.Component
 			// Only the moon state is written; the sun state is left out of the saved data.
 			if (state != State.Sun)
 			{
-				obj ["33"] = (int)state;
+				obj [AttributeName.STATE] = (int)state;
 			}
 		}
 

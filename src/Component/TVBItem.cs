@@ -77,7 +77,7 @@ namespace Game.Component
 		public override void PackData (SimpleJSON.JSONObject obj)
 		{
 			base.PackData (obj);
-			obj ["33"] = state;
+			obj [AttributeName.STATE] = state;
 		}
 	}
 }

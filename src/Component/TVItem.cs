@@ -62,7 +62,7 @@ namespace Game.Component
 		public override void PackData (JSONObject obj)
 		{
 			base.PackData (obj);
-			obj ["33"] = index;
+			obj [AttributeName.STATE] = index;
 		}
 	}
 }

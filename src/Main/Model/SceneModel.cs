@@ -454,7 +454,7 @@ namespace Game.Main.Model
                 {
                     JSONObject jsonObj = jsonArr[i].AsObject;
                     // Key "1" holds the item id in the packed JSON.
-                    ItemData itemData = GetItemData(jsonObj["1"]);
+                    ItemData itemData = GetItemData(jsonObj[AttributeName.ID]);
                     if (itemData != null)
                     {
                         ItemArchiveData archiveData = BaseItem.UnpackData(jsonObj, itemData);
@@ -487,7 +487,7 @@ namespace Game.Main.Model
                     }
                     else
                     {
-                        Debug.LogError("ID：" + jsonObj["1"] + "的物件不存在！");
+                        Debug.LogError("ID：" + jsonObj[AttributeName.ID] + "的物件不存在！");
                     }
                 }
             }
