@@ -8,12 +8,12 @@ namespace Game.Const
     /// </summary>
     public class TextConst
     {
-        public static string TEXT_1;
-        public static string TEXT_2;
-        public static string TEXT_3;
-        public static string TEXT_4;
-        public static string TEXT_5;
-        public static string TEXT_6;
+        public static string RESTORE;
+        public static string BUY;
+        public static string VERIFY;
+        public static string TIPS;
+        public static string TITLE;
+        public static string DESCRIPTION;
 
         public TextConst()
         {
@@ -98,175 +98,175 @@ namespace Game.Const
         /// </summary>
         static void InitChineseSimplified()
         {
-            TEXT_1 = "恢复购买";
-            TEXT_2 = "购买";
-            TEXT_3 = "请输入你的出生年份以继续";
-            TEXT_4 = "该信息仅用于年龄验证并不会被存储";
-            TEXT_5 = "解锁全部";
-            TEXT_6 = "海滩美食街，衣服店，美发沙龙，SPA沙龙，车场";
+            RESTORE = "恢复购买";
+            BUY = "购买";
+            VERIFY = "请输入你的出生年份以继续";
+            TIPS = "该信息仅用于年龄验证并不会被存储";
+            TITLE = "解锁全部";
+            DESCRIPTION = "海滩美食街，衣服店，美发沙龙，SPA沙龙，车场";
         }
 
         static void InitChineseTraditional()
         {
-            TEXT_1 = "恢復購買";
-            TEXT_2 = "購買";
-            TEXT_3 = "請輸入你的出生年份以繼續";
-            TEXT_4 = "該信息僅用於年齡驗證並不會被存儲";
-            TEXT_5 = "解鎖全部";
-            TEXT_6 = "海灘美食街，衣服店，美髮沙龍，SPA沙龍，車場";
+            RESTORE = "恢復購買";
+            BUY = "購買";
+            VERIFY = "請輸入你的出生年份以繼續";
+            TIPS = "該信息僅用於年齡驗證並不會被存儲";
+            TITLE = "解鎖全部";
+            DESCRIPTION = "海灘美食街，衣服店，美髮沙龍，SPA沙龍，車場";
         }
 
         static void InitEnglish()
         {
-            TEXT_1 = "Restore purchases";
-            TEXT_2 = "Buy";
-            TEXT_3 = "Please verify your year of birth to continue";
-            TEXT_4 = "This information is only used for age verification and is never stored";
-            TEXT_5 = "Unlock all";
-            TEXT_6 = "Beach Food Street, Clothing Store, Hair salon, SPA Salon and Car Yard";
+            RESTORE = "Restore purchases";
+            BUY = "Buy";
+            VERIFY = "Please verify your year of birth to continue";
+            TIPS = "This information is only used for age verification and is never stored";
+            TITLE = "Unlock all";
+            DESCRIPTION = "Beach Food Street, Clothing Store, Hair salon, SPA Salon and Car Yard";
         }
 
         static void InitDanish()
         {
-            TEXT_1 = "Gendan køb";
-            TEXT_2 = "Køb";
-            TEXT_3 = "Bekræft venligst dit fødselsår for at fortsætte";
-            TEXT_4 = "Denne information bruges kun til aldersverificering og opbevares aldrig";
-            TEXT_5 = "Lås op alle";
-            TEXT_6 = "Strandgade Mad, tøjforretning, frisør, Spa med og bil værftet";
+            RESTORE = "Gendan køb";
+            BUY = "Køb";
+            VERIFY = "Bekræft venligst dit fødselsår for at fortsætte";
+            TIPS = "Denne information bruges kun til aldersverificering og opbevares aldrig";
+            TITLE = "Lås op alle";
+            DESCRIPTION = "Strandgade Mad, tøjforretning, frisør, Spa med og bil værftet";
         }
 
         public static void InitDutch()
         {
-            TEXT_1 = "Herstel aankopen";
-            TEXT_2 = "Kopen";
-            TEXT_3 = "Kies je geboortejaar om verder te gaan";
-            TEXT_4 = "De informatie wordt alleen gebruikt om je leeftijd te controleren en wordt niet opgeslagen";
-            TEXT_5 = "Ontgrendel alles";
-            TEXT_6 = "Strand-kost Straat, Kledingzaak, Kapsalon, SPA-Salon en Autobedrijf";
+            RESTORE = "Herstel aankopen";
+            BUY = "Kopen";
+            VERIFY = "Kies je geboortejaar om verder te gaan";
+            TIPS = "De informatie wordt alleen gebruikt om je leeftijd te controleren en wordt niet opgeslagen";
+            TITLE = "Ontgrendel alles";
+            DESCRIPTION = "Strand-kost Straat, Kledingzaak, Kapsalon, SPA-Salon en Autobedrijf";
         }
 
         public static void InitFinnish()
         {
             // The Finnish, Korean and Swedish entries keep some English strings.
-            TEXT_1 = "Restore purchases";
-            TEXT_2 = "Buy";
-            TEXT_3 = "Jatka vahvistamalla syntymävuotesi";
+            RESTORE = "Restore purchases";
+            BUY = "Buy";
+            VERIFY = "Jatka vahvistamalla syntymävuotesi";
             // The "|" inside this string and the Italian one is shown literally as part of the
             // text.
-            TEXT_4 = "Tätä tietoa käytetään ainoastaan iän varmistamiseen| eikä sitä tallenneta";
-            TEXT_5 = "Avaa kaikki";
-            TEXT_6 = "Beach Ruokakauppa, vaate kauppa , kampaamo, Spa-Lounge ja auton pihalla";
+            TIPS = "Tätä tietoa käytetään ainoastaan iän varmistamiseen| eikä sitä tallenneta";
+            TITLE = "Avaa kaikki";
+            DESCRIPTION = "Beach Ruokakauppa, vaate kauppa , kampaamo, Spa-Lounge ja auton pihalla";
         }
 
         public static void InitFrench()
         {
-            TEXT_1 = "Restaurer les achats intégrés";
-            TEXT_2 = "Acheter";
-            TEXT_3 = "Veuillez vérifier votre année de naissance pour continuer";
-            TEXT_4 = "Cette information est uniquement utilisée pour la vérification de l'âge et elle n'est jamais stockée";
-            TEXT_5 = "Débloquer tout";
-            TEXT_6 = "Rue Nourriture de Plage, Magasin de vêtements, Salon de coiffure, Salon SPA et Car Yard";
+            RESTORE = "Restaurer les achats intégrés";
+            BUY = "Acheter";
+            VERIFY = "Veuillez vérifier votre année de naissance pour continuer";
+            TIPS = "Cette information est uniquement utilisée pour la vérification de l'âge et elle n'est jamais stockée";
+            TITLE = "Débloquer tout";
+            DESCRIPTION = "Rue Nourriture de Plage, Magasin de vêtements, Salon de coiffure, Salon SPA et Car Yard";
         }
 
         public static void InitGerman()
         {
-            TEXT_1 = "Käufe wiederherst";
-            TEXT_2 = "Kaufen";
-            TEXT_3 = "Bitte bestätigen sie ihr Geburtsjahr zum Fortfahren";
-            TEXT_4 = "Diese Daten werden nur zur Verifikation genutzt und niemals gespeichert";
-            TEXT_5 = "Schalte alle frei";
-            TEXT_6 = "Food-Street am Strand, Bekleidungsgeschäft,, Friseursalon, Wellness-Salon und Autohaus";
+            RESTORE = "Käufe wiederherst";
+            BUY = "Kaufen";
+            VERIFY = "Bitte bestätigen sie ihr Geburtsjahr zum Fortfahren";
+            TIPS = "Diese Daten werden nur zur Verifikation genutzt und niemals gespeichert";
+            TITLE = "Schalte alle frei";
+            DESCRIPTION = "Food-Street am Strand, Bekleidungsgeschäft,, Friseursalon, Wellness-Salon und Autohaus";
         }
 
         public static void InitIndonesian()
         {
-            TEXT_1 = "Pulihkan Pembelian";
-            TEXT_2 = "Beli";
-            TEXT_3 = "Mohon verifikasikan tahun kelahiran Anda untuk melanjutkan";
-            TEXT_4 = "Informasi ini hanya digunakan untuk verifikasi usia dan tidak akan disimpan";
-            TEXT_5 = "Buka kunci semua";
-            TEXT_6 = "Makanan Jajanan Pantai, Toko Pakaian, Salon rambut, Salon SPA, dan Bengkel Mobil";
+            RESTORE = "Pulihkan Pembelian";
+            BUY = "Beli";
+            VERIFY = "Mohon verifikasikan tahun kelahiran Anda untuk melanjutkan";
+            TIPS = "Informasi ini hanya digunakan untuk verifikasi usia dan tidak akan disimpan";
+            TITLE = "Buka kunci semua";
+            DESCRIPTION = "Makanan Jajanan Pantai, Toko Pakaian, Salon rambut, Salon SPA, dan Bengkel Mobil";
         }
 
         public static void InitItalian()
         {
-            TEXT_1 = "Ripristina acquisti";
-            TEXT_2 = "Acquista";
-            TEXT_3 = "Per continuare| verifica il tuo anno di nascita";
-            TEXT_4 = "Questa informazione viene utilizzata solo per la verifica dell'età e non viene mai memorizzata";
-            TEXT_5 = "Sblocca tutto";
-            TEXT_6 = "Beach Food Street, Negozio di abbigliamento, Parrucchiere, Salone SPA e Car Yard";
+            RESTORE = "Ripristina acquisti";
+            BUY = "Acquista";
+            VERIFY = "Per continuare| verifica il tuo anno di nascita";
+            TIPS = "Questa informazione viene utilizzata solo per la verifica dell'età e non viene mai memorizzata";
+            TITLE = "Sblocca tutto";
+            DESCRIPTION = "Beach Food Street, Negozio di abbigliamento, Parrucchiere, Salone SPA e Car Yard";
         }
 
         public static void InitJapanese()
         {
-            TEXT_1 = "購入を復元";
-            TEXT_2 = "購入";
-            TEXT_3 = "続行するには、生まれたとしを にんしょうする必要があります";
-            TEXT_4 = "この情報はねんれいにんしょう目的のみで使用され、保存されることはありません";
-            TEXT_5 = "すべてのロックを解除する";
-            TEXT_6 = "ビーチ沿いの露店、洋品店、美容室、スパサロン、駐車場";
+            RESTORE = "購入を復元";
+            BUY = "購入";
+            VERIFY = "続行するには、生まれたとしを にんしょうする必要があります";
+            TIPS = "この情報はねんれいにんしょう目的のみで使用され、保存されることはありません";
+            TITLE = "すべてのロックを解除する";
+            DESCRIPTION = "ビーチ沿いの露店、洋品店、美容室、スパサロン、駐車場";
         }
 
         public static void InitKorean()
         {
-            TEXT_1 = "구매 복원";
-            TEXT_2 = "구매";
-            TEXT_3 = "Please verify your year of birth to continue";
-            TEXT_4 = "This information is only used for age verification and is never stored";
-            TEXT_5 = "모두 잠금 해제";
-            TEXT_6 = "해변의 푸드 거리, 옷 가게, 헤어 살롱, 스파 살롱 및 주차장";
+            RESTORE = "구매 복원";
+            BUY = "구매";
+            VERIFY = "Please verify your year of birth to continue";
+            TIPS = "This information is only used for age verification and is never stored";
+            TITLE = "모두 잠금 해제";
+            DESCRIPTION = "해변의 푸드 거리, 옷 가게, 헤어 살롱, 스파 살롱 및 주차장";
         }
 
         public static void InitPortuguese()
         {
-            TEXT_1 = "Restaurar compras";
-            TEXT_2 = "Comprar";
-            TEXT_3 = "Favor verificar o seu ano de nascimento para continuar";
-            TEXT_4 = "Esta informação é utilizada apenas para verificar a sua idade e nunca é guardada";
-            TEXT_5 = "Desbloquear todos";
-            TEXT_6 = "Rua de Comida de Praia, Loja de Roupas, Salão de Beleza, Salão SPA e Área de Carro";
+            RESTORE = "Restaurar compras";
+            BUY = "Comprar";
+            VERIFY = "Favor verificar o seu ano de nascimento para continuar";
+            TIPS = "Esta informação é utilizada apenas para verificar a sua idade e nunca é guardada";
+            TITLE = "Desbloquear todos";
+            DESCRIPTION = "Rua de Comida de Praia, Loja de Roupas, Salão de Beleza, Salão SPA e Área de Carro";
         }
 
         public static void InitRussian()
         {
-            TEXT_1 = "Восстановить покупки";
-            TEXT_2 = "Купить";
-            TEXT_3 = "Для продолжения укажите свой год рождения";
-            TEXT_4 = "Данная информация используется для проверки возраста и не сохраняется нами";
-            TEXT_5 = "Разблокировать все";
-            TEXT_6 = "пляжная улица,магазин одежды,парикмахерская,СПА-салон и автостоянка";
+            RESTORE = "Восстановить покупки";
+            BUY = "Купить";
+            VERIFY = "Для продолжения укажите свой год рождения";
+            TIPS = "Данная информация используется для проверки возраста и не сохраняется нами";
+            TITLE = "Разблокировать все";
+            DESCRIPTION = "пляжная улица,магазин одежды,парикмахерская,СПА-салон и автостоянка";
         }
 
         public static void InitSpanish()
         {
-            TEXT_1 = "Restaurar compras";
-            TEXT_2 = "Comprar";
-            TEXT_3 = "Indica tu año de nacimiento para poder continuar";
-            TEXT_4 = "Esta información es utilizada únicamente para comprobar la edad";
-            TEXT_5 = "Desbloquear todo";
-            TEXT_6 = "Calle de comida playera, Tienda de ropa,, Peluquería, Salón de Spa y Aparcamiento";
+            RESTORE = "Restaurar compras";
+            BUY = "Comprar";
+            VERIFY = "Indica tu año de nacimiento para poder continuar";
+            TIPS = "Esta información es utilizada únicamente para comprobar la edad";
+            TITLE = "Desbloquear todo";
+            DESCRIPTION = "Calle de comida playera, Tienda de ropa,, Peluquería, Salón de Spa y Aparcamiento";
         }
 
         public static void InitSwedish()
         {
-            TEXT_1 = "Återställ köp";
-            TEXT_2 = "Köp";
-            TEXT_3 = "Vänligen bekräfta ditt födelseår för att fortsätta";
-            TEXT_4 = "Denna uppgift används endast för åldersverifiering och lagras aldrig";
-            TEXT_5 = "Unlock all";
-            TEXT_6 = "Beach Food Street, Clothing Store, Hair salon, SPA Salon and Car Yard";
+            RESTORE = "Återställ köp";
+            BUY = "Köp";
+            VERIFY = "Vänligen bekräfta ditt födelseår för att fortsätta";
+            TIPS = "Denna uppgift används endast för åldersverifiering och lagras aldrig";
+            TITLE = "Unlock all";
+            DESCRIPTION = "Beach Food Street, Clothing Store, Hair salon, SPA Salon and Car Yard";
         }
 
         public static void InitTurkish()
         {
-            TEXT_1 = "Satın Alınanı Yükle";
-            TEXT_2 = "Satın Al";
-            TEXT_3 = "Devam etmek için lütfen doğum tarihini gir";
-            TEXT_4 = "Bu bilgi sadece yaş onayı için kullanılmaktadır ve asla kaydedilmez";
-            TEXT_5 = "Tümünü aç";
-            TEXT_6 = "Plaj Yemek Sokağı, Giyim Mağazası, Kuaför salonu, SPA Salonu ve Araba Deposu";
+            RESTORE = "Satın Alınanı Yükle";
+            BUY = "Satın Al";
+            VERIFY = "Devam etmek için lütfen doğum tarihini gir";
+            TIPS = "Bu bilgi sadece yaş onayı için kullanılmaktadır ve asla kaydedilmez";
+            TITLE = "Tümünü aç";
+            DESCRIPTION = "Plaj Yemek Sokağı, Giyim Mağazası, Kuaför salonu, SPA Salonu ve Araba Deposu";
         }
     }
 }

@@ -81,16 +81,16 @@ namespace Game.Main.View
                 btnPurchase.transform.Find("Text").GetComponent<Text>().text = Singleton<PurchasingManager>.Instance.unlockAllPrice;
             }
             var title = block.Find("TxtTitle");
-            title.GetComponent<Text>().text = TextConst.TEXT_5;
+            title.GetComponent<Text>().text = TextConst.TITLE;
             var desc = block.Find("TxtDescription");
-            desc.GetComponent<Text>().text = TextConst.TEXT_6;
+            desc.GetComponent<Text>().text = TextConst.DESCRIPTION;
             //btnRestore
             var btnRestore = GetChild("BtnRestore").gameObject;
             UIEventSystem.Get(btnRestore).AddEventListener(EventTriggerType.PointerDown, OnBtnRestoreDown);
             UIEventSystem.Get(btnRestore).AddEventListener(EventTriggerType.PointerClick, OnBtnRestoreClick);
             var txtRestore = btnRestore.transform.Find("Text").GetComponent<Text>();
             //塞入文字
-            txtRestore.text = TextConst.TEXT_1;
+            txtRestore.text = TextConst.RESTORE;
         }
 
         /// <summary>

@@ -36,10 +36,10 @@ namespace Game.Main.View
         protected override void OnLoaded()
         {
             Text txtVerify = this.GetChild("TxtVerify").GetComponent<Text>();
-            txtVerify.text = TextConst.TEXT_3;
+            txtVerify.text = TextConst.VERIFY;
 
             Text txtTips = this.GetChild("TxtTips").GetComponent<Text>();
-            txtTips.text = TextConst.TEXT_4;
+            txtTips.text = TextConst.TIPS;
 
             GameObject btnCloseObj = this.GetChild("BtnClose").gameObject;
             ButtonObject btnCloseScript = btnCloseObj.AddComponent<ButtonObject>();
