@@ -847,283 +847,283 @@ namespace Game.Main.View
             //根据物件类型，添加脚本
             switch (itemData.scriptType)
             {
-                case 1:
+                case ItemScriptTypeConst.CHARACTER:
                     item = trans.gameObject.AddComponent<CharacterItem>();
                     break;
-                case 2:
+                case ItemScriptTypeConst.PAINT_BOARD:
                     item = trans.gameObject.AddComponent<PaintBoardItem>();
                     break;
-                case 3:
+                case ItemScriptTypeConst.BRUSH:
                     item = trans.gameObject.AddComponent<BrushItem>();
                     break;
-                case 4:
+                case ItemScriptTypeConst.BOARD_ERASER:
                     item = trans.gameObject.AddComponent<BoardEraserItem>();
                     break;
-                case 5:
+                case ItemScriptTypeConst.SUN:
                     item = trans.gameObject.AddComponent<SunItem>();
                     break;
-                case 6:
+                case ItemScriptTypeConst.STAR:
                     item = trans.gameObject.AddComponent<StarItem>();
                     break;
-                case 7:
+                case ItemScriptTypeConst.CONTAINER:
                     item = trans.gameObject.AddComponent<ContainerItem>();
                     break;
-                case 8:
+                case ItemScriptTypeConst.SLIDING_DOOR:
                     item = trans.gameObject.AddComponent<SlidingDoorItem>();
                     break;
-                case 9:
+                case ItemScriptTypeConst.HAIR_DYE:
                     item = trans.gameObject.AddComponent<HairDyeItem>();
                     break;
-                case 10:
+                case ItemScriptTypeConst.HAIR_DRESSING_MACHINE:
                     item = trans.gameObject.AddComponent<HairDressingMachineItem>();
                     break;
-                case 11:
+                case ItemScriptTypeConst.RAZOR:
                     item = trans.gameObject.AddComponent<RazorItem>();
                     break;
-                case 12:
+                case ItemScriptTypeConst.CAMERA:
                     item = trans.gameObject.AddComponent<CameraItem>();
                     break;
-                case 13:
+                case ItemScriptTypeConst.PHOTO:
                     item = trans.gameObject.AddComponent<PhotoItem>();
                     break;
-                case 14:
+                case ItemScriptTypeConst.CLOTHING:
                     item = trans.gameObject.AddComponent<ClothingItem>();
                     break;
-                case 15:
+                case ItemScriptTypeConst.SHOES:
                     item = trans.gameObject.AddComponent<ShoesItem>();
                     break;
-                case 16:
+                case ItemScriptTypeConst.ICE_CREAM:
                     item = trans.gameObject.AddComponent<IceCreamItem>();
                     break;
-                case 17:
+                case ItemScriptTypeConst.CLOTHING_MACHINE:
                     item = trans.gameObject.AddComponent<ClothingMachineItem>();
                     break;
-                case 18:
+                case ItemScriptTypeConst.CAR_BRUSH:
                     item = trans.gameObject.AddComponent<CarBrushItem>();
                     break;
-                case 19:
+                case ItemScriptTypeConst.DRYER:
                     item = trans.gameObject.AddComponent<DryerItem>();
                     break;
-                case 20:
+                case ItemScriptTypeConst.PUSH_PULL_CABINET:
                     item = trans.gameObject.AddComponent<PushPullCabinetItem>();
                     break;
-                case 21:
+                case ItemScriptTypeConst.FAN:
                     item = trans.gameObject.AddComponent<FanItem>();
                     break;
-                case 22:
+                case ItemScriptTypeConst.WATER_PIPE:
                     item = trans.gameObject.AddComponent<WaterPipeItem>();
                     break;
-                case 23:
+                case ItemScriptTypeConst.KIDDIE_RIDE:
                     item = trans.gameObject.AddComponent<KiddieRideItem>();
                     break;
-                case 24:
+                case ItemScriptTypeConst.CAR:
                     item = trans.gameObject.AddComponent<CarItem>();
                     break;
-                case 25:
+                case ItemScriptTypeConst.TYRE:
                     item = trans.gameObject.AddComponent<TyreItem>();
                     break;
-                case 26:
+                case ItemScriptTypeConst.CAR_SPARY:
                     item = trans.gameObject.AddComponent<CarSprayItem>();
                     break;
-                case 27:
+                case ItemScriptTypeConst.LIFT:
                     item = trans.gameObject.AddComponent<LiftItem>();
                     break;
-                case 28:
+                case ItemScriptTypeConst.GRILL:
                     item = trans.gameObject.AddComponent<GrillItem>();
                     break;
-                case 30:
+                case ItemScriptTypeConst.FOOD:
                     item = trans.gameObject.AddComponent<FoodItem>();
                     break;
-                case 31:
+                case ItemScriptTypeConst.PACKER:
                     item = trans.gameObject.AddComponent<PackerItem>();
                     break;
-                case 32:
+                case ItemScriptTypeConst.PACKING_BOX:
                     item = trans.gameObject.AddComponent<PackingBoxItem>();
                     break;
-                case 33:
+                case ItemScriptTypeConst.GASHAPON_MACHINE:
                     item = trans.gameObject.AddComponent<GashaponMachineItem>();
                     break;
-                case 34:
+                case ItemScriptTypeConst.GASHAPON:
                     item = trans.gameObject.AddComponent<GashaponItem>();
                     break;
-                case 35:
+                case ItemScriptTypeConst.POPPER:
                     item = trans.gameObject.AddComponent<PopperItem>();
                     break;
-                case 29:
+                case ItemScriptTypeConst.POPCORN_CUP:
                     item = trans.gameObject.AddComponent<PopcornCupItem>();
                     break;
-                case 36:
+                case ItemScriptTypeConst.CUP:
                     item = trans.gameObject.AddComponent<CupItem>();
                     break;
-                case 37:
+                case ItemScriptTypeConst.WATER_DISPENSER:
                     item = trans.gameObject.AddComponent<WaterDispenserItem>();
                     break;
-                case 38:
+                case ItemScriptTypeConst.CREATE_ITEM_MACHINE:
                     item = trans.gameObject.AddComponent<CreateItemMachineItem>();
                     break;
-                case 40:
+                case ItemScriptTypeConst.WATER:
                     item = trans.gameObject.AddComponent<WaterItem>();
                     break;
-                case 41:
+                case ItemScriptTypeConst.REFRIGERATOR:
                     item = trans.gameObject.AddComponent<RefrigeratorItem>();
                     break;
-                case 42:
+                case ItemScriptTypeConst.SEA_ROCK:
                     item = trans.gameObject.AddComponent<SeaRockItem>();
                     break;
-                case 43:
+                case ItemScriptTypeConst.SEA_ROCK_BOX:
                     item = trans.gameObject.AddComponent<SeaRockBoxItem>();
                     break;
-                case 44:
+                case ItemScriptTypeConst.STATUE:
                     item = trans.gameObject.AddComponent<StatueItem>();
                     break;
-                case 45:
+                case ItemScriptTypeConst.SURFBOARD:
                     item = trans.gameObject.AddComponent<SurfboardItem>();
                     break;
-                case 46:
+                case ItemScriptTypeConst.SCISSOR:
                     item = trans.gameObject.AddComponent<ScissorItem>();
                     break;
-                case 47:
+                case ItemScriptTypeConst.CURTAIN:
                     item = trans.gameObject.AddComponent<CurtainItem>();
                     break;
-                case 48:
+                case ItemScriptTypeConst.CURTAIN_ROPE:
                     item = trans.gameObject.AddComponent<CurtainRopeItem>();
                     break;
-                case 49:
+                case ItemScriptTypeConst.TRASHCAN:
                     item = trans.gameObject.AddComponent<TrashcanItem>();
                     break;
-                case 50:
+                case ItemScriptTypeConst.WAXING_MACHINE:
                     item = trans.gameObject.AddComponent<WaxingMachineItem>();
                     break;
-                case 51:
+                case ItemScriptTypeConst.DRAG_MODEL:
                     item = trans.gameObject.AddComponent<DragModelItem>();
                     break;
-                case 52:
+                case ItemScriptTypeConst.ATM:
                     item = trans.gameObject.AddComponent<ATMItem>();
                     break;
-                case 53:
+                case ItemScriptTypeConst.JEWELRY_HOLDER:
                     item = trans.gameObject.AddComponent<JewelryHolderItem>();
                     break;
-                case 54:
+                case ItemScriptTypeConst.ID_PLATFORM:
                     item = trans.gameObject.AddComponent<IDPlatformItem>();
                     break;
-                case 55:
+                case ItemScriptTypeConst.CLOSESTOOL:
                     item = trans.gameObject.AddComponent<ClosestoolItem>();
                     break;
-                case 56:
+                case ItemScriptTypeConst.OVEN:
                     item = trans.gameObject.AddComponent<OvenItem>();
                     break;
-                case 57:
+                case ItemScriptTypeConst.UMBRELLA:
                     item = trans.gameObject.AddComponent<UmberllaItem>();
                     break;
-                case 58:
+                case ItemScriptTypeConst.FAUCET:
                     item = trans.gameObject.AddComponent<FaucetItem>();
                     break;
-                case 59:
+                case ItemScriptTypeConst.BREAD_MAKER:
                     item = trans.gameObject.AddComponent<BreakMakerItem>();
                     break;
-                case 60:
+                case ItemScriptTypeConst.CAT_MACHINE:
                     item = trans.gameObject.AddComponent<CatMachineItem>();
                     break;
-                case 61:
+                case ItemScriptTypeConst.TISSUE_BOX:
                     item = trans.gameObject.AddComponent<TissueBoxItem>();
                     break;
-                case 62:
+                case ItemScriptTypeConst.SUITCASE:
                     item = trans.gameObject.AddComponent<SuitcaseItem>();
                     break;
-                case 63:
+                case ItemScriptTypeConst.SLOT_MACHINE:
                     item = trans.gameObject.AddComponent<SlotMachineItem>();
                     break;
-                case 64:
+                case ItemScriptTypeConst.SHOWER_NOZZLE:
                     item = trans.gameObject.AddComponent<ShowerNozzleItem>();
                     break;
-                case 65:
+                case ItemScriptTypeConst.VENDING_MACHINE:
                     item = trans.gameObject.AddComponent<VendingMachineItem>();
                     break;
-                case 66:
+                case ItemScriptTypeConst.VENDING_MACHINE_BOX:
                     item = trans.gameObject.AddComponent<VendingMachineBoxItem>();
                     break;
-                case 67:
+                case ItemScriptTypeConst.FACE_LIFT_MACHINE:
                     item = trans.gameObject.AddComponent<FaceLiftMachineItem>();
                     break;
-                case 68:
+                case ItemScriptTypeConst.FACE_LIFT_MACHINE_BED:
                     item = trans.gameObject.AddComponent<FaceLiftMachineBedItem>();
                     break;
-                case 69:
+                case ItemScriptTypeConst.FACE_LIFT_LIGHT:
                     item = trans.gameObject.AddComponent<FaceLiftLightItem>();
                     break;
-                case 70:
+                case ItemScriptTypeConst.VIBRATOR:
                     item = trans.gameObject.AddComponent<VibratorItem>();
                     break;
-                case 71:
+                case ItemScriptTypeConst.SCANNER:
                     item = trans.gameObject.AddComponent<ScannerItem>();
                     break;
-                case 72:
+                case ItemScriptTypeConst.SCANNER_DISPLAYER:
                     item = trans.gameObject.AddComponent<ScannerDisplayerItem>();
                     break;
-                case 73:
+                case ItemScriptTypeConst.ELEVATOR:
                     item = trans.gameObject.AddComponent<ElevatorItem>();
                     break;
-                case 74:
+                case ItemScriptTypeConst.CURTAIN_B:
                     item = trans.gameObject.AddComponent<CurtainBItem>();
                     break;
-                case 75:
+                case ItemScriptTypeConst.CLOCK:
                     item = trans.gameObject.AddComponent<ClockItem>();
                     break;
-                case 76:
+                case ItemScriptTypeConst.LAMP:
                     item = trans.gameObject.AddComponent<LampItem>();
                     break;
-                case 77:
+                case ItemScriptTypeConst.CLICK_CHANGER:
                     item = trans.gameObject.AddComponent<ClickChangerItem>();
                     break;
-                case 78:
+                case ItemScriptTypeConst.EFFECT:
                     item = trans.gameObject.AddComponent<EffectItem>();
                     break;
-                case 79:
+                case ItemScriptTypeConst.CLICK_SHOW:
                     item = trans.gameObject.AddComponent<ClickShowItem>();
                     break;
-                case 80:
+                case ItemScriptTypeConst.TOOTH_BRUSH:
                     item = trans.gameObject.AddComponent<ToothBrushItem>();
                     break;
-                case 81:
+                case ItemScriptTypeConst.CAT_MACHINE_BOX:
                     item = trans.gameObject.AddComponent<CatMachineBoxItem>();
                     break;
-                case 82:
+                case ItemScriptTypeConst.GAS_STOVE:
                     item = trans.gameObject.AddComponent<GasStoveItem>();
                     break;
-                case 83:
+                case ItemScriptTypeConst.WIND_BELL:
                     item = trans.gameObject.AddComponent<WindBellItem>();
                     break;
-                case 84:
+                case ItemScriptTypeConst.TV:
                     item = trans.gameObject.AddComponent<TVItem>();
                     break;
-                case 85:
+                case ItemScriptTypeConst.CLICK_ANIM_CHANGER:
                     item = trans.gameObject.AddComponent<ClickAnimChangerItem>();
                     break;
-                case 86:
+                case ItemScriptTypeConst.SPEAKER:
                     item = trans.gameObject.AddComponent<SpeakerItem>();
                     break;
-                case 87:
+                case ItemScriptTypeConst.TVB:
                     item = trans.gameObject.AddComponent<TVBItem>();
                     break;
-                case 88:
+                case ItemScriptTypeConst.HAIR_DRYER:
                     item = trans.gameObject.AddComponent<HairDryerItem>();
                     break;
-                case 89:
+                case ItemScriptTypeConst.OIL_BOTTLE:
                     item = trans.gameObject.AddComponent<OilBottleItem>();
                     break;
-                case 90:
+                case ItemScriptTypeConst.CAR_TOOL:
                     item = trans.gameObject.AddComponent<CarToolItem>();
                     break;
-                case 91:
+                case ItemScriptTypeConst.BURN:
                     item = trans.gameObject.AddComponent<BurnItem>();
                     break;
-                case 92:
+                case ItemScriptTypeConst.DISH_WASHER:
                     item = trans.gameObject.AddComponent<DishWasherItem>();
                     break;
-                case 93:
+                case ItemScriptTypeConst.BEVERAGE:
                     item = trans.gameObject.AddComponent<BeverageItem>();
                     break;
-                case 94:
+                case ItemScriptTypeConst.LIPSTICK:
                     item = trans.gameObject.AddComponent<LipstickItem>();
                     break;
                 default:
