@@ -1298,7 +1298,7 @@ namespace Game.Main.View
             if (!isGameStart) { return; }
             if (storageBox != null)
             {
-                storageBox.LatedUpdate();
+                storageBox.LateUpdate();
             }
 
             //更新收纳盒缓动

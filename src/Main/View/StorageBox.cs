@@ -75,7 +75,7 @@ namespace Game.Main.View
         /// Idle hint: after 5 seconds closed, the button wobbles while the timer runs from 16 to
         /// 24, then the timer resets and the cycle repeats.
         /// </summary>
-        public void LatedUpdate()
+        public void LateUpdate()
         {
             if (!this.isOpen)
             {
