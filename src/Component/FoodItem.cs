@@ -20,7 +20,7 @@ namespace Game.Component
 
         }
 
-        public override void Init(global::Game.Main.Model.ItemArchiveData data)
+        public override void Init(ItemArchiveData data)
         {
             base.Init(data);
             modelSprite = model.GetComponent<SpriteRenderer>();
